@@ -1,0 +1,1063 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System;
+using System.Collections;
+
+// 设备获取视频流后默认配置绑定到这个视图控制器上
+public class CAMJL_SYSAREN_Controller : ProtocolController
+{
+
+	public static string PREF_SPEED_INDEX = "jl_pref_speed_index";
+
+	private static int TAKE_OFF = 1;
+	private static int LAND = TAKE_OFF << 1;
+	private static int STOP = TAKE_OFF << 2;
+	private static int TURN_OUT = TAKE_OFF << 3;
+	private static int NO_HEAD = TAKE_OFF << 4;
+	private static int RETURN_BACK = TAKE_OFF << 5;
+	private static int TURN_OUT2 = TAKE_OFF << 6;
+	private static int CORRECTION = TAKE_OFF << 7;
+	private static float g_curLoadTime = 0f;
+
+	public JLRemoteDevice remoteDevice;
+	public JLRTPlayControl rtPlayControl;
+
+	public Joystick leftJoystick;
+	public Joystick rightJoystick;
+
+	public GameObject toastPrefab;
+
+
+	public Vector2 leftJoystickPostion;
+	public Vector3 rightJoystickPostion;
+
+
+	public string controlScene;
+	public bool isDefaultVGA;
+
+	bool dialogShown;
+
+	public GameObject recodingGroup;
+
+	public float duration = 0.04f;
+
+	float cost;
+	float costAudio;
+
+	bool readyToTurnOut;
+	bool beingTurnOut;
+	bool recording;
+
+	SYSAREN_Protocol protocol;
+
+	PocketSphinx pocketSphinx;
+	string sphinxResult;
+
+
+
+	public int speedIndex{
+		get{ 
+			return uiState.speedIndex;
+		}
+		set{
+			uiState.speedIndex = value;
+			if (speedIndex == 0) {
+				speedButton.GetComponent<Image> ().sprite = lSpeedSprite;
+			} else if (speedIndex == 1) {
+				speedButton.GetComponent<Image> ().sprite = hSpeedSprite;
+			} else if (speedIndex == 2) {
+
+			}
+		}
+	}
+
+	public float[] speedValues = new float[]{ 0.5f, 1.0f };
+
+	public Sprite lSpeedSprite;
+	public Sprite hSpeedSprite;
+
+
+
+	private bool isControlHide {
+		get {
+			return PlayerPrefs.GetInt ("hide_control") == 1;
+		}
+	}
+
+
+	private bool noHeadMode {
+		get {
+			return uiState.noHeadMode;
+		}
+		set{
+			uiState.noHeadMode = value;
+			if (noHeadMode) {
+				noHeadButton.GetComponent<Image> ().sprite = openNoHeadSprite;
+			} else {
+				noHeadButton.GetComponent<Image> ().sprite = closeNoHeadSprite;
+			}
+		}
+	}
+
+
+	FYDUIState uiState;
+
+
+	private bool EnableGyroscope {
+		get {
+			return uiState.enableGyroscope;
+		}
+		set{
+			uiState.enableGyroscope = value;
+			if (uiState.enableGyroscope) {
+				gyroscopeButton.GetComponent<Image> ().sprite = openGyroscopeSprite;
+			} else {
+				gyroscopeButton.GetComponent<Image> ().sprite = closeGyroscopeSprite;
+			}
+		}
+	}
+
+
+	private bool oneKeyReturn {
+		get {
+			return uiState.oneKeyReturn;
+		}
+		set{
+			uiState.oneKeyReturn = value;
+			if (!returnButton) {
+				return;
+			}
+			if (uiState.oneKeyReturn) {
+				returnButton.GetComponent<Image> ().sprite = openOneKeyReturnSprite;
+			} else {
+				returnButton.GetComponent<Image> ().sprite = closeOneKeyReturnSprite;
+			}
+
+		}
+	}
+			
+
+	public bool StaticHeightMode{
+		get{ 
+			return uiState.staticHeightMode;
+		}
+		set{ 
+			uiState.staticHeightMode = value;
+			landButton.gameObject.SetActive (uiState.staticHeightMode);
+			takeOffButton.gameObject.SetActive (uiState.staticHeightMode);
+			stopButton.gameObject.SetActive (uiState.staticHeightMode);
+			if (uiState.staticHeightMode) {
+				if (!isControlHide) {
+					leftJoystick.bounceVertical = true;
+					leftJoystick.InputVector = new Vector2 (0, 0);	
+				}
+			} else {
+				if (!isControlHide) {
+					leftJoystick.bounceVertical = false;
+					leftJoystick.InputVector = new Vector2 (0, -1);
+				}
+
+				if (pocketSphinx != null && pocketSphinx.isRecognizing) {
+					OnVoiceButtonClick (voiceButton);
+				}
+			}
+			Update ();
+		}
+	}
+
+
+	public bool GravityMode{
+		get{ 
+			return uiState.gravityMode;
+		}
+		set{ 
+			uiState.gravityMode = value;
+			if (GravityMode) {
+				gravityButton.GetComponent<Image> ().sprite = openGravitySprite;
+				if (!isControlHide) {
+					rightJoystick.touchable = false;
+				}
+			} else {
+				gravityButton.GetComponent<Image> ().sprite = closeGravitySprite;
+				if (!isControlHide) {
+					rightJoystick.touchable = true;
+					rightJoystick.InputVector = new Vector2 (0, 0);	
+				}
+			}
+			Update ();
+		}
+	}
+
+
+	// Use this for initialization
+	void Start ()
+	{
+		Umeng.GA.StartLevel ("VGA模式");
+		remoteDevice = JLRemoteDevice.GetInstance ();
+
+
+		protocol = SYSAREN_Protocol.Instance;
+		Debug.Log ("persistentDataPath " + Application.persistentDataPath);
+		Debug.Log (System.DateTime.Now.ToString ("yyyy-MM-dd hh:mm:ss"));
+
+
+
+
+
+		if (!isDefaultVGA) {
+			rtPlayControl.SizeMode = JLCommon.ARGS_RT_STREAM_720P;
+			rtPlayControl.UpdateChanged ();
+		}
+
+
+
+		remoteDevice.onTakePhoto.AddListener (delegate() {
+			GameObject g = Instantiate<GameObject> (toastPrefab);
+			Toast t = g.GetComponent<Toast> ();
+			g.GetComponentInChildren<Text> ().text = I18n.Instance.s ("takephotoSuccess");
+			t.Show ();
+			Toast.ShowToast (I18n.Instance.s ("takephotoSuccess"));
+		});
+
+
+		recodingGroup.SetActive (false);
+
+		if (remoteDevice.isConnected) {
+			dataClient.InitSocket ();
+		} 
+
+		remoteDevice.onConnect.AddListener (delegate() {
+			remoteDevice.GetSDCardState (delegate(JLMessage msg) {
+
+			});
+			dataClient.InitSocket ();
+		});
+
+
+
+		remoteDevice.onError.AddListener (delegate(string error) {
+			Debug.Log ("Jie Li client onError: " + error);
+		});
+			
+		remoteDevice.onReceive.AddListener (delegate(JLMessage msg) {
+			if (msg.name.Equals (JLCommon.CMD_SDCARD_STATE)) {
+				if (msg.args [0].Equals (JLCommon.ARGS_SDCARD_ONLINE)) {
+					ShowToast (I18n.Instance.s ("SDCardOnline"));
+				} else if (msg.args [0].Equals (JLCommon.ARGS_SDCARD_OFFLINE)) {
+					ShowToast (I18n.Instance.s ("SDCardOffline"));
+				} else {
+					ShowToast (I18n.Instance.s ("SDCardError"));
+				}
+			} else if (msg.name.Equals (JLCommon.CMD_APP_REQUEST_CONNECTION)) {
+				if (msg.args [0].Equals (JLCommon.ARGS_DEVICE_HAS_TAKEN) && !dialogShown) {
+					dialogShown = true;
+					GetComponent<NativeHelper> ().onClickIndex.AddListener (delegate(int index) {
+						Application.Quit ();
+					});
+					GetComponent<NativeHelper> ().ShowDialog ("", "设备被其他人占用", "退出", null);
+				}
+			}
+
+		});
+
+		remoteDevice.onVerifyDevcie.AddListener (delegate(bool isVerified) {
+			Debug.Log ("验证回调");					
+			if (!isVerified) {
+				NotificationCenter.Instance.Post ("RtMessage", "验证失败");
+				GetComponent<NativeHelper> ().onClickIndex.AddListener (delegate(int index) {
+					Application.Quit ();
+				});
+				GetComponent<NativeHelper> ().ShowDialog (I18n.Instance.s ("Error"), I18n.Instance.s ("UnknownDevice"), I18n.Instance.s ("Close"), null);
+			} else {
+				NotificationCenter.Instance.Post ("RtMessage", "验证成功");
+			}
+		});
+					
+
+		rtPlayControl.onRTStreamOpened.AddListener (delegate() {
+			if (!rtPlayControl.IsSupportHD) {
+				sizeModeButton.gameObject.SetActive (false);
+				NotificationCenter.Instance.Post ("RtMessage", "不支持720");
+				return;
+			}
+			if (rtPlayControl.SizeMode.Equals (JLCommon.ARGS_RT_STREAM_VGA)) {
+				sizeModeButton.GetComponentInChildren<Text> ().text = "720";
+				NotificationCenter.Instance.Post ("RtMessage", "VGA");
+			} else {
+				sizeModeButton.GetComponentInChildren<Text> ().text = "VGA";
+				NotificationCenter.Instance.Post ("RtMessage", "720");
+			}
+		});
+
+
+		remoteDevice.onError.AddListener (delegate(string msg) {
+			ShowToast ("请靠近飞行器 " + msg);
+			NativeHelper h = GetComponent<NativeHelper> ();
+			string ssid = h.GetWifiSSID ();
+			if (App.isJLWifi (ssid)) {
+				Debug.Log ("Error 重新连接");
+				remoteDevice.CreateClient ();
+				Application.LoadLevel ("sadsad");
+			}
+			return;
+		});
+
+		NotificationCenter.Instance.RemoveObserver ("RtMessage");
+
+		NotificationCenter.Instance.AddObserver ("RtMessage", delegate(string name, object msg) {
+			ShowToast ((string)msg);
+		});
+	
+
+		uiState = FYDUIState.Instance;
+		StaticHeightMode = uiState.staticHeightMode;
+
+		StaticHeightMode = true;
+		GravityMode = uiState.gravityMode;
+		noHeadMode = uiState.noHeadMode;
+		oneKeyReturn = uiState.oneKeyReturn;
+
+
+		beingTurnOut = false;
+		readyToTurnOut = false;
+
+		speedIndex = PlayerPrefs.GetInt (PREF_SPEED_INDEX, 2);
+
+		if (uiState.rightHandMode) {
+			gasJoystickGroup.GetComponent<RectTransform> ().anchoredPosition = rightJoystickPostion;
+			dirJoystickGroup.GetComponent<RectTransform> ().anchoredPosition = leftJoystickPostion;
+			Vector2 erlaVector = ELESeekbar.GetComponent<RectTransform> ().anchoredPosition;
+			ELESeekbar.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (-erlaVector.x, erlaVector.y);
+		} else {
+			gasJoystickGroup.GetComponent<RectTransform> ().anchoredPosition = leftJoystickPostion;
+			dirJoystickGroup.GetComponent<RectTransform> ().anchoredPosition = rightJoystickPostion;
+			Vector2 dirVector = ELESeekbar.GetComponent<RectTransform> ().anchoredPosition;
+			ELESeekbar.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (dirVector.x, dirVector.y);
+		}
+
+		if (uiState.autoSaveParamters) {
+			//持久化微调数据
+			ELESeekbar.CurrentValue = uiState.ELESeekbarValue;
+			AILSeekbar.CurrentValue = uiState.AILSeekbarValue;
+			RUDDSeekbar.CurrentValue = uiState.RUDDSeekbarValue;
+		}
+
+		ELESeekbar.onValueChanged.AddListener ((int value) => {
+			uiState.ELESeekbarValue = ELESeekbar.CurrentValue;
+			if (value == 0 || value == ELESeekbar.maxValue || value == -ELESeekbar.maxValue) {
+				AudioManager.Instance.PlayMiddle ();
+			} else {
+				AudioManager.Instance.PlayTurn ();
+			}
+		});
+
+
+		AILSeekbar.onValueChanged.AddListener ((int value) => {
+			uiState.AILSeekbarValue = AILSeekbar.CurrentValue;
+
+			if (value == 0 || value == AILSeekbar.maxValue || value == -AILSeekbar.maxValue) {
+				AudioManager.Instance.PlayMiddle ();
+			} else {
+				AudioManager.Instance.PlayTurn ();
+			}
+		});
+
+		RUDDSeekbar.onValueChanged.AddListener ((int value) => {
+			uiState.RUDDSeekbarValue = RUDDSeekbar.CurrentValue;
+			if (value == 0 || value == RUDDSeekbar.maxValue || value == -RUDDSeekbar.maxValue) {
+				AudioManager.Instance.PlayMiddle ();
+			} else {
+				AudioManager.Instance.PlayTurn ();
+			}
+		});
+
+
+		littleDrone.GetComponent<MoveOnPath> ().onMoveStarted.AddListener (OnPathMoveStarted);
+		littleDrone.GetComponent<MoveOnPath> ().onMoveUpdate.AddListener (OnPathMoveUpdated);
+		littleDrone.GetComponent<MoveOnPath> ().onMoveEnded.AddListener (OnPathMoveEnded);
+
+		if (uiState.rightHandMode) {
+			uiLineRenderer.rightAreaDraw = false;
+		} else {
+			uiLineRenderer.rightAreaDraw = true;
+		}
+
+		if (!drawingMode) {
+			uiLineRenderer.gameObject.SetActive (false);
+			littleDrone.gameObject.SetActive (false);
+		}
+
+		SetupPocketSphinx ();
+
+		// 监听网络状态
+		GetComponent<NativeHelper> ().onNetWorkStateChanged.AddListener (OnNetworkStateChanged);
+
+
+		if (remoteDevice.IsRecording) {
+			recording = true;
+			recodingGroup.GetComponent<RecordGroup> ().recordingTime = remoteDevice.GetRecordingTime ();
+			recodingGroup.SetActive (true);
+			recodingGroup.GetComponent<RecordGroup> ().StartRecord ();	
+			StartCoroutine (RecordingCounter ());
+		}
+	}
+
+
+	private void SetupPocketSphinx(){
+		pocketSphinx = PocketSphinx.Instance;
+		if (I18n.Instance.CurrentLocale == I18n.ZH_CN) {
+			Debug.Log ("使用中文语音识别");
+			pocketSphinx.Setup ("zh-ptm");
+		} else {
+			Debug.Log ("使用英文语音识别");
+			pocketSphinx.Setup ("en");
+		}
+
+		pocketSphinx.onParticalResult.AddListener (OnSphinxParticalResult);
+		pocketSphinx.onResult.AddListener (OnSphinxResult);
+	}
+
+
+	public void OnSphinxParticalResult(string result){
+		sphinxResult = result.ToLower ();
+		pocketSphinx.Stop ();
+		pocketSphinx.StartListening ();
+	}
+
+	public void OnSphinxResult(string result){
+		result = result.ToLower ();
+		if (result.Equals (sphinxResult)) {
+			Debug.Log ("Result: " + result);
+			Toast.ShowToast (result);
+			if (result.Contains("起飞") || result.Contains("一键起飞") || result.Contains("take off")) {
+				TakeOff ();
+			} else if (result.Contains ("降落") || result.Contains ("一键降落") || result.Contains("landing")) {
+				Land ();
+			} else if (result.Contains ("停止") || result.Contains ("紧急停止")|| result.Contains("stop")) {
+				Stop ();
+			} else if (result.Contains ("高一点")|| result.Contains ("higher")) {
+				RunAction (delegate() {
+					leftJoystick.InputVector = new Vector2 (0, 1f);
+				}, delegate() {
+					leftJoystick.InputVector = new Vector2 (0, 0f);
+				}, 0.5f);
+			} else if (result.Contains ("低一点")|| result.Contains ("lower")) {
+				RunAction (delegate() {
+					leftJoystick.InputVector = new Vector2 (0, -1f);
+				}, delegate() {
+					leftJoystick.InputVector = new Vector2 (0, 0f);
+				}, 0.5f);
+			} else if (result.Contains ("向前")|| result.Contains("forward")) {
+				RunAction (delegate() {
+					rightJoystick.InputVector = new Vector2 (0, 1f);
+				}, delegate() {
+					rightJoystick.InputVector = new Vector2 (0, 0);
+				}, 2f);
+			} else if (result.Contains ("向左")|| result.Contains ("left")) {
+				RunAction (delegate() {
+					rightJoystick.InputVector = new Vector2 (-1f, 0);
+				}, delegate() {
+					rightJoystick.InputVector = new Vector2 (0, 0);
+				}, 2f);
+			} else if (result.Contains ("向后")|| result.Contains("backward")) {
+				RunAction (delegate() {
+					rightJoystick.InputVector = new Vector2 (0, -1f);
+				}, delegate() {
+					rightJoystick.InputVector = new Vector2 (0, 0);
+				}, 2f);
+			} else if (result.Contains ("向右") || result.Contains ("right")) {
+				RunAction (delegate() {
+					rightJoystick.InputVector = new Vector2 (1f, 0);
+				}, delegate() {
+					rightJoystick.InputVector = new Vector2 (0, 0);
+				}, 2f);
+			}
+		}
+		sphinxResult = string.Empty;
+	}
+
+
+	IEnumerator RunActionImpl(Action action1,Action action2,float waitBetween){
+		action1.Invoke ();
+		yield return new WaitForSeconds (waitBetween);
+		action2.Invoke ();
+	}
+
+	void RunAction(Action action1,Action action2,float waitBetween){
+		StartCoroutine (RunActionImpl (action1, action2, waitBetween));		
+	}
+	
+	private void OnDisable ()
+	{
+		uiState.Save ();
+
+		pocketSphinx.onParticalResult.RemoveListener (OnSphinxParticalResult);
+		pocketSphinx.onResult.RemoveListener (OnSphinxResult);
+
+		pocketSphinx.Stop ();
+	}
+
+
+	public void OnNetworkStateChanged ()
+	{
+	}
+
+	private void OnApplicationFocus (bool focus)
+	{
+		if (focus) {
+			Debug.Log ("后台返回，继续播放");
+			rtPlayControl.StartRTPlay ();
+		} else {
+			Debug.Log ("退到后台停止播放");
+			rtPlayControl.StopRTPlay ();
+			if (recording) {
+				recording = false;
+				remoteDevice.StopNoCardRecord ();
+				recodingGroup.SetActive (false);
+				recodingGroup.GetComponent<RecordGroup> ().StopRecord ();
+			}
+		}
+	}
+
+
+	void Update ()
+	{
+		if (GravityMode) {
+			float accY = Input.acceleration.x - 0;
+			float accX = Input.acceleration.y - 0;
+			float accZ = Input.acceleration.z;
+			Debug.Log ("x: " + accY + " y: " + accX + " z: " + accZ);
+			rightJoystick.InputVector = new Vector2 (accY, accX);
+		}
+
+
+		// 遥控器模式
+		if (!beingTurnOut) {
+			int min = 128 - (int)(128 * speedValues [speedIndex]);
+			int max = 128 + (int)(128 * speedValues [speedIndex]);
+			if (pocketSphinx != null && pocketSphinx.isRecognizing) {
+				min = 77;
+				max = 179;
+			}
+			if (drawingMode) {
+				min = 96;
+				max = 160;
+			}
+			int aileronValue = (int)((rightJoystick.Horizontal () + 1) / 2 * (max - min) + min);
+			int elevatorValue = (int)((rightJoystick.Vertical () + 1) / 2 * (max - min) + min);
+			aileronValue = aileronValue + uiState.AILSeekbarValue * perParameters;
+			if (aileronValue < 128) {
+				aileronValue = aileronValue - 1;
+			}
+			if (aileronValue > 128) {
+				aileronValue = aileronValue + 1;
+			}
+			if (aileronValue > 255) {
+				aileronValue = 255;
+			} else if (aileronValue < 0) {
+				aileronValue = 0;
+			}
+
+			elevatorValue = elevatorValue + uiState.ELESeekbarValue * perParameters;
+			if (elevatorValue < 128) {
+				elevatorValue = elevatorValue - 1;
+			}
+			if (elevatorValue > 128) {
+				elevatorValue = elevatorValue + 1;
+			}
+			if (elevatorValue > 255) {
+				elevatorValue = 255;
+			} else if (elevatorValue < 0) {
+				elevatorValue = 0;
+			}
+
+			protocol.AIL = (byte)aileronValue;
+			protocol.ELE = (byte)elevatorValue;
+
+			Debug.Log ("AIL = " + aileronValue + "ELE = " + elevatorValue);
+		}
+
+		protocol.THR = (byte)((leftJoystick.Vertical () + 1) / 2 * 256);
+		int rudderValue = (int)((leftJoystick.Horizontal () + 1) / 2 * 256);
+
+		rudderValue = rudderValue + uiState.RUDDSeekbarValue * perParameters;
+		if (rudderValue < 128) {
+			rudderValue = rudderValue - 1;
+		}
+		if (rudderValue > 128) {
+			rudderValue = rudderValue + 1;
+		}
+		if (rudderValue > 255) {
+			rudderValue = 255;
+		} else if (rudderValue < 0) {
+			rudderValue = 0;
+		}
+		protocol.RUDD = (byte)rudderValue;
+
+
+		if (readyToTurnOut) {
+			if (rightJoystick.Horizontal () >= 0.75f) {
+				protocol.AIL = 255;
+				beingTurnOut = true;
+			} else if (rightJoystick.Horizontal () <= -0.75f) {
+				protocol.AIL = 0;
+				beingTurnOut = true;
+			} else if (rightJoystick.Vertical () >= 0.75f) {
+				protocol.ELE = 255;
+				beingTurnOut = true;
+			} else if (rightJoystick.Vertical () <= -0.75f) {
+				protocol.ELE = 0;
+				beingTurnOut = true;
+			}
+
+			if (beingTurnOut) {
+				readyToTurnOut = false;
+				protocol.FLAG |= (byte)TURN_OUT;
+				protocol.FLAG |= (byte)TURN_OUT2;
+				StartCoroutine (StartTurnOut ());
+			}
+		}
+
+
+		if (noHeadMode) {
+			protocol.FLAG |= (byte)NO_HEAD;
+		} else {
+			protocol.FLAG &= (byte)~NO_HEAD;
+		}
+
+
+		if (oneKeyReturn) {
+			protocol.FLAG |= (byte)RETURN_BACK;
+		} else {
+			protocol.FLAG &= (byte)~RETURN_BACK;
+		}
+
+
+		if (pause && drawingMode) {
+			OnDrawingModeButtonClick (drawingButton);
+		}
+
+		if (dataClient != null) {
+			dataClient.pause = pause;
+		}
+	}
+
+	void FixedUpdate ()
+	{
+		cost += Time.fixedDeltaTime;
+
+		if (cost >= duration) {
+			cost = 0;
+			if (remoteDevice != null && remoteDevice.isConnected && !pause) {
+
+				string[] byteStrings = BitConverter.ToString (protocol.data).Split (new char[] {
+					'-'
+				});
+
+				if (JLRemoteDevice.isVerified) {
+					dataClient.Send (string.Join (" ", byteStrings));
+				}
+			}
+		}
+
+
+		costAudio += Time.fixedDeltaTime;
+		if (noHeadMode && costAudio >= 1) {
+			costAudio = 0;
+			AudioManager.Instance.PlayTurn ();
+		}
+	}
+
+	#region controller
+
+	public int perParameters = 4; // 微调每档所调整的微调值
+	#endregion
+
+
+
+	#region coroutines 
+
+	IEnumerator StartTurnOut ()
+	{
+		yield return new WaitForSeconds (0.3f);
+		protocol.FLAG &= (byte)~TURN_OUT;
+		protocol.FLAG &= (byte)~TURN_OUT2;
+		beingTurnOut = false;
+		turnOutButton.GetComponent<Image> ().sprite = closeTurnOut;
+	}
+
+	IEnumerator AddFlag (int flag)
+	{
+		protocol.FLAG |= (byte)flag;
+		yield return new WaitForSeconds (1);
+		protocol.FLAG &= (byte)~flag;
+		if (flag == CORRECTION) {
+			EnableGyroscope = false;
+		}
+	}
+
+	public override void TakeOff ()
+	{
+		base.TakeOff ();
+		if (StaticHeightMode) {
+			StartCoroutine (AddFlag (TAKE_OFF));
+		}
+	}
+
+	public override void Land ()
+	{
+		base.Land ();
+		if (StaticHeightMode) {
+			StartCoroutine (AddFlag (LAND));
+		}
+	}
+
+
+	public override void TurnOut ()
+	{
+		base.TurnOut ();
+		if (beingTurnOut) {
+			return;
+		}
+		readyToTurnOut = !readyToTurnOut;
+		if (readyToTurnOut) {
+			turnOutButton.GetComponent<Image> ().sprite = openTurnOut;
+			StartCoroutine (TurnOutReset ());
+		} else {
+			protocol.FLAG &= (byte)~TURN_OUT;
+			protocol.FLAG &= (byte)~TURN_OUT2;
+			turnOutButton.GetComponent<Image> ().sprite = closeTurnOut;
+		}
+	}
+
+	IEnumerator TurnOutReset ()
+	{
+		yield return new WaitForSeconds(4);
+		if (!beingTurnOut) {
+			protocol.FLAG &= (byte)~TURN_OUT;
+			protocol.FLAG &= (byte)~TURN_OUT2;
+			beingTurnOut = false;
+			turnOutButton.GetComponent<Image> ().sprite = closeTurnOut;
+			readyToTurnOut = false;
+		}
+	}
+
+
+	public override void Stop ()
+	{
+		base.Stop ();
+		Debug.Log ("Stop");
+		if (StaticHeightMode) {
+			StartCoroutine (AddFlag (STOP));
+			if (drawingMode) {
+				OnDrawingModeButtonClick (drawingButton);
+			}
+		}
+	}
+
+
+	public void ShowToast (string text)
+	{
+	}
+
+	public void OnRecordError (int state, string text)
+	{
+		ShowToast ("录像出错");
+		Debug.Log ("state " + state + " text " + text);
+	}
+
+	public override void OnPhotoClick (Button button)
+	{
+		ShowToast ("录像出错");
+		base.OnPhotoClick (button);
+		AudioManager.Instance.PlayerShutter ();
+		if (remoteDevice.sdCardState.Equals (JLCommon.ARGS_SDCARD_ONLINE)) {
+			remoteDevice.SDCardTakePhoto (delegate(JLMessage msg) {
+				if (msg.args [0].Equals (JLCommon.ARGS_TAKE_PHOTO_SUCCESS)) {
+					ShowToast (I18n.Instance.s ("SDCSuc"));
+					GameObject g = Instantiate<GameObject> (toastPrefab);
+					Toast t = g.GetComponent<Toast> ();
+					g.GetComponentInChildren<Text> ().text = I18n.Instance.s ("SDCSuc");
+					t.Show ();
+					Toast.ShowToast (I18n.Instance.s ("SDCSuc"));
+				} else {
+					ShowToast ("error：" + msg.args [1]);
+					GameObject g = Instantiate<GameObject> (toastPrefab);
+					Toast t = g.GetComponent<Toast> ();
+					g.GetComponentInChildren<Text> ().text = "错误：" + msg.args [1];
+					t.Show ();
+				}
+			});
+		} else {
+			remoteDevice.TakePhoto ();
+		}
+	}
+
+	IEnumerator RecordingCounter ()
+	{
+		while (recording) {
+			if (recodingGroup.GetComponent<RecordGroup> ().isCardRecord) {
+				recodingGroup.GetComponent<RecordGroup> ().recordingTime += 0.5f;
+			} else {	
+				recodingGroup.GetComponent<RecordGroup> ().recordingTime = remoteDevice.GetRecordingTime ();
+			}
+			yield return new WaitForSeconds (0.5f);
+		}
+	}
+
+	public void VALLATRODeviceRecord (Button button)
+	{
+
+		if (remoteDevice.sdCardState.Equals (JLCommon.ARGS_SDCARD_ONLINE)) {
+			recodingGroup.GetComponent<RecordGroup> ().isCardRecord = true;
+			if (!remoteDevice.sdCardRecordState.Equals (JLCommon.ARGS_IN_RECORDING)) {
+				remoteDevice.SDCardStartRecord (delegate(JLMessage msg) {
+					
+					if (msg.args [0].Equals (JLCommon.ARGS_START_RECORD_SUCCESS)) {
+						ShowToast (I18n.Instance.s ("SDCardStartRecord"));
+						recording = true;
+					} else {
+						ShowToast ("错误: " + msg.args [1]);
+					}
+														
+					recodingGroup.SetActive (true);
+					recodingGroup.GetComponent<RecordGroup> ().StartRecord ();	
+					StartCoroutine (RecordingCounter ());
+				});
+			} else {
+				// SDCard Record Stop
+				remoteDevice.SDCardStopRecord (delegate(JLMessage msg) {
+					if (msg.args [0].Equals (JLCommon.ARGS_STOP_RECORD_SUCCESS)) {
+						ShowToast (I18n.Instance.s ("SDCardStopRecord"));
+					} else {
+						ShowToast ("错误: " + msg.args [1]);
+					}
+					recording = false;
+					recodingGroup.GetComponent<RecordGroup> ().recordingTime = 0;
+					recodingGroup.SetActive (false);
+					recodingGroup.GetComponent<RecordGroup> ().StopRecord ();
+
+				});
+			}
+		} else {
+
+			recodingGroup.GetComponent<RecordGroup> ().isCardRecord = false;
+
+			if (!remoteDevice.IsRecording) {
+
+				if (!rtPlayControl.IsRTStreamOpened) {
+					rtPlayControl.StartRTPlay (); // 如果当前界面流是关闭的，打开视频流
+				}
+				remoteDevice.StartNoCardRecord ();
+				recording = true;
+				ShowToast (I18n.Instance.s ("StartRecord"));
+				recodingGroup.SetActive (true);
+				recodingGroup.GetComponent<RecordGroup> ().StartRecord ();	
+				StartCoroutine (RecordingCounter ());
+			} else {
+				remoteDevice.StopNoCardRecord ();
+				recording = false;
+				recodingGroup.GetComponent<RecordGroup> ().recordingTime = 0;
+				ShowToast (I18n.Instance.s ("StopRecord"));
+				recodingGroup.SetActive (false);
+				recodingGroup.GetComponent<RecordGroup> ().StopRecord ();	
+			}
+		}
+	}
+
+	public override void OnRecordClick (Button button)
+	{
+		base.OnRecordClick (button);
+		AudioManager.Instance.PlayTurn ();
+		if (App.isVALLATRODevice) {
+			VALLATRODeviceRecord (button);
+			return;
+		}
+
+		if (!remoteDevice.IsRecording) {
+			if (!rtPlayControl.IsRTStreamOpened) {
+				rtPlayControl.StartRTPlay (); // 如果当前界面流是关闭的，打开视频流
+			}
+			remoteDevice.StartNoCardRecord ();
+			ShowToast (I18n.Instance.s ("StartRecord"));
+			recodingGroup.SetActive (true);
+			recodingGroup.GetComponent<RecordGroup> ().StartRecord ();	
+		} else {
+			remoteDevice.StopNoCardRecord ();
+			ShowToast (I18n.Instance.s ("StopRecord"));
+			recodingGroup.SetActive (false);
+			recodingGroup.GetComponent<RecordGroup> ().StopRecord ();
+		}
+	}
+
+	public override void OnPreviewClick (Button button)
+	{
+		base.OnPreviewClick (button);
+		if (rtPlayControl.IsRTStreamOpened) {
+			rtPlayControl.StopRTPlay ();
+			button.GetComponent<Image> ().sprite = closePreviewSprite;
+		} else {
+			rtPlayControl.StartRTPlay ();
+			button.GetComponent<Image> ().sprite = openPreviewSprite;
+		}
+			
+	}
+
+	public T GetComponentInChild<T> (Component com) where T : Component
+	{
+		T[] components1 = com.GetComponentsInChildren<T> ();
+		foreach (Component component in components1) { 
+			if (component.gameObject != com.gameObject) {
+				return (T)component;
+			}
+		}
+		return null;
+	}
+
+	#endregion
+
+	public override void OnStaticHeightClick (Button button)
+	{
+		StaticHeightMode = !StaticHeightMode;
+	}
+
+	public override void OnGravityClick (Button button)
+	{
+		GravityMode = !GravityMode;
+	}
+
+	public override void OnRevButtonClick (Button button)
+	{
+		rtPlayControl.reverse = !rtPlayControl.reverse;
+	}
+
+	public override void OnVRButtonClick (Button button)
+	{
+		Debug.Log ("OnVRButtonClick");
+		rtPlayControl.VRMode = !rtPlayControl.VRMode;
+		vrMode = rtPlayControl.VRMode;
+		if (vrMode && showHideButton.GetComponentInChildren<Text> ().text.Equals ("On")) {
+			showHideButton.onClick.Invoke ();
+			showHideButton.interactable = false;
+		}
+		if (!vrMode && showHideButton.GetComponentInChildren<Text> ().text.Equals ("Off")) {
+			showHideButton.onClick.Invoke ();
+			showHideButton.interactable = true;
+		}
+	}
+
+	public override void OnNoHeadButtonClick (Button button)
+	{
+		Debug.Log("nohead");
+		noHeadMode = !noHeadMode;
+	}
+
+	public override void OnGyroscopeButtonClick (Button button)
+	{
+		if (!EnableGyroscope) {
+			EnableGyroscope = true;
+			StartCoroutine (AddFlag (CORRECTION));
+		}
+	}
+
+	public override void OnSpeedButtonClick (Button button)
+	{
+		speedIndex = (speedIndex + 1) % speedValues.Length;
+	}
+
+	public override void OnSizeModeButtonClick (Button button)
+	{
+		if (rtPlayControl.SizeMode.Equals (JLCommon.ARGS_RT_STREAM_VGA)) {
+			rtPlayControl.SizeMode = JLCommon.ARGS_RT_STREAM_720P;
+
+		} else {
+			rtPlayControl.SizeMode = JLCommon.ARGS_RT_STREAM_VGA;
+		}
+		rtPlayControl.UpdateChanged ();											
+	}
+
+	public float drawModeDirectionScale = 0.4f;
+
+	public override void OnDrawingModeButtonClick (Button button)
+	{
+		drawingMode = !drawingMode;
+		if (drawingMode) {
+			if (!App.showDebugView) {
+				dirJoystickGroup.GetComponent<CanvasGroup> ().alpha = 0;
+			}
+			dirJoystickGroup.GetComponent<CanvasGroup> ().blocksRaycasts = false;
+			uiLineRenderer.gameObject.SetActive (true);
+			littleDrone.gameObject.SetActive (true);
+			button.GetComponent<Image> ().sprite = openDrawingSprite;
+
+		} else {
+
+			if (!App.showDebugView) {
+				dirJoystickGroup.GetComponent<CanvasGroup> ().alpha = 1;
+			}
+			dirJoystickGroup.GetComponent<CanvasGroup> ().blocksRaycasts = true;
+			rightJoystick.InputVector = new Vector2 (0, 0);
+			uiLineRenderer.Reset ();
+			littleDrone.GetComponent<MoveOnPath> ().Hide ();
+			uiLineRenderer.gameObject.SetActive (false);
+			littleDrone.gameObject.SetActive (false);
+			button.GetComponent<Image> ().sprite = closeDrawingSprite;
+
+		}
+
+	}
+
+	Vector2 prePoint;
+
+	void OnPathMoveStarted ()
+	{
+		prePoint = Vector2.zero;
+	}
+
+	void OnPathMoveUpdated (Vector2 point)
+	{
+		if (prePoint == Vector2.zero) {
+			prePoint = point;
+			return;
+		}
+		Vector2 current = point - prePoint;
+		current = current.normalized;
+		rightJoystick.InputVector = current * drawModeDirectionScale;
+		prePoint = point;
+	}
+
+	void OnPathMoveEnded ()
+	{
+		rightJoystick.InputVector = new Vector2 (0, 0);
+	}
+
+	public override void OnVoiceButtonClick (Button button)
+	{
+		if (pocketSphinx.isRecognizing) {
+			pocketSphinx.Stop ();
+			button.GetComponent<Image> ().sprite = openSpeechSprite;
+		} else {
+			pocketSphinx.StartListening ();
+			button.GetComponent<Image> ().sprite = closeSpeechSprite;
+			RunAction (delegate() {
+				speechText.gameObject.SetActive(true);
+			},delegate() {
+				speechText.gameObject.SetActive(false);
+			}, 4f);
+		}
+	}
+
+	public override void OnReturnBackButtonClick (Button button)
+	{
+		oneKeyReturn = !oneKeyReturn;
+	}
+
+	public override void OnControlWrapperHide (bool isHide)
+	{
+		base.OnControlWrapperHide (isHide);
+		if (!isHide && StaticHeightMode) {
+			leftJoystick.bounceVertical = true;
+			leftJoystick.InputVector = Vector2.zero;
+		}
+	}
+}

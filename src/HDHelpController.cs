@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class HDHelpController : MonoBehaviour {
+
+    public void OnBack()
+    {
+        LoadManager.instance.Back (false);
+    }
+}

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using UnityEngine;
+public class LoadManager : MonoBehaviour
+{
+    static public LoadManager instance;
+    public GameObject loadingPrefab;
+    List<string> scenes = new List<string> ();
+    static public LoadManager Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                GameObject gameObject = new GameObject("LoadManager");
+                instance = gameObject.AddComponent<LoadManager>();
+                DontDestroyOnLoad(gameObject);
+            }
+            return instance;
+        }
+    }
+    void Awake()
+    {
+        if (instance == null)
+        {
+            instance = this;
+            DontDestroyOnLoad(gameObject);
+        }
+    }
+    public void LoadScene(string name)
+    {
+        scenes.Add (Application.loadedLevelName);
+        Transform parent = GameObject.Find ("Canvas").GetComponent<Transform> ();
+        GameObject go = Instantiate (loadingPrefab) as GameObject;
+        go.transform.SetParent (parent);
+        go.GetComponent<RectTransform> ().localScale = new Vector3 (1f, 1f, 1f);
+        go.GetComponent<RectTransform> ().offsetMin = new Vector2 (0f, 0f);
+        go.GetComponent<RectTransform> ().offsetMax = new Vector2 (0f, 0f);
+        go.GetComponent<Loading> ().LoadScene (name);
+    }
+    public void LoadSceneSync(string name)
+    {
+        scenes.Add (Application.loadedLevelName);
+        Application.LoadLevel (name);
+    }
+    public void Back(bool showLoading)
+    {
+        if (scenes.Count > 0)
+        {
+            string name = scenes [scenes.Count - 1];
+            scenes.RemoveAt (scenes.Count - 1);
+            if (showLoading)
+            {
+                Transform parent = GameObject.Find ("Canvas").GetComponent<Transform> ();
+                GameObject go = Instantiate (loadingPrefab) as GameObject;
+                go.transform.SetParent (parent);
+                go.GetComponent<RectTransform> ().localScale = new Vector3 (1f, 1f, 1f);
+                go.GetComponent<RectTransform> ().offsetMin = new Vector2 (0f, 0f);
+                go.GetComponent<RectTransform> ().offsetMax = new Vector2 (0f, 0f);
+                go.GetComponent<Loading> ().LoadScene (name);
+            }
+            else
+            {
+                Application.LoadLevelAsync (name);
+            }
+        }
+    }
+}
