@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
-using AudioState;
 
 public class F360JL_SYSAREN_Controller : ProtocolController 
 {

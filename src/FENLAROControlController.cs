@@ -2,10 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using NotificationCenter2;
 using System;
-using LZFramework.Example.UserSystem;
-using LZFramework.Example;
 
 public class FENLAROControlController : MonoBehaviour
 {

@@ -134,7 +134,7 @@ public class HDListContainerController : MonoBehaviour
 		string nativePath = string.Empty;
 
 		if (path.ToLower ().EndsWith ("jpg") || path.ToLower ().EndsWith ("png")) {
-			if (mediaBrowserController.browserMode == HDMediaBrowserController.BrowserMode.Flash) {
+			if (mediaBrowserController.browserMode == HDMediaBrowserController.BrowserMode.Phone) {
 				nativePath = path;
 			} else {
 				string filename = getFileName (path);
@@ -143,7 +143,7 @@ public class HDListContainerController : MonoBehaviour
 		} else if (path.ToLower ().EndsWith ("avi") || path.ToLower ().EndsWith ("mp4")) {
 			string filename = getFileName (path);
 			string filefolder = getFileFolder (path);
-			if (mediaBrowserController.browserMode == HDMediaBrowserController.BrowserMode.Flash) {
+			if (mediaBrowserController.browserMode == HDMediaBrowserController.BrowserMode.Phone) {
 				filefolder += "/preview/" + filename + ".jpg";
 			} else {
 				filefolder =  mediaBrowserController.previewPath + "/" + filename + ".jpg";
@@ -186,7 +186,7 @@ public class HDListContainerController : MonoBehaviour
 			}
 			if (name.ToLower ().EndsWith ("avi") || name.ToLower ().EndsWith ("mp4")) {
 				Debug.Log ("播放视频 " + name);
-				if (mediaBrowserController.browserMode == HDMediaBrowserController.BrowserMode.Flash) {
+				if (mediaBrowserController.browserMode == HDMediaBrowserController.BrowserMode.Phone) {
 					videoPlayerController.SetVideoPath (name);
 					// Listeners are cleared first so the player's delete button acts only on the
 					// video opened most recently.
@@ -316,7 +316,7 @@ public class HDListContainerController : MonoBehaviour
 
 	public void DeleteFile (string filePath)
 	{
-		if (mediaBrowserController.browserMode == HDMediaBrowserController.BrowserMode.Flash) {
+		if (mediaBrowserController.browserMode == HDMediaBrowserController.BrowserMode.Phone) {
 			// The loop breaks right after Remove, because modifying a List while enumerating it
 			// throws on the next step.
 			foreach (string path in this.paths) {

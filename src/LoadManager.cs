@@ -42,7 +42,7 @@ public class LoadManager : MonoBehaviour
         scenes.Add (Application.loadedLevelName);
         Application.LoadLevel (name);
     }
-    public void Back(bool showLoading)
+    public void Back(bool showLoading = false)
     {
         if (scenes.Count > 0)
         {

@@ -176,7 +176,7 @@ public class NativeHelper : MonoBehaviour
 		return Native_GetStorageDirectory();
 	}
 	
-	public void ShowDialog(string title, string message, string cancelTitle, string otherTitle)
+	public void ShowDialog(string title, string message, string cancelTitle, string otherTitle = null)
 	{
 		Native_ShowDialog(title, message, cancelTitle, otherTitle);
 	}

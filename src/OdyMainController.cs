@@ -166,13 +166,14 @@ public class OdyMainController : MonoBehaviour {
         string wifiName = nativeHelper.GetWifiSSID();
         Debug.Log("wifiName " + wifiName);
         
-        // On an accepted network the title is hidden and true is returned; otherwise false comes
-        // back and the title keeps whatever state it had.
+        // On an accepted network the title is hidden and true is returned; otherwise the title
+        // shows and false comes back.
         if (App.isJLWifi(wifiName))
         {
             titleText.gameObject.SetActive(false);
             return true;
         }
+        titleText.gameObject.SetActive(true);
         return false;
     }
 

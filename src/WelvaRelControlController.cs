@@ -7,7 +7,6 @@
  * saved "hide_control" preference decides whether the control overlay is shown; while it is
  * hidden, the top bar and border fade after five seconds and a tap toggles them.
  */
-using DRAVINOR.WelvaRel;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

@@ -6,7 +6,6 @@
  */
 using UnityEngine;
 using UnityEngine.UI;
-using DRAVINOR.WelvaRel;
 
 public class WelvaRelMainController : MonoBehaviour
 {

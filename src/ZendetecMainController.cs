@@ -106,8 +106,8 @@ public class ZendetecMainController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Returns true for a network App.isJLWifi accepts. Otherwise it makes titleText visible. No
-	/// branch here hides titleText again.
+	/// Returns true and hides titleText for a network App.isJLWifi accepts. Otherwise it makes
+	/// titleText visible.
 	/// </summary>
 	bool checkWifi()
 	{
@@ -115,6 +115,7 @@ public class ZendetecMainController : MonoBehaviour
 		Debug.Log("wifiName " + wifiName);
 		if (App.isJLWifi(wifiName))
 		{
+			titleText.gameObject.SetActive (false);
 			return true;
 		} else {
 			titleText.gameObject.SetActive (true);

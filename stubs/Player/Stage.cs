@@ -1,0 +1,139 @@
+// The start's scene building: objects and components as a scene file would hold them. Reference
+// fields that a scene would wire and that are still empty get a new child object named after the
+// field; GameObject fields named in the prefab recipes get a prefab asset instead.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public static class Stage
+{
+	/// <summary>Prefab recipes by field name, for the scene being built.</summary>
+	public static Dictionary<string, Func<GameObject>> Prefabs = new Dictionary<string, Func<GameObject>> ();
+
+	public static GameObject Root (string name, params Type[] types)
+	{
+		var go = new GameObject (name);
+		foreach (Type t in types) Make (go, t);
+		return go;
+	}
+
+	public static GameObject Child (GameObject parent, string name, params Type[] types)
+	{
+		GameObject go = Root (name, types);
+		go.transform.SetParent (parent.transform);
+		return go;
+	}
+
+	/// <summary>The screen's root object, its components and everything they refer to.</summary>
+	public static GameObject MainController (params Type[] types)
+	{
+		GameObject main = Root ("MainController", types);
+		foreach (Component c in Engine.Components (main).ToList ()) Fill (main, c, 0);
+		return main;
+	}
+
+	public static T Get<T> (GameObject go) where T : class
+	{
+		return Engine.Components (go).OfType<T> ().FirstOrDefault ();
+	}
+
+	static Component Make (GameObject go, Type t)
+	{
+		Component c = Engine.AddComponent (go, t);
+		if (c is Button || c is Toggle || c is Dropdown) {
+			Engine.AddComponent (go, typeof (Image));
+			Child (go, "Text", typeof (Text));
+		} else if (c is Joystick) {
+			Engine.AddComponent (go, typeof (Image));
+			GameObject knob = Child (go, "JoystickKnob", typeof (Image));
+			Child (knob, "Circle", typeof (Image));
+		}
+		return c;
+	}
+
+	static IEnumerable<FieldInfo> Fields (Type type)
+	{
+		for (Type t = type; t != null && t != typeof (MonoBehaviour); t = t.BaseType) {
+			foreach (FieldInfo f in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+				if (!f.IsInitOnly && (f.IsPublic || f.GetCustomAttribute<SerializeField> () != null)) yield return f;
+			}
+		}
+	}
+
+	/// <summary>Wires the empty reference fields of a component.</summary>
+	public static void Fill (GameObject owner, Component c, int depth)
+	{
+		foreach (FieldInfo f in Fields (c.GetType ())) {
+			Type t = f.FieldType;
+			if (f.GetValue (c) is UnityEngine.Object o && o) continue;
+			if (t == typeof (GameObject)) {
+				Func<GameObject> recipe;
+				f.SetValue (c, Prefabs.TryGetValue (f.Name, out recipe) ? Engine.Asset (recipe) : Child (owner, f.Name));
+			} else if (t == typeof (Sprite)) {
+				f.SetValue (c, new Sprite (f.Name));
+			} else if (t == typeof (Transform) || t == typeof (RectTransform)) {
+				f.SetValue (c, Child (owner, f.Name).transform);
+			} else if (typeof (Component).IsAssignableFrom (t) && !t.IsAbstract && depth < 3 && Wired (t)) {
+				GameObject child = Child (owner, f.Name);
+				Component made = Make (child, t);
+				f.SetValue (c, made);
+				Fill (child, made, depth + 1);
+				if (made is Switch s) Bind ((Button)Engine.AddComponent (child, typeof (Button)), s, "OnTouched");
+			}
+		}
+	}
+
+	// Components that a screen makes or finds itself at run time are left empty.
+	static bool Wired (Type t)
+	{
+		for (Type b = t; b != null; b = b.BaseType) {
+			if (b.Name == "ProtocolController" || b.Name == "JLRTPlayControl" || b.Name == "RealtekRTPlayControl") return false;
+		}
+		return true;
+	}
+
+	/// <summary>A button or event bound to a public handler, as in a scene file.</summary>
+	public static void Bind (UnityEvent e, Component target, string method)
+	{
+		MethodInfo m = target.GetType ().GetMethod (method, Type.EmptyTypes);
+		e.AddListener (() => m.Invoke (target, null));
+	}
+
+	public static void Bind (Button button, Component target, string method)
+	{
+		Bind (button.onClick, target, method);
+	}
+
+	/// <summary>A button of the screen that a scene file binds to a handler.</summary>
+	public static void Button (GameObject parent, string name, Component target, string method)
+	{
+		GameObject go = Child (parent, name, typeof (Button));
+		Bind (Get<Button> (go), target, method);
+	}
+
+	public static T Field<T> (Component c, string name) where T : class
+	{
+		return c.GetType ().GetField (name).GetValue (c) as T;
+	}
+
+	public static void Set (Component c, string name, object value)
+	{
+		c.GetType ().GetField (name).SetValue (c, value);
+	}
+
+	public static void Text (Component c, string field, string text)
+	{
+		Component target = Field<Component> (c, field);
+		Get<Text> (target.gameObject).text = text;
+	}
+
+	public static void Hide (Component c, string field)
+	{
+		object value = c.GetType ().GetField (field).GetValue (c);
+		(value is GameObject go ? go : ((Component)value).gameObject).SetActive (false);
+	}
+}

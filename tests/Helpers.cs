@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior (DisableTestParallelization = true)]
+
+// Starts the app in the Player as a user would, with its own folders and settings.
+public static class Phone
+{
+	public static Settings Settings (string wifi = "wifi_camera_demo")
+	{
+		string root = Path.Combine (Path.GetTempPath (), "drone-tests", Guid.NewGuid ().ToString ("N"));
+		return new Settings { WifiName = wifi, Storage = Path.Combine (root, "storage"), DataPath = Path.Combine (root, "data"), Quiet = true };
+	}
+
+	public static Player Start (string scene, Settings settings = null)
+	{
+		return Player.Start (scene, settings ?? Settings ());
+	}
+
+	public static string Text (this Player player, string name)
+	{
+		return player.Find<Text> (name).text;
+	}
+
+	public static bool Shown (this Player player, string name)
+	{
+		GameObject go = player.Find (name);
+		return go != null && Engine.ActiveInHierarchy (go);
+	}
+
+	/// <summary>Runs commands, one a line, and fails on any that the Player refuses.</summary>
+	public static void Do (this Player player, params string[] commands)
+	{
+		foreach (string command in commands) {
+			string output = player.Run (command);
+			Assert.False (output.StartsWith ("error") || output.StartsWith ("no ") || output.Contains (" not "), command + ": " + output);
+		}
+	}
+}
