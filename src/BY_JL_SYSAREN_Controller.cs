@@ -642,7 +642,7 @@ public class BY_JL_SYSAREN_Controller : ProtocolController
             this.protocol.AIL = (byte)AIL;
             this.protocol.ELE = (byte)ELE;
         }
-        this.protocol.THR = (byte)(((this.leftJoystick.Vertical() + 1) / 2) * 256);
+        this.protocol.THR = (byte)Mathf.Clamp((int)(((this.leftJoystick.Vertical() + 1) / 2) * 256), 0, 255);
         int RUDD = (int)(((this.leftJoystick.Horizontal() + 1f) / 2f) * 256);
 
         RUDD += this.uiState.RUDDSeekbarValue * perParameters;

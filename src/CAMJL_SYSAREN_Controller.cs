@@ -577,7 +577,7 @@ public class CAMJL_SYSAREN_Controller : ProtocolController
 			Debug.Log ("AIL = " + aileronValue + "ELE = " + elevatorValue);
 		}
 
-		protocol.THR = (byte)((leftJoystick.Vertical () + 1) / 2 * 256);
+		protocol.THR = (byte)Mathf.Clamp((int)((leftJoystick.Vertical () + 1) / 2 * 256), 0, 255);
 		int rudderValue = (int)((leftJoystick.Horizontal () + 1) / 2 * 256);
 
 		rudderValue = rudderValue + uiState.RUDDSeekbarValue * perParameters;

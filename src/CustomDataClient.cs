@@ -79,7 +79,7 @@ public class CustomDataClient : MonoBehaviour
     public void InitSocket()
     {
         //IP地址 发送数据 发送端口4个号码组成
-        endPoint = new IPEndPoint(IPAddress.Parse("192.168.1.1"), 5013);
+        endPoint = new IPEndPoint(IPAddress.Parse(JLCommon.AP_MODE_DEVICE_IP), 5013);
         //创建Socket对象
         socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
         isInited = true;

@@ -623,7 +623,7 @@ public class F360JL_SYSAREN_Controller : ProtocolController
 		}
 
 
-		protocol.THR = (byte)((leftJoystick.Vertical() + 1f) / 2f * 256f);
+		protocol.THR = (byte)Mathf.Clamp((int)((leftJoystick.Vertical() + 1f) / 2f * 256f), 0, 255);
 		int rudd = (int)((leftJoystick.Horizontal() + 1f) / 2f * 256f);
 		rudd += uiState.RUDDSeekbarValue * perParameters;
 		if(rudd < 128) {

@@ -612,7 +612,7 @@ public class FENLARO_SYSAREN_Controller : ProtocolController
             Debug.Log("AIL = " + AIL + "ELE = " + ELE);
         }
 
-        protocol.THR = (byte)((leftJoystick.Vertical() + 1f) / 2f * 256);
+        protocol.THR = (byte)Mathf.Clamp((int)((leftJoystick.Vertical() + 1f) / 2f * 256), 0, 255);
         int rudd = (int)((leftJoystick.Horizontal() + 1f) / 2f * 256);
         rudd = rudd + uiState.RUDDSeekbarValue * perParameters;
             if (rudd < 128) {

@@ -655,6 +655,17 @@ public class HDControlController : MonoBehaviour
 
     public void HideViews()
     {
+        int hide = PlayerPrefs.GetInt("hide_control");
+        if (!controlWrapper.gameObject.activeSelf)
+        {
+            topBarGroup.alpha = 0;
+            borderGroup.alpha = 0;
+            Button[] buttons = topBarGroup.GetComponentsInChildren<Button>();
+            foreach (var btn in buttons)
+            {
+                btn.interactable = false;
+            }
+        }
     }
 
     public void ShowViews()

@@ -578,7 +578,7 @@ public class HD_SYSAREN_Controller : ProtocolController {
             protocol.ELE = (byte)ele;
         }
 
-        protocol.THR = (byte)(((leftJoystick.Vertical()+1)/2) * 256);
+        protocol.THR = (byte)Mathf.Clamp((int)(((leftJoystick.Vertical()+1)/2) * 256), 0, 255);
         int rudd = (int)(((leftJoystick.Horizontal()+1)/2) * 256);
         rudd += uiState.RUDDSeekbarValue*perParameters;
         if(rudd > 255){

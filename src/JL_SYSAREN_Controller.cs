@@ -541,7 +541,7 @@ public class JL_SYSAREN_Controller : ProtocolController
 		}
 
 		//油门舵角
-		protocol.THR = (byte)((leftJoystick.Vertical () + 1) / 2 * 256);
+		protocol.THR = (byte)Mathf.Clamp((int)((leftJoystick.Vertical () + 1) / 2 * 256), 0, 255);
 		int rudd = (int)((leftJoystick.Horizontal () + 1) / 2 * 256);
 		rudd += uiState.RUDDSeekbarValue * perParameters;
 		if (rudd < 128) {

@@ -830,7 +830,7 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
 
         // Throttle uses the full range without speed scaling: a stick at -1 gives 0, and a
         // centered stick gives 128.
-        protocol.THR = (byte)(((leftJoystick.Vertical() + 1) / 2) * 256);
+        protocol.THR = (byte)Mathf.Clamp((int)(((leftJoystick.Vertical() + 1) / 2) * 256), 0, 255);
 
         // For example, at speed 0 a left-stick x of 0.3 gives 0.65*50+103 = 135, which counts as
         // clockwise.

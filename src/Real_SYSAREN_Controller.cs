@@ -657,7 +657,7 @@ public class Real_SYSAREN_Controller : global::ProtocolController
             Debug.Log("AIL = " + AIL + "ELE = " + ELE);
         }
 
-        protocol.THR = (byte)((leftJoystick.Vertical() + 1) / 2 * 256);
+        protocol.THR = (byte)Mathf.Clamp((int)((leftJoystick.Vertical() + 1) / 2 * 256), 0, 255);
         int RUDD = (int)((leftJoystick.Horizontal() + 1) / 2 * 256);
         RUDD += uiState.RUDDSeekbarValue * perParameters;
 

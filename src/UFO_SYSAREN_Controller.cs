@@ -739,7 +739,7 @@ public class UFO_SYSAREN_Controller : ProtocolController
         }
 
 
-        protocol.THR = (byte)(((leftJoystick.Vertical() + 1f) / 2) * 256);
+        protocol.THR = (byte)Mathf.Clamp((int)(((leftJoystick.Vertical() + 1f) / 2) * 256), 0, 255);
 
         int rudd = (int)(((leftJoystick.Horizontal() + 1f) / 2) * 256);
 

@@ -623,7 +623,7 @@ public class WelvaRel_SYSAREN_Controller : ProtocolController
             protocol.ELE = (byte)vELE;
         }
 
-        protocol.THR = (byte)((leftJoystick.Vertical() + 1) / 2 * 256);
+        protocol.THR = (byte)Mathf.Clamp((int)((leftJoystick.Vertical() + 1) / 2 * 256), 0, 255);
         int vRUDD = (int)((leftJoystick.Horizontal() + 1) / 2 * 256);
 
         vRUDD += uiState.RUDDSeekbarValue * perParameters;

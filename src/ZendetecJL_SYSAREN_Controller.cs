@@ -752,7 +752,7 @@ public class ZendetecJL_SYSAREN_Controller : ProtocolController
         }
 
         // Throttle ignores speed level and trim. Vertical -1 gives 0 and centre gives 128.
-        protocol.THR = (byte)((leftJoystick.Vertical() + 1) / 2 * 256);
+        protocol.THR = (byte)Mathf.Clamp((int)((leftJoystick.Vertical() + 1) / 2 * 256), 0, 255);
 
         // Rudder always uses the full 0..256 range, plus trim clamped to 0..255.
         int rudd = (int)((leftJoystick.Horizontal() + 1) / 2 * 256);

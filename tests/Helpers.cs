@@ -12,7 +12,10 @@ public static class Phone
 	public static Settings Settings (string wifi = "wifi_camera_demo")
 	{
 		string root = Path.Combine (Path.GetTempPath (), "drone-tests", Guid.NewGuid ().ToString ("N"));
-		return new Settings { WifiName = wifi, Storage = Path.Combine (root, "storage"), DataPath = Path.Combine (root, "data"), Quiet = true };
+		return new Settings {
+			WifiName = wifi, Storage = Path.Combine (root, "storage"), DataPath = Path.Combine (root, "data"),
+			CardFolder = Path.Combine (root, "sdcard"), Quiet = true, Output = TextWriter.Null
+		};
 	}
 
 	public static Player Start (string scene, Settings settings = null)
@@ -29,6 +32,13 @@ public static class Phone
 	{
 		GameObject go = player.Find (name);
 		return go != null && Engine.ActiveInHierarchy (go);
+	}
+
+	/// <summary>The last control frame that the drone received, after the app has run a little.</summary>
+	public static byte[] Sent (this Player player, double wait = 0.2)
+	{
+		player.Wait (wait);
+		return player.Settings.Drone.Last;
 	}
 
 	/// <summary>Runs commands, one a line, and fails on any that the Player refuses.</summary>

@@ -108,9 +108,11 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void MediaAndSimulatorOpenTheSimulatorThroughTheLoadingOverlay ()
+	public void WifiSettingsMediaAndTheSimulatorThroughTheLoadingOverlayOpen ()
 	{
 		Player player = Phone.Start ("YTYLMainScene");
+		player.Do ("press wifiButton");
+		Assert.Equal (1, com.ralsaro.unity.nativehelper.NativeHelper.wifiSettingsOpened);
 		player.Do ("press mediaButton", "wait 0.1");
 		Assert.Equal ("MediaBrowser", player.Scene);
 		player.Do ("load YTYLMainScene", "wait 0.1", "press simulatorButton");

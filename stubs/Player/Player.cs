@@ -141,7 +141,7 @@ public class Player
 	GameObject Need (string name)
 	{
 		GameObject go = Find (name);
-		if (go == null) throw new ArgumentException ("no object " + name + " on the screen");
+		if (go == null || !Engine.ActiveInHierarchy (go)) throw new ArgumentException ("no object " + name + " on the screen");
 		return go;
 	}
 

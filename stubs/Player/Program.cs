@@ -20,6 +20,7 @@ public static class Program
 			lines.CompleteAdding ();
 		}) { IsBackground = true };
 		Player player = Player.Start (scene);
+		player.Wait (0.2);
 		reader.Start ();
 		while (!player.Ended) {
 			string line;

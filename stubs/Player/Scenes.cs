@@ -25,6 +25,8 @@ public static class Scenes
 			{ "WelvarelMainScene", () => Menu (typeof (WelvaRelMainController)) },
 			{ "YTYLMainScene", () => Menu (typeof (YTYLMainController)) },
 			{ "ZendetecMainScene", () => Menu (typeof (ZendetecMainController)) },
+			{ "VALLATROControl", () => Control (typeof (ControlController), typeof (JL_SYSAREN_Controller), typeof (CustomizationController)) },
+			{ "HDControl", () => Control (typeof (HDControlController), typeof (HD_SYSAREN_Controller)) },
 		};
 		foreach (string help in new [] { "VALLATROHelp", "HDHelp", "DHUFOHelp", "RadioHelp", "WelvarelHelp", "YTYLHelp", "ZendetecHelp" }) {
 			table [help] = Help;
@@ -42,6 +44,8 @@ public static class Scenes
 	/// <summary>What every scene holds: the Canvas, and LoadManager with its loading prefab.</summary>
 	static void Common ()
 	{
+		Stage.Layout = new Dictionary<string, string> ();
+		Stage.Prefabs = new Dictionary<string, Func<GameObject>> ();
 		Stage.Root ("Canvas");
 		GameObject loadManager = Stage.Root ("LoadManager", typeof (LoadManager));
 		Stage.Get<LoadManager> (loadManager).loadingPrefab = Engine.Asset (() => {
@@ -84,5 +88,82 @@ public static class Scenes
 			Stage.Button (hd.enterBg.gameObject, "returnButton", hd, "OnReturnButtonTouch");
 			hd.enterBg.gameObject.SetActive (false);
 		}
+	}
+
+	static readonly string[] controlLayout = {
+		"topBarGroup", "showHideButton moreButton simulatorButton photoButton recordButton mediaButton onOffButton fuweiButton fullReturnButton",
+		"controlWrapper", "gasJoystickGroup dirJoystickGroup AILSeekbar ELESeekbar RUDDSeekbar takeOffButton landButton stopButton turnOutButton staticHeightButton gravityButton speedButton uiLineRenderer littleDrone",
+		"gasJoystickGroup", "leftJoystick",
+		"dirJoystickGroup", "rightJoystick",
+		"moreMenuGroup", "revButton vrButton noHeadButton gyroscopeButton sizeModeButton voiceButton drawingButton returnButton",
+		"bottomWrapper", "bottomBG bottomButton bottomReturnButton cardRecordButton",
+	};
+
+	static readonly string[] controlButtons = {
+		"backButton", "OnBack", "settingButton", "OpenSetting", "mediaButton", "OpenMediaBrowserScene",
+		"simulatorButton", "OpenSimulatorScene", "showHideButton", "OnHideControlButtonClick", "onOffButton", "OnHideControlButtonClick",
+		"bottomButton", "OnBottomButonTouch", "fullReturnButton", "OnFullReturnButtonClick",
+	};
+
+	/// <summary>A flight-control screen: its controller, the JieLi and Realtek prefabs, the sticks,
+	/// trims and buttons, and the device's own NativeHelper object.</summary>
+	static void Control (Type screen, Type protocol, params Type[] more)
+	{
+		Common ();
+		for (int i = 0; i < controlLayout.Length; i += 2) {
+			foreach (string child in controlLayout [i + 1].Split (' ')) Stage.Layout [child] = controlLayout [i];
+		}
+		Stage.Prefabs ["toastPrefab"] = () => {
+			GameObject toast = Stage.Root ("Toast", typeof (Toast));
+			Stage.Child (toast, "Text", typeof (Text));
+			return toast;
+		};
+		Stage.Prefabs ["jieLiDeviceObj"] = () => Stage.Root ("JLDevice", typeof (JLRemoteDevice), typeof (JLMessageReceiver), typeof (NativeHelper));
+		Stage.Prefabs ["jieLiProtocolObj"] = () => Protocol (protocol);
+		Stage.Prefabs ["jieLiRTViewObj"] = () => {
+			GameObject view = Stage.Root ("JLRTView", typeof (JLRTPlayControl));
+			JLRTPlayControl live = Stage.Get<JLRTPlayControl> (view);
+			live.autoPlayWhenConnected = true;
+			Stage.Fill (view, live, 1);
+			return view;
+		};
+		Stage.Prefabs ["realtekDeviceObj"] = () => Stage.Root ("RealtekDevice", typeof (RealtekRemoteDevice), typeof (NativeHelper));
+		Stage.Prefabs ["realtekprotocolObj"] = () => Protocol (typeof (Realtek_SYSAREN_Controller));
+		Stage.Prefabs ["realtekRTViewObj"] = () => {
+			GameObject view = Stage.Root ("RealtekRTView", typeof (RawImage), typeof (IjkPlayer), typeof (RealtekRTPlayControl));
+			RealtekRTPlayControl live = Stage.Get<RealtekRTPlayControl> (view);
+			live.ijkPlayer = Stage.Get<IjkPlayer> (view);
+			Stage.Fill (view, live, 1);
+			return view;
+		};
+		Stage.Root ("NativeHelper", typeof (NativeHelper));
+		var types = new List<Type> { screen, typeof (NativeHelper) };
+		types.AddRange (more);
+		GameObject main = Stage.MainController (types.ToArray ());
+		var controller = (Component)Engine.Components (main) [1];
+		Stage.Set (controller, "realtekWifiName", "ipcam");
+		Stage.Bind (Stage.Get<NativeHelper> (main).onNetWorkStateChanged, controller, "OnNetworkStateChanged");
+		for (int i = 0; i < controlButtons.Length; i += 2) {
+			if (controller.GetType ().GetMethod (controlButtons [i + 1]) == null) continue;
+			Button button = controller.GetType ().GetField (controlButtons [i]) == null ? null : Stage.Field<Button> (controller, controlButtons [i]);
+			if (button != null) Stage.Bind (button, controller, controlButtons [i + 1]);
+			else Stage.Button (main, controlButtons [i], controller, controlButtons [i + 1]);
+		}
+		foreach (string group in new [] { "recodingGroup", "cardRecodingGroup" }) {
+			if (controller.GetType ().GetField (group) != null) Stage.Add (Stage.Field<GameObject> (controller, group), typeof (RecordGroup));
+		}
+		Stage.Add (Stage.Field<GameObject> (controller, "dirJoystickGroup"), typeof (CanvasGroup));
+		Stage.Add (Stage.Field<Image> (controller, "littleDrone").gameObject, typeof (MoveOnPath));
+		GameObject touchArea = Stage.Child (main, "touchArea", typeof (TouchHelper));
+		Stage.Bind (Stage.Get<TouchHelper> (touchArea).onTouchedDown, controller, "OnTouchedMain");
+		Stage.Hide (controller, "wifiWarnnigDialog");
+		if (controller.GetType ().GetField ("fullReturnButton") != null) Stage.Hide (controller, "fullReturnButton");
+	}
+
+	static GameObject Protocol (Type protocol)
+	{
+		GameObject go = Stage.Root (protocol.Name, protocol, typeof (NativeHelper));
+		Stage.Fill (go, Engine.Components (go) [1], 1, f => f.FieldType == typeof (Sprite) || f.Name == "toastPrefab");
+		return go;
 	}
 }

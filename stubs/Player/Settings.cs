@@ -12,10 +12,16 @@ public class Settings
 	public string RealtekAddress = "http://127.0.0.1:8080";
 	public string Storage;
 	public string DataPath;
+	public string CardFolder;
 	public string SdCard = "online";
 	public string Language = "English";
 	public string Menu = "VALLATRO";
 	public bool Quiet;
+	/// <summary>Where the stand-ins print what they do (the drone's frames, dialogs).</summary>
+	public TextWriter Output = Console.Out;
+
+	/// <summary>The drone's control receiver, while the app runs.</summary>
+	public DroneReceiver Drone { get; private set; }
 
 	static string Env (string name, string fallback)
 	{
@@ -33,6 +39,7 @@ public class Settings
 		s.RealtekAddress = Env ("DRONE_REALTEK", s.RealtekAddress);
 		s.Storage = Env ("DRONE_STORAGE", Path.Combine (home, "storage"));
 		s.DataPath = Env ("DRONE_DATA", Path.Combine (home, "data"));
+		s.CardFolder = Env ("DRONE_CARD", Path.Combine (home, "sdcard"));
 		s.SdCard = Env ("DRONE_SDCARD", s.SdCard);
 		s.Language = Env ("DRONE_LANGUAGE", s.Language);
 		s.Menu = Env ("DRONE_MENU", s.Menu);
@@ -45,6 +52,7 @@ public class Settings
 	{
 		Directory.CreateDirectory (Storage);
 		Directory.CreateDirectory (DataPath);
+		Directory.CreateDirectory (CardFolder);
 		Engine.PersistentDataPath = DataPath;
 		Engine.StreamingAssetsPath = Path.Combine (DataPath, "StreamingAssets");
 		Engine.SystemLanguage = (SystemLanguage)Enum.Parse (typeof (SystemLanguage), Language);
@@ -55,10 +63,18 @@ public class Settings
 		com.ralsaro.unity.nativehelper.NativeHelper.wifiSSID = WifiName;
 		com.ralsaro.unity.nativehelper.NativeHelper.storageDirectory = Storage;
 		Engine.RegisterJavaClass ("com.ralsaro.unity.nativehelper.NativeHelper", typeof (com.ralsaro.unity.nativehelper.NativeHelper));
+		Engine.RegisterJavaClass ("com.ralsaro.unity.jlvideoplugin.AndroidBridge", typeof (com.ralsaro.unity.jlvideoplugin.AndroidBridge));
+		Engine.RegisterJavaClass ("com.ralsaro.unity.pocketsphinx_plugin.PocketSphinxPlugin", typeof (com.ralsaro.unity.pocketsphinx_plugin.PocketSphinxPlugin));
+		com.ralsaro.unity.jlvideoplugin.AndroidBridge.sdCardState = SdCard == "online" ? "1" : SdCard == "offline" ? "0" : "-1";
+		com.ralsaro.unity.jlvideoplugin.AndroidBridge.cardFolder = CardFolder;
+		PluginLog.Output = Output;
+		Drone = new DroneReceiver (DroneAddress);
 	}
 
 	/// <summary>Stops what Apply started.</summary>
 	public void Release ()
 	{
+		if (Drone != null) Drone.Close ();
+		Drone = null;
 	}
 }

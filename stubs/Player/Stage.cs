@@ -46,6 +46,7 @@ public static class Stage
 		Component c = Engine.AddComponent (go, t);
 		if (c is Button || c is Toggle || c is Dropdown) {
 			Engine.AddComponent (go, typeof (Image));
+			Child (go, "Icon", typeof (Image));
 			Child (go, "Text", typeof (Text));
 		} else if (c is Joystick) {
 			Engine.AddComponent (go, typeof (Image));
@@ -64,34 +65,57 @@ public static class Stage
 		}
 	}
 
-	/// <summary>Wires the empty reference fields of a component.</summary>
-	public static void Fill (GameObject owner, Component c, int depth)
+	/// <summary>Where an object sits: the field (or group) whose object holds it, for the screen being built.</summary>
+	public static Dictionary<string, string> Layout = new Dictionary<string, string> ();
+
+	/// <summary>Wires the empty reference fields of a component; only, if given, picks the fields.</summary>
+	public static void Fill (GameObject owner, Component c, int depth, Func<FieldInfo, bool> only = null)
 	{
 		foreach (FieldInfo f in Fields (c.GetType ())) {
-			Type t = f.FieldType;
-			if (f.GetValue (c) is UnityEngine.Object o && o) continue;
-			if (t == typeof (GameObject)) {
-				Func<GameObject> recipe;
-				f.SetValue (c, Prefabs.TryGetValue (f.Name, out recipe) ? Engine.Asset (recipe) : Child (owner, f.Name));
-			} else if (t == typeof (Sprite)) {
-				f.SetValue (c, new Sprite (f.Name));
-			} else if (t == typeof (Transform) || t == typeof (RectTransform)) {
-				f.SetValue (c, Child (owner, f.Name).transform);
-			} else if (typeof (Component).IsAssignableFrom (t) && !t.IsAbstract && depth < 3 && Wired (t)) {
-				GameObject child = Child (owner, f.Name);
-				Component made = Make (child, t);
-				f.SetValue (c, made);
-				Fill (child, made, depth + 1);
-				if (made is Switch s) Bind ((Button)Engine.AddComponent (child, typeof (Button)), s, "OnTouched");
-			}
+			if (only == null || only (f)) FillField (owner, c, f, depth);
 		}
+	}
+
+	static void FillField (GameObject owner, Component c, FieldInfo f, int depth)
+	{
+		Type t = f.FieldType;
+		if (f.GetValue (c) is UnityEngine.Object o && o) return;
+		string parentName;
+		if (Layout.TryGetValue (f.Name, out parentName)) owner = Parent (owner, c, parentName, depth);
+		if (t == typeof (GameObject)) {
+			Func<GameObject> recipe;
+			f.SetValue (c, Prefabs.TryGetValue (f.Name, out recipe) ? Engine.Asset (recipe) : Child (owner, f.Name));
+		} else if (t == typeof (Sprite)) {
+			f.SetValue (c, new Sprite (f.Name));
+		} else if (t == typeof (Transform) || t == typeof (RectTransform)) {
+			f.SetValue (c, Child (owner, f.Name).transform);
+		} else if (typeof (Component).IsAssignableFrom (t) && !t.IsAbstract && depth < 3 && Wired (t)) {
+			GameObject child = Child (owner, f.Name);
+			Component made = Make (child, t);
+			f.SetValue (c, made);
+			Fill (child, made, depth + 1);
+			if (made is Switch s) Bind ((Button)Engine.AddComponent (child, typeof (Button)), s, "OnTouched");
+		}
+	}
+
+	static GameObject Parent (GameObject owner, Component c, string name, int depth)
+	{
+		FieldInfo f = c.GetType ().GetField (name);
+		if (f == null) {
+			Transform group = owner.transform.Find (name);
+			return group != null ? group.gameObject : Child (owner, name);
+		}
+		FillField (owner, c, f, depth);
+		object value = f.GetValue (c);
+		return value as GameObject ?? ((Component)value).gameObject;
 	}
 
 	// Components that a screen makes or finds itself at run time are left empty.
 	static bool Wired (Type t)
 	{
 		for (Type b = t; b != null; b = b.BaseType) {
-			if (b.Name == "ProtocolController" || b.Name == "JLRTPlayControl" || b.Name == "RealtekRTPlayControl") return false;
+			if (b.Name == "ProtocolController" || b.Name == "JLRTPlayControl" || b.Name == "RealtekRTPlayControl"
+				|| b.Name == "JLRemoteDevice" || b.Name == "RealtekRemoteDevice") return false;
 		}
 		return true;
 	}
@@ -113,6 +137,14 @@ public static class Stage
 	{
 		GameObject go = Child (parent, name, typeof (Button));
 		Bind (Get<Button> (go), target, method);
+	}
+
+	/// <summary>Adds a component to an object of the scene and wires its fields.</summary>
+	public static Component Add (GameObject go, Type type)
+	{
+		Component c = Make (go, type);
+		Fill (go, c, 1);
+		return c;
 	}
 
 	public static T Field<T> (Component c, string name) where T : class

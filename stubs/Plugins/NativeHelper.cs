@@ -13,6 +13,7 @@ namespace com.ralsaro.unity.nativehelper
 		public static string storageDirectory = "";
 		public static int wifiRssi = -40;
 		public static int wifiSpeed = 72;
+		public static int wifiSettingsOpened;
 		static readonly Dictionary<string, string> callbacks = new Dictionary<string, string> ();
 
 		static void Notify (string name, params string[] args) {
@@ -40,6 +41,7 @@ namespace com.ralsaro.unity.nativehelper
 		public static string getMaxCpuFreq () { return "1800000"; }
 
 		public static void openWifiSetting () {
+			wifiSettingsOpened++;
 			Debug.Log ("NativeHelper: the Wi-Fi settings open");
 		}
 
