@@ -57,7 +57,7 @@ public class CAMJL_SYSAREN_Controller : ProtocolController
 
 	public int speedIndex{
 		get{ 
-			return uiState.speedIndex;
+			return Mathf.Clamp (uiState.speedIndex, 0, speedValues.Length - 1);
 		}
 		set{
 			uiState.speedIndex = value;

@@ -125,7 +125,10 @@ public class MenuTests
 	public void QuitAndTheBackKeyEndTheApp ()
 	{
 		Player player = Phone.Start ("VALLATROMainScene");
+		player.Do ("wait 0.2", "press playButton", "wait 0.6", "press backButton", "wait 0.2");
+		Assert.True (com.ralsaro.unity.jlvideoplugin.AndroidBridge.connected);
 		player.Do ("press quitButton");
+		Assert.False (com.ralsaro.unity.jlvideoplugin.AndroidBridge.connected);
 		Assert.True (player.Ended);
 		player = Phone.Start ("DHUFOMainScene");
 		player.Do ("back", "wait 0.1");

@@ -2,6 +2,7 @@
 // holds, their field values and bindings, and the prefab recipes by field name.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -27,6 +28,20 @@ public static class Scenes
 			{ "ZendetecMainScene", () => Menu (typeof (ZendetecMainController)) },
 			{ "VALLATROControl", () => Control (typeof (ControlController), typeof (JL_SYSAREN_Controller), typeof (CustomizationController)) },
 			{ "HDControl", () => Control (typeof (HDControlController), typeof (HD_SYSAREN_Controller)) },
+			{ "RadioControl", () => Control (typeof (ControlController), typeof (JL_SYSAREN_Controller), typeof (CustomizationController)) },
+			{ "YTYLControl", () => Control (typeof (ControlController), typeof (JL_SYSAREN_Controller), typeof (CustomizationController)) },
+			{ "CAMControl", () => Control (typeof (CAMControlController), typeof (CAMJL_SYSAREN_Controller)) },
+			{ "F360Control", () => Control (typeof (F360ControlController), typeof (F360JL_SYSAREN_Controller)) },
+			{ "FENLAROControl", () => Control (typeof (FENLAROControlController), typeof (FENLARO_SYSAREN_Controller)) },
+			{ "KGControl", () => Control (typeof (KGControlController), typeof (KG_SYSAREN_Controller)) },
+			{ "RealControl", () => Control (typeof (RealControlController), typeof (Real_SYSAREN_Controller)) },
+			{ "DHUFOControl", () => Control (typeof (UFOControlController), typeof (UFO_SYSAREN_Controller)) },
+			{ "WelvaRelControl", () => Control (typeof (WelvaRelControlController), typeof (WelvaRel_SYSAREN_Controller)) },
+			{ "ZendetecControl", () => Control (typeof (WoolControlController), typeof (ZendetecJL_SYSAREN_Controller)) },
+			{ "XAControl", () => Control (typeof (XAControlController), typeof (MELVATIA_SYSAREN_Controller)) },
+			{ "WSControl", () => Direct (typeof (WS_SYSAREN_Controller)) },
+			{ "UFO2017Control", () => Direct (typeof (UFO2017_JL_SYSAREN_Controller)) },
+			{ "BYControl", () => Direct (typeof (BY_JL_SYSAREN_Controller)) },
 		};
 		foreach (string help in new [] { "VALLATROHelp", "HDHelp", "DHUFOHelp", "RadioHelp", "WelvarelHelp", "YTYLHelp", "ZendetecHelp" }) {
 			table [help] = Help;
@@ -109,6 +124,30 @@ public static class Scenes
 	/// trims and buttons, and the device's own NativeHelper object.</summary>
 	static void Control (Type screen, Type protocol, params Type[] more)
 	{
+		Prepare (protocol);
+		Stage.Root ("NativeHelper", typeof (NativeHelper));
+		var types = new List<Type> { screen, typeof (NativeHelper) };
+		types.AddRange (more);
+		GameObject main = Stage.MainController (types.ToArray ());
+		var controller = (Component)Engine.Components (main) [1];
+		if (Stage.Field<string> (controller, "realtekWifiName") == "") Stage.Set (controller, "realtekWifiName", "ipcam");
+		Stage.Bind (Stage.Get<NativeHelper> (main).onNetWorkStateChanged, controller, "OnNetworkStateChanged");
+		for (int i = 0; i < controlButtons.Length; i += 2) {
+			if (controller.GetType ().GetMethod (controlButtons [i + 1]) == null) continue;
+			Button button = controller.GetType ().GetField (controlButtons [i]) == null ? null : Stage.Field<Button> (controller, controlButtons [i]);
+			if (button != null) Stage.Bind (button, controller, controlButtons [i + 1]);
+			else Stage.Button (main, controlButtons [i], controller, controlButtons [i + 1]);
+		}
+		Furnish (main, controller);
+		GameObject touchArea = Stage.Child (main, "touchArea", typeof (TouchHelper));
+		Stage.Bind (Stage.Get<TouchHelper> (touchArea).onTouchedDown, controller, "OnTouchedMain");
+		Stage.Hide (controller, "wifiWarnnigDialog");
+		if (controller.GetType ().GetField ("fullReturnButton") != null) Stage.Hide (controller, "fullReturnButton");
+	}
+
+	// What a control scene holds beside its screen: the layout, and the prefab recipes.
+	static void Prepare (Type protocol)
+	{
 		Common ();
 		for (int i = 0; i < controlLayout.Length; i += 2) {
 			foreach (string child in controlLayout [i + 1].Split (' ')) Stage.Layout [child] = controlLayout [i];
@@ -136,28 +175,45 @@ public static class Scenes
 			Stage.Fill (view, live, 1);
 			return view;
 		};
-		Stage.Root ("NativeHelper", typeof (NativeHelper));
-		var types = new List<Type> { screen, typeof (NativeHelper) };
-		types.AddRange (more);
-		GameObject main = Stage.MainController (types.ToArray ());
-		var controller = (Component)Engine.Components (main) [1];
-		Stage.Set (controller, "realtekWifiName", "ipcam");
-		Stage.Bind (Stage.Get<NativeHelper> (main).onNetWorkStateChanged, controller, "OnNetworkStateChanged");
-		for (int i = 0; i < controlButtons.Length; i += 2) {
-			if (controller.GetType ().GetMethod (controlButtons [i + 1]) == null) continue;
-			Button button = controller.GetType ().GetField (controlButtons [i]) == null ? null : Stage.Field<Button> (controller, controlButtons [i]);
-			if (button != null) Stage.Bind (button, controller, controlButtons [i + 1]);
-			else Stage.Button (main, controlButtons [i], controller, controlButtons [i + 1]);
-		}
+	}
+
+	// The parts of a control screen that its scripts look up on the objects of its fields.
+	static void Furnish (GameObject main, Component controller)
+	{
 		foreach (string group in new [] { "recodingGroup", "cardRecodingGroup" }) {
 			if (controller.GetType ().GetField (group) != null) Stage.Add (Stage.Field<GameObject> (controller, group), typeof (RecordGroup));
 		}
 		Stage.Add (Stage.Field<GameObject> (controller, "dirJoystickGroup"), typeof (CanvasGroup));
 		Stage.Add (Stage.Field<Image> (controller, "littleDrone").gameObject, typeof (MoveOnPath));
-		GameObject touchArea = Stage.Child (main, "touchArea", typeof (TouchHelper));
-		Stage.Bind (Stage.Get<TouchHelper> (touchArea).onTouchedDown, controller, "OnTouchedMain");
-		Stage.Hide (controller, "wifiWarnnigDialog");
-		if (controller.GetType ().GetField ("fullReturnButton") != null) Stage.Hide (controller, "fullReturnButton");
+	}
+
+	static readonly string[] protocolButtons = {
+		"photoButton", "OnPhotoClick", "recordButton", "OnRecordClick", "previewButton", "OnPreviewClick",
+		"takeOffButton", "TakeOff", "landButton", "Land", "turnOutButton", "TurnOut", "stopButton", "Stop",
+		"staticHeightButton", "OnStaticHeightClick", "gravityButton", "OnGravityClick", "revButton", "OnRevButtonClick",
+		"vrButton", "OnVRButtonClick", "noHeadButton", "OnNoHeadButtonClick", "gyroscopeButton", "OnGyroscopeButtonClick",
+		"speedButton", "OnSpeedButtonClick", "sizeModeButton", "OnSizeModeButtonClick", "drawingButton", "OnDrawingModeButtonClick",
+		"voiceButton", "OnVoiceButtonClick", "returnButton", "OnReturnBackButtonClick",
+	};
+
+	/// <summary>A protocol controller that no screen makes, directly in a scene of its own: the
+	/// device, the live view and the controller with its sticks and buttons bound to its handlers.</summary>
+	static void Direct (Type protocol)
+	{
+		Prepare (protocol);
+		GameObject device = Stage.Root ("JLDevice", typeof (JLRemoteDevice), typeof (JLMessageReceiver), typeof (NativeHelper));
+		GameObject view = Stage.Prefabs ["jieLiRTViewObj"] ();
+		Stage.Root ("NativeHelper", typeof (NativeHelper));
+		GameObject main = Stage.MainController (protocol, typeof (NativeHelper));
+		var controller = (ProtocolController)Engine.Components (main) [1];
+		view.transform.SetParent (main.transform);
+		Stage.Set (controller, "rtPlayControl", Stage.Get<JLRTPlayControl> (view));
+		for (int i = 0; i < protocolButtons.Length; i += 2) {
+			FieldInfo f = protocol.GetField (protocolButtons [i]);
+			if (f != null && f.GetValue (controller) != null) Stage.Bind ((Button)f.GetValue (controller), controller, protocolButtons [i + 1]);
+		}
+		Stage.Button (main, "connectButton", Stage.Get<JLRemoteDevice> (device), "CreateClient");
+		Furnish (main, controller);
 	}
 
 	static GameObject Protocol (Type protocol)

@@ -127,9 +127,12 @@ public static class Stage
 		e.AddListener (() => m.Invoke (target, null));
 	}
 
+	/// <summary>A button bound to a handler; a handler that takes a Button gets this one.</summary>
 	public static void Bind (Button button, Component target, string method)
 	{
-		Bind (button.onClick, target, method);
+		MethodInfo m = target.GetType ().GetMethod (method, new [] { typeof (Button) });
+		if (m == null) Bind (button.onClick, target, method);
+		else button.onClick.AddListener (() => m.Invoke (target, new object[] { button }));
 	}
 
 	/// <summary>A button of the screen that a scene file binds to a handler.</summary>
