@@ -726,6 +726,7 @@ public class HD_SYSAREN_Controller : ProtocolController {
     }
 
     public void ShowToast (string text) {
+        Toast.ShowToast (text, 1);
     }
 
     public void OnRecordError (int state, string text) {
@@ -750,11 +751,12 @@ public class HD_SYSAREN_Controller : ProtocolController {
     }
 
     IEnumerator RecordingCounter () {
+		RecordGroup group = (isCardRecord ? cardRecodingGroup : recodingGroup).GetComponent<RecordGroup> ();
 		while (recording) {
-			if (recodingGroup.GetComponent<RecordGroup> ().isCardRecord) {
-				recodingGroup.GetComponent<RecordGroup> ().recordingTime += 0.5f;
+			if (group.isCardRecord) {
+				group.recordingTime += 0.5f;
 			} else {
-				recodingGroup.GetComponent<RecordGroup> ().recordingTime = remoteDevice.GetRecordingTime ();
+				group.recordingTime = remoteDevice.GetRecordingTime ();
 			}
 			yield return new WaitForSeconds (0.5f);
 		}

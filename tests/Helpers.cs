@@ -34,6 +34,12 @@ public static class Phone
 		return go != null && Engine.ActiveInHierarchy (go);
 	}
 
+	/// <summary>Whether some text on the screen reads so (a toast, a label).</summary>
+	public static bool Says (this Player player, string text)
+	{
+		return System.Linq.Enumerable.Any (Engine.LiveObjects (), o => Engine.ActiveInHierarchy (o) && o.GetComponent<Text> () != null && o.GetComponent<Text> ().text == text);
+	}
+
 	/// <summary>The last control frame that the drone received, after the app has run a little.</summary>
 	public static byte[] Sent (this Player player, double wait = 0.2)
 	{

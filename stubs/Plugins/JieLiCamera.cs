@@ -25,6 +25,8 @@ namespace com.ralsaro.unity.jlvideoplugin
 		public static string quality = "1";
 		public static string size = "0";
 		public static string recordingPath;
+		/// <summary>What the app asked, oldest first: "request 0050", "command 0050 1 0".</summary>
+		public static List<string> log = new List<string> ();
 		static string objName = "";
 		static DateTime recordingStarted;
 		static int bufferSize = 2;
@@ -74,6 +76,7 @@ namespace com.ralsaro.unity.jlvideoplugin
 		}
 
 		public static void requestStatus (string id, string cmd) {
+			lock (log) log.Add ("request " + cmd);
 			switch (cmd) {
 			case "0001": Reply (cmd, deviceMode); break;
 			case "0011": Reply (cmd, sdCardState); break;
@@ -85,6 +88,7 @@ namespace com.ralsaro.unity.jlvideoplugin
 
 		public static void sendCommand (string id, string cmd, string[] args) {
 			PluginLog.Print ("camera: command " + cmd + " " + string.Join (" ", args));
+			lock (log) log.Add (("command " + cmd + " " + string.Join (" ", args)).Trim ());
 			string arg = args.Length > 0 ? args [0] : "";
 			switch (cmd) {
 			case "0001":
