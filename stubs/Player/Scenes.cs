@@ -184,7 +184,10 @@ public static class Scenes
 			if (controller.GetType ().GetField (group) != null) Stage.Add (Stage.Field<GameObject> (controller, group), typeof (RecordGroup));
 		}
 		Stage.Add (Stage.Field<GameObject> (controller, "dirJoystickGroup"), typeof (CanvasGroup));
-		Stage.Add (Stage.Field<Image> (controller, "littleDrone").gameObject, typeof (MoveOnPath));
+		var mover = (MoveOnPath)Stage.Add (Stage.Field<Image> (controller, "littleDrone").gameObject, typeof (MoveOnPath));
+		UILineRenderer line = Stage.Field<UILineRenderer> (controller, "uiLineRenderer");
+		line.moveOnPath = mover;
+		((RectTransform)line.transform).sizeDelta = new Vector2 (1280, 720);
 	}
 
 	static readonly string[] protocolButtons = {

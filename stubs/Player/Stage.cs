@@ -110,12 +110,13 @@ public static class Stage
 		return value as GameObject ?? ((Component)value).gameObject;
 	}
 
-	// Components that a screen makes or finds itself at run time are left empty.
+	// Components that a screen makes or finds itself at run time are left empty, and so is the
+	// little drone's MoveOnPath, which the scene wires to the drone itself.
 	static bool Wired (Type t)
 	{
 		for (Type b = t; b != null; b = b.BaseType) {
 			if (b.Name == "ProtocolController" || b.Name == "JLRTPlayControl" || b.Name == "RealtekRTPlayControl"
-				|| b.Name == "JLRemoteDevice" || b.Name == "RealtekRemoteDevice") return false;
+				|| b.Name == "JLRemoteDevice" || b.Name == "RealtekRemoteDevice" || b.Name == "MoveOnPath") return false;
 		}
 		return true;
 	}
