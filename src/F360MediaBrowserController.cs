@@ -5,6 +5,9 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 
+// Its list panel is ListContainerController.
+using F360ListContainerController = ListContainerController;
+
 public class F360MediaBrowserController : MonoBehaviour {
 
 	public GameObject itemPrefab;

@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.IO;
+// The list panel of the 360F media browser: its browser is F360MediaBrowserController, whose Phone mode is the local one.
+using MediaBrowserController = F360MediaBrowserController;
 public class ListContainerController : MonoBehaviour {
     public IjkPlayer ijkPlayer;
     public GameObject itemPrefab;
@@ -85,7 +87,7 @@ public class ListContainerController : MonoBehaviour {
         string thumPath = "";
         if (path.ToLower().EndsWith("jpg") || path.ToLower().EndsWith("png")) {
             //直接返回
-            if (mediaBrowserController.browserMode == MediaBrowserController.BrowserMode.Local) {
+            if (mediaBrowserController.browserMode == MediaBrowserController.BrowserMode.Phone) {
                 thumPath = path;
             } else {
                 //sd卡模式，判断缓存
@@ -95,7 +97,7 @@ public class ListContainerController : MonoBehaviour {
         } else if (path.ToLower().EndsWith("avi") || path.ToLower().EndsWith("mp4")) {
             string fileName = getFileName(path);
             string fileFolder = getFileFolder(path);
-            if (mediaBrowserController.browserMode == MediaBrowserController.BrowserMode.Local) {
+            if (mediaBrowserController.browserMode == MediaBrowserController.BrowserMode.Phone) {
                 //本地模式，直接从预览文件夹取
                 thumPath = fileFolder + "/preview/" + fileName + ".jpg";
             } else {
@@ -129,7 +131,7 @@ public class ListContainerController : MonoBehaviour {
             }
         if (name.ToLower().EndsWith("avi") || name.ToLower().EndsWith("mp4")) {
                 UnityEngine.Debug.Log("播放视频 " + name);
-                if (mediaBrowserController.browserMode == MediaBrowserController.BrowserMode.Local){
+                if (mediaBrowserController.browserMode == MediaBrowserController.BrowserMode.Phone){
             videoPlayerController.SetVideoPath(name);
                 videoPlayerController.deleteButton.onClick.RemoveAllListeners();
                     videoPlayerController.deleteButton.onClick.AddListener(() => {
@@ -228,7 +230,7 @@ public class ListContainerController : MonoBehaviour {
 
 
     public void DeleteFile(string filePath){
-        if (mediaBrowserController.browserMode == MediaBrowserController.BrowserMode.Local) {
+        if (mediaBrowserController.browserMode == MediaBrowserController.BrowserMode.Phone) {
             foreach (string path in paths) {
                 if (path.Equals(filePath)) {
                     paths.Remove(path);

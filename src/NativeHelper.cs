@@ -92,6 +92,7 @@ public class NativeHelper : MonoBehaviour
 	
 	private static void Native_ExportImage(string filePath)
 	{
+		GetJavaClass().CallStatic("exportImage", filePath);
 	}
 	
 	private static string Native_GetMaxCpuFreq()
@@ -129,6 +130,7 @@ public class NativeHelper : MonoBehaviour
 	}
 
 	private static void Native_ExportVideo(string filePath){
+		GetJavaClass().CallStatic("exportVideo", filePath);
 	}
 
 	private void OnEnable()

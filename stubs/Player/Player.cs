@@ -17,7 +17,7 @@ using UnityEngine.UI;
 public class Player
 {
 	public const string Commands =
-		"press <object>              tap a button\n" +
+		"press <object>|<label>      tap a button, or the button that shows a label\n" +
 		"call <handler> [args]       call a public handler of the screen, as a button bound to it would\n" +
 		"touch|drag|release <object> <x> <y>   a finger on a stick, trim bar or drawing area (x, y from -1 to 1)\n" +
 		"tilt <x> <y> <z>            tilt the phone (acceleration)\n" +
@@ -145,6 +145,19 @@ public class Player
 		return go;
 	}
 
+	// The button that shows a text, such as a row of a list named after its file.
+	GameObject Labelled (string text)
+	{
+		foreach (GameObject go in Engine.LiveObjects ().Where (Engine.ActiveInHierarchy)) {
+			Text label = go.GetComponent<Text> ();
+			if (label == null || label.text != text) continue;
+			for (Transform t = go.transform; t != null; t = t.parent) {
+				if (t.gameObject.GetComponent<Button> () != null) return t.gameObject;
+			}
+		}
+		throw new ArgumentException ("no object " + text + " on the screen");
+	}
+
 	static float Number (string s)
 	{
 		return float.Parse (s, CultureInfo.InvariantCulture);
@@ -154,7 +167,7 @@ public class Player
 	{
 		switch (command) {
 		case "press": {
-			Button button = Need (args [0]).GetComponent<Button> ();
+			Button button = (Find (args [0]) != null ? Need (args [0]) : Labelled (line.Substring (6).Trim ())).GetComponent<Button> ();
 			if (button == null) return args [0] + " is not a button";
 			if (!button.interactable) return args [0] + " is not interactable";
 			button.onClick.Invoke ();

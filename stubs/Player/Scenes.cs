@@ -39,6 +39,10 @@ public static class Scenes
 			{ "WelvaRelControl", () => Control (typeof (WelvaRelControlController), typeof (WelvaRel_SYSAREN_Controller)) },
 			{ "ZendetecControl", () => Control (typeof (WoolControlController), typeof (ZendetecJL_SYSAREN_Controller)) },
 			{ "XAControl", () => Control (typeof (XAControlController), typeof (MELVATIA_SYSAREN_Controller)) },
+			{ "MediaBrowser", () => Browser (typeof (HDMediaBrowserController), typeof (HDListContainerController)) },
+			{ "HDMediaBrowser", () => Browser (typeof (HDMediaBrowserController), typeof (HDListContainerController)) },
+			{ "ZendetecMediaBrowser", () => Browser (typeof (WoolMediaBrowserController), typeof (WoolListContainerController)) },
+			{ "360FMediaBrowser", () => Browser (typeof (F360MediaBrowserController), typeof (ListContainerController)) },
 			{ "WSControl", () => Direct (typeof (WS_SYSAREN_Controller)) },
 			{ "UFO2017Control", () => Direct (typeof (UFO2017_JL_SYSAREN_Controller)) },
 			{ "BYControl", () => Direct (typeof (BY_JL_SYSAREN_Controller)) },
@@ -56,11 +60,23 @@ public static class Scenes
 		return name => table.TryGetValue (name, out Action build) ? build : null;
 	}
 
-	/// <summary>What every scene holds: the Canvas, and LoadManager with its loading prefab.</summary>
+	/// <summary>What every scene holds: the Canvas, and LoadManager with its loading prefab;
+	/// and the prefab recipes that screens share.</summary>
 	static void Common ()
 	{
 		Stage.Layout = new Dictionary<string, string> ();
 		Stage.Prefabs = new Dictionary<string, Func<GameObject>> ();
+		Stage.Prefabs ["toastPrefab"] = () => {
+			GameObject toast = Stage.Root ("Toast", typeof (Toast));
+			Stage.Child (toast, "Text", typeof (Text));
+			return toast;
+		};
+		Stage.Prefabs ["hudPrefab"] = Stage.Prefabs ["hudPrefabs"] = () => Filled ("HUD", typeof (HUD));
+		Stage.Prefabs ["hudWithActionPrefab"] = () => {
+			GameObject hud = Filled ("HUDWithAction", typeof (HUD));
+			Stage.Child (hud, "cancelButton", typeof (Button));
+			return hud;
+		};
 		Stage.Root ("Canvas");
 		GameObject loadManager = Stage.Root ("LoadManager", typeof (LoadManager));
 		Stage.Get<LoadManager> (loadManager).loadingPrefab = Engine.Asset (() => {
@@ -68,6 +84,56 @@ public static class Scenes
 			Stage.Child (loading, "spinner", typeof (Image), typeof (AutoRotation));
 			return loading;
 		});
+	}
+
+	// An object made of one component with its fields wired.
+	static GameObject Filled (string name, Type type)
+	{
+		GameObject go = Stage.Root (name);
+		Stage.Add (go, type);
+		return go;
+	}
+
+	static readonly string[] browserButtons = {
+		"pictureButton", "OnPictureButtonTouch", "videoButton", "OnVideoButtonTouch",
+		"imageButton", "ShowImageList", "videoButton", "ShowVideoList",
+	};
+
+	/// <summary>A media browser: its controller, the list panel (listContainer) with its rows,
+	/// image preview and video player, the SD card buttons and a back button.</summary>
+	static void Browser (Type browser, Type list)
+	{
+		Common ();
+		Stage.Prefabs ["itemPrefab"] = () => {
+			GameObject item = Stage.Root ("Item", typeof (Button));
+			Stage.Child (item, "thumbnail", typeof (RawImage));
+			Stage.Add (item, typeof (ListItem));
+			return item;
+		};
+		Stage.Prefabs ["imagePreviewPrefab"] = () => Filled ("ImagePreview", typeof (ImagePreview));
+		GameObject main = Stage.MainController (browser, typeof (NativeHelper));
+		var controller = (Component)Engine.Components (main) [1];
+		GameObject container = Stage.Field<GameObject> (controller, "listContainer");
+		Component panel = Engine.AddComponent (container, list);
+		Engine.AddComponent (container, typeof (NativeHelper));
+		Stage.Set (panel, "mediaBrowserController", controller);
+		Stage.Fill (container, panel, 1);
+		Stage.Hide (panel, "videoPlayerController");
+		Stage.Bind (Stage.Field<Button> (panel, "actionButton"), panel, "ToggleActionButton");
+		Stage.Bind (Stage.Field<Button> (panel, "deleteButton"), panel, "DeleteSelection");
+		Stage.Bind (Stage.Field<Button> (panel, "exportButton"), panel, "ExportSelection");
+		Stage.Button (container, "closeButton", controller, "HideImageList");
+		var bound = new HashSet<string> ();
+		for (int i = 0; i < browserButtons.Length; i += 2) {
+			if (controller.GetType ().GetMethod (browserButtons [i + 1]) == null || !bound.Add (browserButtons [i])) continue;
+			Button button = controller.GetType ().GetField (browserButtons [i]) == null ? null : Stage.Field<Button> (controller, browserButtons [i]);
+			if (button != null) Stage.Bind (button, controller, browserButtons [i + 1]);
+			else Stage.Button (main, browserButtons [i], controller, browserButtons [i + 1]);
+		}
+		Stage.Button (Stage.Field<GameObject> (controller, "TFCardImageWrapper"), "tfImageButton", controller, "ShowTFCardImageList");
+		Stage.Button (Stage.Field<GameObject> (controller, "TFCardVideoWrapper"), "tfVideoButton", controller, "ShowTFCardVideoList");
+		GameObject back = Stage.Child (main, "backButton", typeof (Button), typeof (HDHelpController));
+		Stage.Bind (Stage.Get<Button> (back), Stage.Get<HDHelpController> (back), "OnBack");
 	}
 
 	static void Intro ()
@@ -152,11 +218,6 @@ public static class Scenes
 		for (int i = 0; i < controlLayout.Length; i += 2) {
 			foreach (string child in controlLayout [i + 1].Split (' ')) Stage.Layout [child] = controlLayout [i];
 		}
-		Stage.Prefabs ["toastPrefab"] = () => {
-			GameObject toast = Stage.Root ("Toast", typeof (Toast));
-			Stage.Child (toast, "Text", typeof (Text));
-			return toast;
-		};
 		Stage.Prefabs ["jieLiDeviceObj"] = () => Stage.Root ("JLDevice", typeof (JLRemoteDevice), typeof (JLMessageReceiver), typeof (NativeHelper));
 		Stage.Prefabs ["jieLiProtocolObj"] = () => Protocol (protocol);
 		Stage.Prefabs ["jieLiRTViewObj"] = () => {

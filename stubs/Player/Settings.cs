@@ -22,6 +22,7 @@ public class Settings
 
 	/// <summary>The drone's control receiver, while the app runs.</summary>
 	public DroneReceiver Drone { get; private set; }
+	SdCardServer card;
 
 	static string Env (string name, string fallback)
 	{
@@ -65,16 +66,23 @@ public class Settings
 		Engine.RegisterJavaClass ("com.ralsaro.unity.nativehelper.NativeHelper", typeof (com.ralsaro.unity.nativehelper.NativeHelper));
 		Engine.RegisterJavaClass ("com.ralsaro.unity.jlvideoplugin.AndroidBridge", typeof (com.ralsaro.unity.jlvideoplugin.AndroidBridge));
 		Engine.RegisterJavaClass ("com.ralsaro.unity.pocketsphinx_plugin.PocketSphinxPlugin", typeof (com.ralsaro.unity.pocketsphinx_plugin.PocketSphinxPlugin));
+		Engine.RegisterJavaClass ("com.ralsaro.unity.ijkplayer.IjkPlayerPluginBridge", typeof (com.ralsaro.unity.ijkplayer.IjkPlayerPluginBridge));
 		com.ralsaro.unity.jlvideoplugin.AndroidBridge.sdCardState = SdCard == "online" ? "1" : SdCard == "offline" ? "0" : "-1";
 		com.ralsaro.unity.jlvideoplugin.AndroidBridge.cardFolder = CardFolder;
 		PluginLog.Output = Output;
+		// The drone, its card and the app share this process: enough pool threads for all of them.
+		System.Threading.ThreadPool.SetMinThreads (16, 16);
 		Drone = new DroneReceiver (DroneAddress);
+		var ftp = new Uri (FtpAddress);
+		card = new SdCardServer (CardFolder, ftp.Host, ftp.IsDefaultPort ? 21 : ftp.Port, App.JL_FTP_USER, App.JL_FTP_PASS);
 	}
 
 	/// <summary>Stops what Apply started.</summary>
 	public void Release ()
 	{
 		if (Drone != null) Drone.Close ();
+		if (card != null) card.Stop ();
 		Drone = null;
+		card = null;
 	}
 }

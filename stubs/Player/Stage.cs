@@ -48,6 +48,8 @@ public static class Stage
 			Engine.AddComponent (go, typeof (Image));
 			Child (go, "Icon", typeof (Image));
 			Child (go, "Text", typeof (Text));
+		} else if (c is IjkPlayer) {
+			Engine.AddComponent (go, typeof (RawImage));
 		} else if (c is Joystick) {
 			Engine.AddComponent (go, typeof (Image));
 			GameObject knob = Child (go, "JoystickKnob", typeof (Image));

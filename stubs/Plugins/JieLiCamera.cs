@@ -2,7 +2,8 @@
 // camera behind it. It keeps the camera's state (SD card from the start's setting, device mode,
 // recording, live stream) and answers requestStatus and sendCommand with OnReceive JSON
 // {name, type, args} to the object named in init. Photos and recordings are real (blank) files:
-// the phone's where the app asks, the SD card's in DCIMA/ of the card folder. While the live stream
+// the phone's where the app asks (a video with its preview/ thumbnail), the SD card's in DCIMA/
+// of the card folder. While the live stream
 // is on, frames count as updated. It never confirms device verification (CMD 2010).
 using System;
 using System.Collections.Generic;
@@ -62,11 +63,12 @@ namespace com.ralsaro.unity.jlvideoplugin
 
 		// The link takes a moment to come up, as over Wi-Fi.
 		public static void createClient () {
-			System.Threading.Tasks.Task.Delay (200).ContinueWith (t => {
+			new System.Threading.Thread (() => {
+				System.Threading.Thread.Sleep (200);
 				connected = true;
 				PluginLog.Print ("camera: app connected");
 				Send ("OnConnected", "");
-			});
+			}) { IsBackground = true }.Start ();
 		}
 
 		public static void closeClient () {
@@ -163,6 +165,9 @@ namespace com.ralsaro.unity.jlvideoplugin
 			if (recordingPath == null) return;
 			string path = recordingPath;
 			recordingPath = null;
+			string preview = Path.Combine (Path.GetDirectoryName (path), "preview");
+			Directory.CreateDirectory (preview);
+			File.WriteAllBytes (Path.Combine (preview, Path.GetFileName (path) + ".jpg"), BlankMedia.Jpeg ());
 			PluginLog.Print ("camera: recording done " + path);
 			Send ("OnRecordCompletion", Json ("", path, "false", "true"));
 		}

@@ -1,6 +1,7 @@
 // Stand-in for the Android plugin com.ralsaro.unity.nativehelper.NativeHelper: the phone's Wi-Fi
 // name and storage folder come from the start's settings; a dialog is printed and answered with
-// Answer (the start's "dialog" command); the registered objects get the notifications.
+// Answer (the start's "dialog" command); the registered objects get the notifications; an export
+// copies the file into the gallery.
 using System.Collections.Generic;
 using System.Text.Json;
 using UnityEngine;
@@ -46,12 +47,24 @@ namespace com.ralsaro.unity.nativehelper
 		}
 
 		public static void showDialog (string title, string message, string cancelTitle, string otherTitle) {
-			Debug.Log ("NativeHelper: dialog \"" + title + "\" \"" + message + "\" [0] " + cancelTitle + (otherTitle == null ? "" : " [1] " + otherTitle));
+			PluginLog.Print ("NativeHelper: dialog \"" + title + "\" \"" + message + "\" [0] " + cancelTitle + (otherTitle == null ? "" : " [1] " + otherTitle));
 		}
 
 		public static void scanMediaFile (string filePath) {
 			Debug.Log ("NativeHelper: media scan " + filePath);
 		}
+
+		// Copies the file into the phone's gallery (DCIM under the storage folder), then reports done.
+		static void Export (string filePath) {
+			string gallery = System.IO.Path.Combine (storageDirectory, "DCIM");
+			System.IO.Directory.CreateDirectory (gallery);
+			System.IO.File.Copy (filePath, System.IO.Path.Combine (gallery, System.IO.Path.GetFileName (filePath)), true);
+			PluginLog.Print ("NativeHelper: exported " + filePath);
+			Notify ("mov_convert_finsihed");
+		}
+
+		public static void exportImage (string filePath) { Export (filePath); }
+		public static void exportVideo (string filePath) { Export (filePath); }
 
 		public static void connectSSID (string ssid, string password, bool isWep) { ChangeWifi (ssid); }
 

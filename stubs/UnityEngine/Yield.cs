@@ -1,11 +1,11 @@
 // Stand-in for the Unity engine: what a coroutine can wait for, and WWW, which does real HTTP
-// and file:// reads on a worker thread while the coroutine waits.
+// and file:// reads on a thread of its own while the coroutine waits.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Threading.Tasks;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -33,7 +33,7 @@ namespace UnityEngine
 	public class WWW : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient ();
-		readonly Task task;
+		readonly Thread worker;
 
 		public WWW (string url) : this (url, null, null) { }
 
@@ -42,7 +42,8 @@ namespace UnityEngine
 		public WWW (string url, byte[] postData, Dictionary<string, string> headers) {
 			this.url = url;
 			responseHeaders = new Dictionary<string, string> ();
-			task = Task.Run (() => Fetch (postData, headers));
+			worker = new Thread (() => Fetch (postData, headers)) { IsBackground = true };
+			worker.Start ();
 		}
 
 		void Fetch (byte[] postData, Dictionary<string, string> headers) {
@@ -70,15 +71,15 @@ namespace UnityEngine
 			}
 		}
 
-		internal bool isDone { get { return task.IsCompleted; } }
+		internal bool isDone { get { return !worker.IsAlive; } }
 
 		public string url { get; private set; }
-		public string error { get { task.Wait (); return errorValue; } private set { errorValue = value; } }
+		public string error { get { worker.Join (); return errorValue; } private set { errorValue = value; } }
 		string errorValue;
 		public Dictionary<string, string> responseHeaders { get; private set; }
 
 		public byte[] bytes {
-			get { task.Wait (); return bytesValue; }
+			get { worker.Join (); return bytesValue; }
 			private set { bytesValue = value; }
 		}
 		byte[] bytesValue;
