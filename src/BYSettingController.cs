@@ -213,7 +213,7 @@ public class BYSettingController : MonoBehaviour
         }
         else if (toggle720.isOn)
         {
-            sizeMode = JLCommon.ARGS_RT_STREAM_OPEN_HD;
+            sizeMode = JLCommon.ARGS_RT_STREAM_720P;
             Debug.Log("选择HD");
 
         }

@@ -462,7 +462,7 @@ public class ControlController : MonoBehaviour
                 GameObject obj = GameObject.Instantiate(realtekDeviceObj) as GameObject;
                 
             }
-            if (protocolController == null)
+            if (!(protocolController is Realtek_SYSAREN_Controller))
             {
                 GameObject deviceObject = GameObject.Instantiate(realtekprotocolObj) as GameObject;
                 Realtek_SYSAREN_Controller realController = deviceObject.GetComponent<Realtek_SYSAREN_Controller>();

@@ -119,17 +119,17 @@ public class Realtek_SYSAREN_Controller : ProtocolController
         protocol.FLAG &= (byte)(~flag);
     }
 
-    public void TakeOff()
+    public override void TakeOff()
     {
         StartCoroutine(AddFlag(TAKE_OFF));
     }
 
-    public void Land()
+    public override void Land()
     {
         StartCoroutine(AddFlag(LAND));
     }
 
-    public void TurnOut()
+    public override void TurnOut()
     {
         StartCoroutine(AddFlag(TURN_OUT));
     }

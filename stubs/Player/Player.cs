@@ -17,7 +17,9 @@ using UnityEngine.UI;
 public class Player
 {
 	public const string Commands =
-		"press <object>|<label>      tap a button, or the button that shows a label\n" +
+		"press <object>|<label>      tap a button or toggle, or the button that shows a label\n" +
+		"type <object> <text>        type into a text field\n" +
+		"choose <object> <index>     pick an entry of a dropdown list\n" +
 		"call <handler> [args]       call a public handler of the screen, as a button bound to it would\n" +
 		"touch|drag|release <object> <x> <y>   a finger on a stick, trim bar or drawing area (x, y from -1 to 1)\n" +
 		"tilt <x> <y> <z>            tilt the phone (acceleration)\n" +
@@ -167,10 +169,12 @@ public class Player
 	{
 		switch (command) {
 		case "press": {
-			Button button = (Find (args [0]) != null ? Need (args [0]) : Labelled (line.Substring (6).Trim ())).GetComponent<Button> ();
-			if (button == null) return args [0] + " is not a button";
-			if (!button.interactable) return args [0] + " is not interactable";
-			button.onClick.Invoke ();
+			GameObject pressed = Find (args [0]) != null ? Need (args [0]) : Labelled (line.Substring (6).Trim ());
+			Selectable target = pressed.GetComponent<Button> () ?? (Selectable)pressed.GetComponent<Toggle> ();
+			if (target == null) return args [0] + " is not a button";
+			if (!target.interactable) return args [0] + " is not interactable";
+			if (target is Toggle toggle) toggle.isOn = !toggle.isOn;
+			else ((Button)target).onClick.Invoke ();
 			return "";
 		}
 		case "call":
@@ -190,6 +194,12 @@ public class Player
 			}
 			return "";
 		}
+		case "type":
+			Need (args [0]).GetComponent<InputField> ().text = string.Join (" ", args.Skip (1));
+			return "";
+		case "choose":
+			Need (args [0]).GetComponent<Dropdown> ().value = int.Parse (args [1]);
+			return "";
 		case "tilt":
 			Engine.Tilt (new Vector3 (Number (args [0]), Number (args [1]), Number (args [2])));
 			return "";

@@ -13,9 +13,14 @@ public static class Scenes
 		"simulatorButton", "openSimulator", "wifiButton", "openWifiSetting", "quitButton", "Quit"
 	};
 
-	/// <summary>The table; menu names the brand whose main menu VALLATROMainScene holds.</summary>
-	public static Func<string, Action> Lookup (string menu)
+	static Settings settings;
+
+	/// <summary>The table, for the settings of a run (its Menu names the brand whose main menu
+	/// VALLATROMainScene holds; the Realtek camera's address goes into its device).</summary>
+	public static Func<string, Action> Lookup (Settings settings)
 	{
+		Scenes.settings = settings;
+		string menu = settings.Menu;
 		Type vallatro = Type.GetType (menu + "MainController, Assembly-CSharp") ?? Type.GetType (menu.ToUpper () + "MainController, Assembly-CSharp") ?? typeof (VALLATROMainController);
 		var table = new Dictionary<string, Action> {
 			{ "DHLanuch", Intro },
@@ -43,6 +48,11 @@ public static class Scenes
 			{ "HDMediaBrowser", () => Browser (typeof (HDMediaBrowserController), typeof (HDListContainerController)) },
 			{ "ZendetecMediaBrowser", () => Browser (typeof (WoolMediaBrowserController), typeof (WoolListContainerController)) },
 			{ "360FMediaBrowser", () => Browser (typeof (F360MediaBrowserController), typeof (ListContainerController)) },
+			{ "Settings", () => Setting (typeof (BYSettingController)) },
+			{ "BYSettings", () => Setting (typeof (BYSettingController)) },
+			{ "BYSetting", () => Setting (typeof (BYSettingController)) },
+			{ "WoolSetting", () => Setting (typeof (WoolSettingController)) },
+			{ "RealtekSettings", () => Setting (typeof (RealtekSettingController)) },
 			{ "WSControl", () => Direct (typeof (WS_SYSAREN_Controller)) },
 			{ "UFO2017Control", () => Direct (typeof (UFO2017_JL_SYSAREN_Controller)) },
 			{ "BYControl", () => Direct (typeof (BY_JL_SYSAREN_Controller)) },
@@ -60,7 +70,8 @@ public static class Scenes
 		return name => table.TryGetValue (name, out Action build) ? build : null;
 	}
 
-	/// <summary>What every scene holds: the Canvas, and LoadManager with its loading prefab;
+	/// <summary>What every scene holds: the Canvas, the NativeHelper object that the devices look
+	/// up, and LoadManager with its loading prefab;
 	/// and the prefab recipes that screens share.</summary>
 	static void Common ()
 	{
@@ -78,12 +89,59 @@ public static class Scenes
 			return hud;
 		};
 		Stage.Root ("Canvas");
+		Stage.Root ("NativeHelper", typeof (NativeHelper));
 		GameObject loadManager = Stage.Root ("LoadManager", typeof (LoadManager));
 		Stage.Get<LoadManager> (loadManager).loadingPrefab = Engine.Asset (() => {
 			GameObject loading = Stage.Root ("Loading", typeof (Loading));
 			Stage.Child (loading, "spinner", typeof (Image), typeof (AutoRotation));
 			return loading;
 		});
+	}
+
+	// The Realtek camera's device, pointed at the camera of the settings.
+	static GameObject RealtekDevice ()
+	{
+		GameObject device = Stage.Root ("RealtekDevice", typeof (RealtekRemoteDevice), typeof (NativeHelper));
+		RealtekRemoteDevice remote = Stage.Get<RealtekRemoteDevice> (device);
+		remote.urlBase = remote.urlTest = settings.RealtekAddress;
+		return device;
+	}
+
+	static readonly string[] settingGroups = {
+		"sizeGroup", "toggle720 toggleVGA", "qualityGroup", "toggleFluency toggleSD toggleHD",
+		"saveGroup", "togglePhone toggleTF", "channelGroup", "channelDropdown",
+	};
+
+	static readonly string[] settingButtons = {
+		"backButton", "Back", "resetParametersButton", "OnResetParamtersClick",
+		"softApSaveButton", "OnSoftApSaveClick", "updateButton", "OnUpdateClick", "cancelUpdateButton", "OnCancelUpdateClick",
+	};
+
+	/// <summary>A settings screen: its controller, its toggles in groups (one on at a time), its
+	/// switches and buttons.</summary>
+	static void Setting (Type controller)
+	{
+		Common ();
+		for (int i = 0; i < settingGroups.Length; i += 2) {
+			foreach (string child in settingGroups [i + 1].Split (' ')) Stage.Layout [child] = settingGroups [i];
+		}
+		Stage.Prefabs ["realtekDeviceObj"] = RealtekDevice;
+		GameObject main = Stage.MainController (controller);
+		var screen = (Component)Engine.Components (main) [1];
+		foreach (string group in new [] { "sizeGroup", "qualityGroup", "saveGroup" }) {
+			Transform holder = main.transform.Find (group);
+			if (holder == null) continue;
+			var toggleGroup = (ToggleGroup)Engine.AddComponent (holder.gameObject, typeof (ToggleGroup));
+			foreach (Toggle toggle in holder.gameObject.GetComponentsInChildren<Toggle> ()) toggle.group = toggleGroup;
+		}
+		if (screen is RealtekSettingController) {
+			var sizes = (ToggleGroup)Engine.AddComponent (main, typeof (ToggleGroup));
+			Stage.Field<Toggle> (screen, "toggle720").group = sizes;
+			Stage.Field<Toggle> (screen, "toggleVGA").group = sizes;
+		}
+		for (int i = 0; i < settingButtons.Length; i += 2) {
+			if (controller.GetMethod (settingButtons [i + 1]) != null) Stage.Button (main, settingButtons [i], screen, settingButtons [i + 1]);
+		}
 	}
 
 	// An object made of one component with its fields wired.
@@ -191,7 +249,6 @@ public static class Scenes
 	static void Control (Type screen, Type protocol, params Type[] more)
 	{
 		Prepare (protocol);
-		Stage.Root ("NativeHelper", typeof (NativeHelper));
 		var types = new List<Type> { screen, typeof (NativeHelper) };
 		types.AddRange (more);
 		GameObject main = Stage.MainController (types.ToArray ());
@@ -227,7 +284,7 @@ public static class Scenes
 			Stage.Fill (view, live, 1);
 			return view;
 		};
-		Stage.Prefabs ["realtekDeviceObj"] = () => Stage.Root ("RealtekDevice", typeof (RealtekRemoteDevice), typeof (NativeHelper));
+		Stage.Prefabs ["realtekDeviceObj"] = RealtekDevice;
 		Stage.Prefabs ["realtekprotocolObj"] = () => Protocol (typeof (Realtek_SYSAREN_Controller));
 		Stage.Prefabs ["realtekRTViewObj"] = () => {
 			GameObject view = Stage.Root ("RealtekRTView", typeof (RawImage), typeof (IjkPlayer), typeof (RealtekRTPlayControl));
@@ -267,7 +324,6 @@ public static class Scenes
 		Prepare (protocol);
 		GameObject device = Stage.Root ("JLDevice", typeof (JLRemoteDevice), typeof (JLMessageReceiver), typeof (NativeHelper));
 		GameObject view = Stage.Prefabs ["jieLiRTViewObj"] ();
-		Stage.Root ("NativeHelper", typeof (NativeHelper));
 		GameObject main = Stage.MainController (protocol, typeof (NativeHelper));
 		var controller = (ProtocolController)Engine.Components (main) [1];
 		view.transform.SetParent (main.transform);
@@ -283,7 +339,11 @@ public static class Scenes
 	static GameObject Protocol (Type protocol)
 	{
 		GameObject go = Stage.Root (protocol.Name, protocol, typeof (NativeHelper));
-		Stage.Fill (go, Engine.Components (go) [1], 1, f => f.FieldType == typeof (Sprite) || f.Name == "toastPrefab");
+		Component controller = Engine.Components (go) [1];
+		Stage.Fill (go, controller, 1, f => f.FieldType == typeof (Sprite) || f.Name == "toastPrefab");
+		FieldInfo left = protocol.GetField ("leftJoystickPostion"), right = protocol.GetField ("rightJoystickPostion");
+		if (left != null) left.SetValue (controller, new Vector2 (-400, -150));
+		if (right != null) right.SetValue (controller, new Vector3 (400, -150, 0));
 		return go;
 	}
 }

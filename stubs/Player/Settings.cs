@@ -24,6 +24,9 @@ public class Settings
 	public DroneReceiver Drone { get; private set; }
 	SdCardServer card;
 
+	/// <summary>The Realtek camera, while the app runs.</summary>
+	public RealtekCamera Realtek { get; private set; }
+
 	static string Env (string name, string fallback)
 	{
 		string value = Environment.GetEnvironmentVariable (name);
@@ -55,10 +58,10 @@ public class Settings
 		Directory.CreateDirectory (DataPath);
 		Directory.CreateDirectory (CardFolder);
 		Engine.PersistentDataPath = DataPath;
-		Engine.StreamingAssetsPath = Path.Combine (DataPath, "StreamingAssets");
+		Engine.StreamingAssetsPath = Path.Combine (AppContext.BaseDirectory, "StreamingAssets");
 		Engine.SystemLanguage = (SystemLanguage)Enum.Parse (typeof (SystemLanguage), Language);
 		Engine.Output = Quiet ? TextWriter.Null : Console.Out;
-		Engine.Scenes = Scenes.Lookup (Menu);
+		Engine.Scenes = Scenes.Lookup (this);
 		JLCommon.AP_MODE_DEVICE_IP = DroneAddress;
 		App.JL_FTP_ADDRESS = FtpAddress;
 		com.ralsaro.unity.nativehelper.NativeHelper.wifiSSID = WifiName;
@@ -75,6 +78,7 @@ public class Settings
 		Drone = new DroneReceiver (DroneAddress);
 		var ftp = new Uri (FtpAddress);
 		card = new SdCardServer (CardFolder, ftp.Host, ftp.IsDefaultPort ? 21 : ftp.Port, App.JL_FTP_USER, App.JL_FTP_PASS);
+		Realtek = new RealtekCamera (RealtekAddress);
 	}
 
 	/// <summary>Stops what Apply started.</summary>
@@ -82,6 +86,8 @@ public class Settings
 	{
 		if (Drone != null) Drone.Close ();
 		if (card != null) card.Stop ();
+		if (Realtek != null) Realtek.Close ();
+		Realtek = null;
 		Drone = null;
 		card = null;
 	}

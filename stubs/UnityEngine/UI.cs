@@ -132,14 +132,46 @@ namespace UnityEngine.UI
 
 		public ToggleEvent onValueChanged { get; } = new ToggleEvent ();
 
+		public ToggleGroup group {
+			get { return groupValue; }
+			set {
+				if (groupValue != null) groupValue.toggles.Remove (this);
+				groupValue = value;
+				if (value != null) value.toggles.Add (this);
+			}
+		}
+		ToggleGroup groupValue;
+
+		// In a group, a toggle that comes on turns the others off (their events first), and the
+		// last one on stays on unless the group allows none.
 		public bool isOn {
 			get { return isOnValue; }
 			set {
 				if (isOnValue == value) return;
+				if (groupValue != null && !value && !groupValue.allowSwitchOff) return;
 				isOnValue = value;
+				if (groupValue != null && value) {
+					foreach (Toggle other in groupValue.toggles.ToArray ()) {
+						if (other != this && other.isOnValue) {
+							other.isOnValue = false;
+							other.onValueChanged.Invoke (false);
+						}
+					}
+				}
 				onValueChanged.Invoke (value);
 			}
 		}
+	}
+
+	public class ToggleGroup : MonoBehaviour
+	{
+		public bool allowSwitchOff;
+		internal readonly System.Collections.Generic.List<Toggle> toggles = new System.Collections.Generic.List<Toggle> ();
+	}
+
+	public class InputField : Selectable
+	{
+		public string text { get; set; } = "";
 	}
 
 	public class Dropdown : Selectable

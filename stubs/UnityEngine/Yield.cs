@@ -41,7 +41,7 @@ namespace UnityEngine
 
 		public WWW (string url, byte[] postData, Dictionary<string, string> headers) {
 			this.url = url;
-			responseHeaders = new Dictionary<string, string> ();
+			responseHeaders = new Dictionary<string, string> (StringComparer.OrdinalIgnoreCase);
 			worker = new Thread (() => Fetch (postData, headers)) { IsBackground = true };
 			worker.Start ();
 		}
@@ -61,7 +61,7 @@ namespace UnityEngine
 					}
 				}
 				HttpResponseMessage response = client.Send (request);
-				foreach (var h in response.Headers) responseHeaders [h.Key.ToUpperInvariant ()] = string.Join (", ", h.Value);
+				foreach (var h in response.Headers) responseHeaders [h.Key] = string.Join (", ", h.Value);
 				responseHeaders ["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
 				bytes = response.Content.ReadAsByteArrayAsync ().Result;
 				if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;

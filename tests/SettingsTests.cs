@@ -1,0 +1,95 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Camera = com.ralsaro.unity.jlvideoplugin.AndroidBridge;
+using Ijk = com.ralsaro.unity.ijkplayer.IjkPlayerPluginBridge;
+
+// The settings screens, and Realtek drones with their camera's settings.
+public class SettingsTests
+{
+	const int FLAG = 5;
+
+	[Fact]
+	public void JieLiSettingsAreSavedAndUsedWhenTheControlScreenOpensAgain ()
+	{
+		Player player = Phone.Start ("VALLATROMainScene");
+		player.Do ("wait 0.2", "press playButton", "wait 0.6", "touch AILSeekbar 1 0", "press settingButton", "wait 0.2");
+		Assert.Equal ("Settings", player.Scene);
+		player.Do ("press toggle720", "press toggleHD", "press toggleTF", "choose channelDropdown 1", "press rtsVoiceSwitch",
+			"press rightHandModeSwitch", "press debugMode", "press dontLossData", "press resetParameters");
+		Assert.Equal ("1", PlayerPrefs.GetString ("JL_SizeMode"));
+		Assert.Equal (0, PlayerPrefs.GetInt ("JL_SaveInPhone"));
+		Assert.Equal (1, PlayerPrefs.GetInt ("JL_Channel"));
+		Assert.Equal (2, Camera.getBufferSize ());
+		Assert.True (player.Says (I18n.Instance.s ("ResetSuc")));
+		Assert.Equal (0, FYDUIState.Instance.AILSeekbarValue);
+		player.Do ("press backButton", "wait 0.2");
+		Assert.Equal ("VALLATROMainScene", player.Scene);
+		Camera.log.Clear ();
+		player.Do ("press playButton", "wait 0.6");
+		Assert.Contains ("command 0050 9 1", Camera.log);
+		Assert.Contains ("command 0054 1", Camera.log);
+		Assert.Equal (new Vector2 (400, -150), ((RectTransform)player.Find ("gasJoystickGroup").transform).anchoredPosition);
+		Assert.True (player.Shown ("fpsText"));
+	}
+
+	[Fact]
+	public void LanguageAndAutoSaveSwitches ()
+	{
+		Player player = Phone.Start ("BYSettings");
+		player.Do ("wait 0.2", "press autoSaveParametersSwitch");
+		Assert.False (FYDUIState.Instance.autoSaveParamters);
+		bool chinese = FYDUIState.Instance.iszh_cn;
+		player.Do ("press languageChange", "wait 0.2");
+		Assert.Equal ("BYSettings", player.Scene);
+		Assert.Equal (chinese ? I18n.EN_US : I18n.ZH_CN, I18n.Instance.CurrentLocale);
+	}
+
+	[Fact]
+	public void ZendetecSettingsFlipTheirFlagsAndResetTrims ()
+	{
+		Player player = Phone.Start ("WoolSetting");
+		player.Do ("wait 0.2", "press autoSaveParaButton", "press rightHandModeButton", "press resetParametersButton");
+		Assert.False (FYDUIState.Instance.autoSaveParamters);
+		Assert.True (FYDUIState.Instance.rightHandMode);
+		Assert.Equal ("OnSprite", player.Find<UnityEngine.UI.Image> ("rightHandModeButton").sprite.name);
+		Assert.True (player.Says ("Reset successful"));
+	}
+
+	[Fact]
+	public void ARealtekWifiSwitchesTheGenericScreenToTheRealtekCamera ()
+	{
+		Settings settings = Phone.Settings ();
+		Player player = Phone.Start ("VALLATROControl", settings);
+		player.Do ("wait 0.6", "wifi ipcam_77", "wait 0.6");
+		Assert.Equal (HardwardType.Realtek, App.hardware);
+		Assert.NotNull (settings.Realtek.Time);
+		Assert.NotEmpty (settings.Realtek.Frames);
+		Assert.StartsWith ("用时: ", player.Text ("usedTimeText"));
+		Assert.StartsWith ("rtsp://", Ijk.lastLoaded);
+		player.Do ("press turnOutButton", "wait 0.3");
+		Assert.Equal (0x08, settings.Realtek.Frames.Last () [FLAG]);
+		player.Do ("press photoButton", "press recordButton", "wait 0.2", "press recordButton");
+		string media = Path.Combine (settings.Storage, "Drone", "Record");
+		Assert.Single (Directory.GetFiles (media, "*.jpg"));
+		Assert.Single (Directory.GetFiles (media, "*.mp4"));
+	}
+
+	[Fact]
+	public void RealtekSettingsTalkToTheCamera ()
+	{
+		Settings settings = Phone.Settings ("ipcam_1");
+		Player player = Phone.Start ("HDMainScene", settings);
+		player.Do ("wait 0.2", "press settingButton", "wait 0.5");
+		Assert.Equal ("RealtekSettings", player.Scene);
+		Assert.Contains ("sysInfo", player.Text ("statusText"));
+		Assert.Contains ("ipcam_drone", player.Text ("softApText"));
+		player.Do ("choose frameRateDropdown 2", "press toggle720", "type ssidInput newap", "type passwordInput secret99", "press softApSaveButton", "press updateButton", "wait 1");
+		Assert.Equal (20L, settings.Realtek.Profile ["fps"]);
+		Assert.Equal ("1280x720", settings.Realtek.Profile ["resolution"]);
+		Assert.Equal ("newap", settings.Realtek.SoftAp ["ssid"]);
+		Assert.Equal (150000, settings.Realtek.FirmwareBytes);
+		Assert.Equal ("firmware 上传完成", player.Text ("updateText"));
+	}
+}
