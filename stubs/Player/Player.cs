@@ -282,6 +282,8 @@ public class Player
 			case Toggle t: parts.Add (t.isOn ? "on" : "off"); break;
 			case Switch s: parts.Add (s.isOn ? "on" : "off"); break;
 			case Selectable s: if (!s.interactable) parts.Add ("not interactable"); break;
+			case Rigidbody r: parts.Add ("at " + r.transform.position + ", speed " + r.velocity.magnitude.ToString ("0.0")); break;
+			case UnityEngine.Camera view: parts.Add ("field of view " + view.fieldOfView.ToString ("0.0")); break;
 			}
 		}
 		text.Append (new string (' ', depth * 2)).Append (go.name);

@@ -53,6 +53,7 @@ public static class Scenes
 			{ "BYSetting", () => Setting (typeof (BYSettingController)) },
 			{ "WoolSetting", () => Setting (typeof (WoolSettingController)) },
 			{ "RealtekSettings", () => Setting (typeof (RealtekSettingController)) },
+			{ "Simulator", Simulator },
 			{ "WSControl", () => Direct (typeof (WS_SYSAREN_Controller)) },
 			{ "UFO2017Control", () => Direct (typeof (UFO2017_JL_SYSAREN_Controller)) },
 			{ "BYControl", () => Direct (typeof (BY_JL_SYSAREN_Controller)) },
@@ -60,13 +61,7 @@ public static class Scenes
 		foreach (string help in new [] { "VALLATROHelp", "HDHelp", "DHUFOHelp", "RadioHelp", "WelvarelHelp", "YTYLHelp", "ZendetecHelp" }) {
 			table [help] = Help;
 		}
-		foreach (string later in new [] {
-			"VALLATROControl", "HDControl", "DHUFOControl", "RadioControl", "WelvaRelControl", "YTYLControl", "ZendetecControl",
-			"CAMControl", "F360Control", "FENLAROControl", "KGControl", "RealControl", "XAControl",
-			"MediaBrowser", "HDMediaBrowser", "ZendetecMediaBrowser", "360FMediaBrowser",
-			"Settings", "BYSettings", "BYSetting", "WoolSetting", "RealtekSettings", "Simulator", "NotRightWifiScene" }) {
-			if (!table.ContainsKey (later)) table [later] = Common;
-		}
+		table ["NotRightWifiScene"] = Common;
 		return name => table.TryGetValue (name, out Action build) ? build : null;
 	}
 
@@ -142,6 +137,30 @@ public static class Scenes
 		for (int i = 0; i < settingButtons.Length; i += 2) {
 			if (controller.GetMethod (settingButtons [i + 1]) != null) Stage.Button (main, settingButtons [i], screen, settingButtons [i + 1]);
 		}
+	}
+
+	/// <summary>The simulator: the ground, the drone with its rigid body, sound, smoke and
+	/// animation, the camera following it, and the two sticks that fly it.</summary>
+	static void Simulator ()
+	{
+		Common ();
+		GameObject ground = Stage.Root ("ground");
+		GameObject drone = Stage.Root ("Drone", typeof (Rigidbody), typeof (AudioSource), typeof (Animation), typeof (Drone));
+		var flyer = Stage.Get<Drone> (drone);
+		flyer.terrainTransform = ground.transform;
+		flyer.droneAnimation = Stage.Get<Animation> (drone);
+		Stage.Fill (drone, flyer, 1);
+		GameObject camera = Stage.Root ("Main Camera", typeof (UnityEngine.Camera), typeof (CameraFollow));
+		camera.transform.position = new Vector3 (0, 5, -15);
+		Stage.Get<CameraFollow> (camera).following = drone.transform;
+		GameObject main = Stage.Root ("MainController", typeof (SimulatorController));
+		var simulator = Stage.Get<SimulatorController> (main);
+		simulator.drone = flyer;
+		Stage.Fill (main, simulator, 0);
+		simulator.leftJoystick.bounceVertical = false;
+		simulator.leftJoystick.inputVector = new Vector2 (0, -1);
+		GameObject back = Stage.Child (main, "backButton", typeof (Button), typeof (HDHelpController));
+		Stage.Bind (Stage.Get<Button> (back), Stage.Get<HDHelpController> (back), "OnBack");
 	}
 
 	// An object made of one component with its fields wired.
