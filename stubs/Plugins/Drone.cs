@@ -1,5 +1,6 @@
 // Stand-in for the drone's control receiver: it listens for UDP on the drone's address, port 5013,
-// keeps every frame that it receives and prints each frame that differs from the one before.
+// keeps every frame that it receives and prints each frame that differs from the one before
+// (the app sends empty ones until its first control frame).
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -26,7 +27,7 @@ public class DroneReceiver
 				string frame = Encoding.ASCII.GetString (socket.Receive (ref from));
 				lock (frames) {
 					frames.Add (frame);
-					if (frame == last) continue;
+					if (frame == last || frame == "") continue;
 					last = frame;
 				}
 				PluginLog.Print ("drone: " + frame);
