@@ -9,9 +9,17 @@ using Xunit;
 // Starts the app in the Player as a user would, with its own folders and settings.
 public static class Phone
 {
+	static readonly string runs = Path.Combine (Path.GetTempPath (), "drone-tests");
+
+	// Each test run starts by clearing the folders of the one before.
+	static Phone ()
+	{
+		if (Directory.Exists (runs)) Directory.Delete (runs, true);
+	}
+
 	public static Settings Settings (string wifi = "wifi_camera_demo")
 	{
-		string root = Path.Combine (Path.GetTempPath (), "drone-tests", Guid.NewGuid ().ToString ("N"));
+		string root = Path.Combine (runs, Guid.NewGuid ().ToString ("N"));
 		return new Settings {
 			WifiName = wifi, Storage = Path.Combine (root, "storage"), DataPath = Path.Combine (root, "data"),
 			CardFolder = Path.Combine (root, "sdcard"), Quiet = true, Output = TextWriter.Null

@@ -96,4 +96,20 @@ public class MediaTests
 		player.Do ("wait 2", "press actionButton", "press " + video, "press deleteButton", "dialog 1", "wait 1");
 		Assert.False (File.Exists (Path.Combine (card, video)));
 	}
+
+	[Fact]
+	public void ADownloadCanBeCancelled ()
+	{
+		Settings settings = Phone.Settings ();
+		string card = Path.Combine (settings.CardFolder, "DCIMA");
+		Directory.CreateDirectory (card);
+		using (FileStream big = File.Create (Path.Combine (card, "BIG.AVI"))) {
+			big.Write (BlankMedia.Avi ());
+			big.SetLength (256L << 20);
+		}
+		Player player = Phone.Start ("VALLATROControl", settings);
+		player.Do ("wait 0.6", "load MediaBrowser", "wait 0.3", "press tfVideoButton", "wait 1", "press BIG.AVI", "dialog 1", "press cancelButton", "wait 1");
+		Assert.True (player.Says ("Canceled"));
+		Assert.False (File.Exists (Path.Combine (Media (settings), "BIG.AVI")));
+	}
 }
