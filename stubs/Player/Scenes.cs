@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public static class Scenes
 {
 	static readonly string[] menuButtons = {
-		"helpButton", "openHelp", "mediaButton", "openMedia", "settingButton", "openSetting",
+		"playButton", "play", "languageButton", "OnLanguageButtonTouch", "helpButton", "openHelp", "mediaButton", "openMedia", "settingButton", "openSetting",
 		"simulatorButton", "openSimulator", "wifiButton", "openWifiSetting", "quitButton", "Quit"
 	};
 
@@ -83,6 +83,7 @@ public static class Scenes
 			Stage.Child (hud, "cancelButton", typeof (Button));
 			return hud;
 		};
+		Stage.Prefabs ["realtekDeviceObj"] = RealtekDevice;
 		Stage.Root ("Canvas");
 		Stage.Root ("NativeHelper", typeof (NativeHelper));
 		GameObject loadManager = Stage.Root ("LoadManager", typeof (LoadManager));
@@ -117,10 +118,7 @@ public static class Scenes
 	static void Setting (Type controller)
 	{
 		Common ();
-		for (int i = 0; i < settingGroups.Length; i += 2) {
-			foreach (string child in settingGroups [i + 1].Split (' ')) Stage.Layout [child] = settingGroups [i];
-		}
-		Stage.Prefabs ["realtekDeviceObj"] = RealtekDevice;
+		Stage.Arrange (settingGroups);
 		GameObject main = Stage.MainController (controller);
 		var screen = (Component)Engine.Components (main) [1];
 		foreach (string group in new [] { "sizeGroup", "qualityGroup", "saveGroup" }) {
@@ -129,14 +127,7 @@ public static class Scenes
 			var toggleGroup = (ToggleGroup)Engine.AddComponent (holder.gameObject, typeof (ToggleGroup));
 			foreach (Toggle toggle in holder.gameObject.GetComponentsInChildren<Toggle> ()) toggle.group = toggleGroup;
 		}
-		if (screen is RealtekSettingController) {
-			var sizes = (ToggleGroup)Engine.AddComponent (main, typeof (ToggleGroup));
-			Stage.Field<Toggle> (screen, "toggle720").group = sizes;
-			Stage.Field<Toggle> (screen, "toggleVGA").group = sizes;
-		}
-		for (int i = 0; i < settingButtons.Length; i += 2) {
-			if (controller.GetMethod (settingButtons [i + 1]) != null) Stage.Button (main, settingButtons [i], screen, settingButtons [i + 1]);
-		}
+		Stage.Buttons (main, screen, settingButtons);
 	}
 
 	/// <summary>The simulator: the ground, the drone with its rigid body, sound, smoke and
@@ -159,6 +150,12 @@ public static class Scenes
 		Stage.Fill (main, simulator, 0);
 		simulator.leftJoystick.bounceVertical = false;
 		simulator.leftJoystick.inputVector = new Vector2 (0, -1);
+		BackButton (main);
+	}
+
+	// A back button that goes to the screen before, through the help screens' OnBack.
+	static void BackButton (GameObject main)
+	{
 		GameObject back = Stage.Child (main, "backButton", typeof (Button), typeof (HDHelpController));
 		Stage.Bind (Stage.Get<Button> (back), Stage.Get<HDHelpController> (back), "OnBack");
 	}
@@ -200,17 +197,10 @@ public static class Scenes
 		Stage.Bind (Stage.Field<Button> (panel, "deleteButton"), panel, "DeleteSelection");
 		Stage.Bind (Stage.Field<Button> (panel, "exportButton"), panel, "ExportSelection");
 		Stage.Button (container, "closeButton", controller, "HideImageList");
-		var bound = new HashSet<string> ();
-		for (int i = 0; i < browserButtons.Length; i += 2) {
-			if (controller.GetType ().GetMethod (browserButtons [i + 1]) == null || !bound.Add (browserButtons [i])) continue;
-			Button button = controller.GetType ().GetField (browserButtons [i]) == null ? null : Stage.Field<Button> (controller, browserButtons [i]);
-			if (button != null) Stage.Bind (button, controller, browserButtons [i + 1]);
-			else Stage.Button (main, browserButtons [i], controller, browserButtons [i + 1]);
-		}
+		Stage.Buttons (main, controller, browserButtons);
 		Stage.Button (Stage.Field<GameObject> (controller, "TFCardImageWrapper"), "tfImageButton", controller, "ShowTFCardImageList");
 		Stage.Button (Stage.Field<GameObject> (controller, "TFCardVideoWrapper"), "tfVideoButton", controller, "ShowTFCardVideoList");
-		GameObject back = Stage.Child (main, "backButton", typeof (Button), typeof (HDHelpController));
-		Stage.Bind (Stage.Get<Button> (back), Stage.Get<HDHelpController> (back), "OnBack");
+		BackButton (main);
 	}
 
 	static void Intro ()
@@ -233,14 +223,10 @@ public static class Scenes
 		GameObject main = Stage.MainController (controller, typeof (NativeHelper));
 		var menu = (Component)Stage.Get<MonoBehaviour> (main);
 		Stage.Bind (Stage.Get<NativeHelper> (main).onNetWorkStateChanged, menu, "OnNetworkStatusChanged");
-		Stage.Bind (Stage.Field<Button> (menu, "playButton"), menu, "play");
 		Stage.Text (menu, "titleText", "Connect the phone to the drone's Wi-Fi");
 		Stage.Hide (menu, "titleText");
-		for (int i = 0; i < menuButtons.Length; i += 2) {
-			Stage.Button (main, menuButtons [i], menu, menuButtons [i + 1]);
-		}
+		Stage.Buttons (main, menu, menuButtons);
 		if (menu is HDMainController hd) {
-			Stage.Bind (hd.languageButton, hd, "OnLanguageButtonTouch");
 			Stage.Button (hd.enterBg.gameObject, "mode1Button", hd, "OnMode1ButtonTouch");
 			Stage.Button (hd.enterBg.gameObject, "mode2Button", hd, "OnMode2ButtonTouch");
 			Stage.Button (hd.enterBg.gameObject, "returnButton", hd, "OnReturnButtonTouch");
@@ -274,12 +260,7 @@ public static class Scenes
 		var controller = (Component)Engine.Components (main) [1];
 		if (Stage.Field<string> (controller, "realtekWifiName") == "") Stage.Set (controller, "realtekWifiName", "ipcam");
 		Stage.Bind (Stage.Get<NativeHelper> (main).onNetWorkStateChanged, controller, "OnNetworkStateChanged");
-		for (int i = 0; i < controlButtons.Length; i += 2) {
-			if (controller.GetType ().GetMethod (controlButtons [i + 1]) == null) continue;
-			Button button = controller.GetType ().GetField (controlButtons [i]) == null ? null : Stage.Field<Button> (controller, controlButtons [i]);
-			if (button != null) Stage.Bind (button, controller, controlButtons [i + 1]);
-			else Stage.Button (main, controlButtons [i], controller, controlButtons [i + 1]);
-		}
+		Stage.Buttons (main, controller, controlButtons);
 		Furnish (main, controller);
 		GameObject touchArea = Stage.Child (main, "touchArea", typeof (TouchHelper));
 		Stage.Bind (Stage.Get<TouchHelper> (touchArea).onTouchedDown, controller, "OnTouchedMain");
@@ -291,9 +272,7 @@ public static class Scenes
 	static void Prepare (Type protocol)
 	{
 		Common ();
-		for (int i = 0; i < controlLayout.Length; i += 2) {
-			foreach (string child in controlLayout [i + 1].Split (' ')) Stage.Layout [child] = controlLayout [i];
-		}
+		Stage.Arrange (controlLayout);
 		Stage.Prefabs ["jieLiDeviceObj"] = () => Stage.Root ("JLDevice", typeof (JLRemoteDevice), typeof (JLMessageReceiver), typeof (NativeHelper));
 		Stage.Prefabs ["jieLiProtocolObj"] = () => Protocol (protocol);
 		Stage.Prefabs ["jieLiRTViewObj"] = () => {
@@ -303,7 +282,6 @@ public static class Scenes
 			Stage.Fill (view, live, 1);
 			return view;
 		};
-		Stage.Prefabs ["realtekDeviceObj"] = RealtekDevice;
 		Stage.Prefabs ["realtekprotocolObj"] = () => Protocol (typeof (Realtek_SYSAREN_Controller));
 		Stage.Prefabs ["realtekRTViewObj"] = () => {
 			GameObject view = Stage.Root ("RealtekRTView", typeof (RawImage), typeof (IjkPlayer), typeof (RealtekRTPlayControl));
@@ -341,7 +319,7 @@ public static class Scenes
 	static void Direct (Type protocol)
 	{
 		Prepare (protocol);
-		GameObject device = Stage.Root ("JLDevice", typeof (JLRemoteDevice), typeof (JLMessageReceiver), typeof (NativeHelper));
+		GameObject device = Stage.Prefabs ["jieLiDeviceObj"] ();
 		GameObject view = Stage.Prefabs ["jieLiRTViewObj"] ();
 		GameObject main = Stage.MainController (protocol, typeof (NativeHelper));
 		var controller = (ProtocolController)Engine.Components (main) [1];

@@ -145,6 +145,28 @@ public static class Stage
 		Bind (Get<Button> (go), target, method);
 	}
 
+	/// <summary>Buttons bound to handlers, by (name, handler) pairs: the target's own Button field of
+	/// that name, else a new button of the screen. A pair whose handler the target lacks, or whose
+	/// name is bound already, is passed over.</summary>
+	public static void Buttons (GameObject parent, Component target, string[] pairs)
+	{
+		var bound = new HashSet<string> ();
+		for (int i = 0; i < pairs.Length; i += 2) {
+			if (target.GetType ().GetMethod (pairs [i + 1]) == null || !bound.Add (pairs [i])) continue;
+			FieldInfo f = target.GetType ().GetField (pairs [i]);
+			if (f != null) Bind ((Button)f.GetValue (target), target, pairs [i + 1]);
+			else Button (parent, pairs [i], target, pairs [i + 1]);
+		}
+	}
+
+	/// <summary>Puts the objects of fields into groups, by (group, "field field ...") pairs.</summary>
+	public static void Arrange (string[] pairs)
+	{
+		for (int i = 0; i < pairs.Length; i += 2) {
+			foreach (string child in pairs [i + 1].Split (' ')) Layout [child] = pairs [i];
+		}
+	}
+
 	/// <summary>Adds a component to an object of the scene and wires its fields.</summary>
 	public static Component Add (GameObject go, Type type)
 	{
