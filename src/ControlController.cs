@@ -464,6 +464,13 @@ public class ControlController : MonoBehaviour
             }
             if (!(protocolController is Realtek_SYSAREN_Controller))
             {
+                JL_SYSAREN_Controller jLController = protocolController as JL_SYSAREN_Controller;
+                if (jLController != null)
+                {
+                    Destroy(jLController.rtPlayControl.gameObject);
+                    Destroy(jLController.gameObject);
+                    dataClient.pause = true;
+                }
                 GameObject deviceObject = GameObject.Instantiate(realtekprotocolObj) as GameObject;
                 Realtek_SYSAREN_Controller realController = deviceObject.GetComponent<Realtek_SYSAREN_Controller>();
                 realController.leftJoystick = leftJoystick;

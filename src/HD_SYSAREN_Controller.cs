@@ -786,6 +786,7 @@ public class HD_SYSAREN_Controller : ProtocolController {
 						ShowToast ("错误: " + msg.args [1]);
 					}
 					recording = false;
+					isRecord = false;
 					recodingGroup.GetComponent<RecordGroup> ().recordingTime = 0;
 					recodingGroup.SetActive (false);
 					recodingGroup.GetComponent<RecordGroup> ().StopRecord ();
@@ -806,6 +807,7 @@ public class HD_SYSAREN_Controller : ProtocolController {
 			} else {
 				remoteDevice.StopNoCardRecord ();
 				recording = false;
+				isRecord = false;
 				recodingGroup.GetComponent<RecordGroup> ().recordingTime = 0;
 				ShowToast (I18n.Instance.s("StopRecord"));
 				recodingGroup.SetActive (false);
@@ -1015,6 +1017,7 @@ public class HD_SYSAREN_Controller : ProtocolController {
         voiceImg.gameObject.SetActive(false);
         bottomReturnButton.gameObject.SetActive(false);
 
+        drawingMode = false;
            if(!App.showDebugView){
                 dirJoystickGroup.GetComponent<CanvasGroup>().alpha = 1;
             }

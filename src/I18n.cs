@@ -1,6 +1,6 @@
 /*
- * The app's texts by key for the current locale. EN_US and ZH_CN have tables; the other locales
- * that the menus set use the EN_US one, and a key that no table holds shows as itself.
+ * The app's texts by key for the current locale. EN_US, ZH_CN, PLK and ES have tables; any other
+ * locale uses the EN_US one, and a key that no table holds shows as itself.
  */
 using System.Collections.Generic;
 
@@ -81,6 +81,72 @@ public class I18n
 		{ "takephotoSuccess", "拍照成功" },
 	};
 
+	private static Dictionary<string, string> plPL = new Dictionary<string, string> {
+		{ "Cancel", "Anuluj" },
+		{ "Canceled", "Anulowano" },
+		{ "Close", "Zamknij" },
+		{ "Delete", "Usuń" },
+		{ "DeleteMsg", "Usunąć wybrane pliki?" },
+		{ "Deleted", "Usunięto" },
+		{ "Download", "Pobierz" },
+		{ "DownloadFinished", "Pobieranie zakończone" },
+		{ "Edit", "Edytuj" },
+		{ "Error", "Błąd" },
+		{ "Exporting", "Eksportowanie..." },
+		{ "FetchingSDCardFiles", "Pobieranie plików z karty SD..." },
+		{ "Finished", "Zakończono" },
+		{ "OFF", "WYŁ." },
+		{ "ON", "WŁ." },
+		{ "ResetSuc", "Zresetowano" },
+		{ "SDCSuc", "Zdjęcie zapisane na karcie SD" },
+		{ "SDCardDownloadMsg", "Ten film jest na karcie SD. Pobrać go, aby odtworzyć?" },
+		{ "SDCardError", "Błąd karty SD" },
+		{ "SDCardOffline", "Karta SD niedostępna" },
+		{ "SDCardOnline", "Karta SD dostępna" },
+		{ "SDCardStartRecord", "Nagrywanie na kartę SD" },
+		{ "SDCardStopRecord", "Nagrywanie na kartę SD zatrzymane" },
+		{ "SDNotOnline", "Karta SD jest niedostępna" },
+		{ "StartRecord", "Nagrywanie rozpoczęte" },
+		{ "StopRecord", "Nagrywanie zatrzymane" },
+		{ "UnknownDevice", "Nieznane urządzenie" },
+		{ "Version", "Wersja: " },
+		{ "Waiting", "Proszę czekać..." },
+		{ "takephotoSuccess", "Zdjęcie zapisane" },
+	};
+
+	private static Dictionary<string, string> esES = new Dictionary<string, string> {
+		{ "Cancel", "Cancelar" },
+		{ "Canceled", "Cancelado" },
+		{ "Close", "Cerrar" },
+		{ "Delete", "Eliminar" },
+		{ "DeleteMsg", "¿Eliminar los archivos seleccionados?" },
+		{ "Deleted", "Eliminado" },
+		{ "Download", "Descargar" },
+		{ "DownloadFinished", "Descarga terminada" },
+		{ "Edit", "Editar" },
+		{ "Error", "Error" },
+		{ "Exporting", "Exportando..." },
+		{ "FetchingSDCardFiles", "Obteniendo los archivos de la tarjeta SD..." },
+		{ "Finished", "Terminado" },
+		{ "OFF", "NO" },
+		{ "ON", "SÍ" },
+		{ "ResetSuc", "Restablecido" },
+		{ "SDCSuc", "Foto guardada en la tarjeta SD" },
+		{ "SDCardDownloadMsg", "Este vídeo está en la tarjeta SD. ¿Descargarlo para reproducirlo?" },
+		{ "SDCardError", "Error de la tarjeta SD" },
+		{ "SDCardOffline", "Tarjeta SD desconectada" },
+		{ "SDCardOnline", "Tarjeta SD conectada" },
+		{ "SDCardStartRecord", "Grabando en la tarjeta SD" },
+		{ "SDCardStopRecord", "Grabación en la tarjeta SD detenida" },
+		{ "SDNotOnline", "La tarjeta SD no está conectada" },
+		{ "StartRecord", "Grabación iniciada" },
+		{ "StopRecord", "Grabación detenida" },
+		{ "UnknownDevice", "Dispositivo desconocido" },
+		{ "Version", "Versión: " },
+		{ "Waiting", "Espere, por favor..." },
+		{ "takephotoSuccess", "Foto guardada" },
+	};
+
 	public static I18n Instance {
 		get {
 			if (instance == null) {
@@ -92,7 +158,7 @@ public class I18n
 
 	public string s (string key)
 	{
-		Dictionary<string, string> table = CurrentLocale == ZH_CN ? zhCN : enUS;
+		Dictionary<string, string> table = CurrentLocale == ZH_CN ? zhCN : CurrentLocale == PLK ? plPL : CurrentLocale == ES ? esES : enUS;
 		string text;
 		if (table.TryGetValue (key, out text)) {
 			return text;

@@ -1,11 +1,13 @@
 /*
  * Drives the Realtek camera's settings screen (RealtekSettings). Start shows the camera's status,
- * stream profile and soft-AP name; the toggles, drop-downs and buttons set the resolution, frame
- * rate and bit rate, save a new soft-AP name and password, and send the firmware update.
+ * stream profile (also on the format toggles and the two lists) and soft-AP name; the toggles,
+ * drop-downs and buttons set the resolution, frame rate and bit rate, save a new soft-AP name and
+ * password, and send the firmware update.
  */
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using MiniJSON;
 
 public class RealtekSettingController : MonoBehaviour
 {
@@ -45,7 +47,6 @@ public class RealtekSettingController : MonoBehaviour
         });
         ShowProfile();
 
-        toggleVGA.isOn = true;
         toggle720.onValueChanged.AddListener(OnFormatToggleChanged);
         toggleVGA.onValueChanged.AddListener(OnFormatToggleChanged);
         frameRateDropdown.onValueChanged.AddListener((int value) => {
@@ -60,6 +61,13 @@ public class RealtekSettingController : MonoBehaviour
     {
         remoteDevice.GetStreamProfile1((error, msg) => {
             profileText.text = string.IsNullOrEmpty(error) ? msg : error;
+            if (string.IsNullOrEmpty(error))
+            {
+                Dictionary<string, object> profile = (Json.Deserialize(msg) as Dictionary<string, object>)["data"] as Dictionary<string, object>;
+                (profile["resolution"].Equals("1280x720") ? toggle720 : toggleVGA).SetIsOnWithoutNotify(true);
+                frameRateDropdown.SetValueWithoutNotify(System.Array.IndexOf(frameRates, (long)profile["fps"]));
+                bitRateDropdown.SetValueWithoutNotify(System.Array.IndexOf(bitRates, (long)profile["bitRate"]));
+            }
         });
     }
 

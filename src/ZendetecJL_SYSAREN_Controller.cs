@@ -801,6 +801,15 @@ public class ZendetecJL_SYSAREN_Controller : ProtocolController
             }
         }
 
+        if (noHeadMode)
+        {
+            protocol.FLAG |= (byte)NO_HEAD;
+        }
+        else
+        {
+            protocol.FLAG &= (byte)~NO_HEAD;
+        }
+
         // Pausing while drawing leaves drawing mode, which recentres the right stick.
         if (pause && drawingMode)
         {

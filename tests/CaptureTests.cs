@@ -86,6 +86,7 @@ public class CaptureTests
 	public void RecordingOnTheCardShowsTheCounterAndSavesTheVideo (string scene, string button, string group)
 	{
 		Player player = Fly (scene);
+		player.Do ("press recordButton", "wait 0.3", "press recordButton", "wait 0.3");
 		player.Do ("press " + button, "wait 1.2");
 		Assert.True (Camera.cardRecording);
 		Assert.True (player.Shown (group));
@@ -93,7 +94,7 @@ public class CaptureTests
 		player.Do ("press " + button, "wait 0.3");
 		Assert.False (Camera.cardRecording);
 		Assert.False (player.Shown (group));
-		Assert.Single (Files (player.Settings.CardFolder, "*.AVI"));
+		Assert.Equal (2, Files (player.Settings.CardFolder, "*.AVI").Length);
 	}
 
 	[Theory]

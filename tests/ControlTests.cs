@@ -170,8 +170,11 @@ public class ControlTests
 		player.Do ("wifi HomeNetwork");
 		Assert.Equal (HardwardType.Unknown, App.hardware);
 		Assert.False (JLRemoteDevice.GetInstance ().isConnected);
+		var camera = com.ralsaro.unity.jlvideoplugin.AndroidBridge.log;
+		lock (camera) camera.Clear ();
 		player.Do ("wifi wifi_camera_demo", "wait 0.5");
 		Assert.True (JLRemoteDevice.GetInstance ().isConnected);
+		Assert.Single (camera, l => l == "request 0027");
 		player.Do ("press backButton", "wait 0.2");
 		Assert.Equal ("VALLATROMainScene", player.Scene);
 		player.Do ("press playButton", "wait 0.2");

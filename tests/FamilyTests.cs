@@ -28,6 +28,15 @@ public class FamilyTests
 	}
 
 	[Fact]
+	public void ZendetecHeadlessSetsItsBitUntilPressedAgain ()
+	{
+		Player player = Fly ("ZendetecControl", "press moreButton", "press noHeadButton");
+		Assert.Equal (0x10, player.Sent () [FLAG]);
+		player.Do ("press noHeadButton");
+		Assert.Equal (0, player.Sent () [FLAG]);
+	}
+
+	[Fact]
 	public void CamFliesWithItsTwoSpeeds ()
 	{
 		Player player = Fly ("CAMControl", "press takeOffButton", "touch rightJoystick 1 0");

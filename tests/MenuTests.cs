@@ -24,6 +24,7 @@ public class MenuTests
 		Assert.Equal (scene, player.Scene);
 		Assert.Equal (locale, I18n.Instance.CurrentLocale);
 		Assert.EndsWith ("1.0", player.Text ("versionText"));
+		Assert.Equal (locale == I18n.EN_US, player.Text ("fixedModeSwitch/text") == "OFF");
 		Assert.False (player.Shown ("titleText"));
 		player.Do ("wifi HomeNetwork");
 		Assert.True (player.Shown ("titleText"));

@@ -64,6 +64,7 @@ public class SettingsTests
 		Player player = Phone.Start ("VALLATROControl", settings);
 		player.Do ("wait 0.6", "wifi ipcam_77", "wait 0.6");
 		Assert.Equal (HardwardType.Realtek, App.hardware);
+		Assert.DoesNotContain (Engine.LiveObjects (), o => o.GetComponent<JL_SYSAREN_Controller> () != null);
 		Assert.NotNull (settings.Realtek.Time);
 		Assert.NotEmpty (settings.Realtek.Frames);
 		Assert.StartsWith ("用时: ", player.Text ("usedTimeText"));
@@ -85,9 +86,10 @@ public class SettingsTests
 		Assert.Equal ("RealtekSettings", player.Scene);
 		Assert.Contains ("sysInfo", player.Text ("statusText"));
 		Assert.Contains ("ipcam_drone", player.Text ("softApText"));
-		player.Do ("choose frameRateDropdown 2", "press toggle720", "type ssidInput newap", "type passwordInput secret99", "press softApSaveButton", "press updateButton", "wait 1");
+		Assert.True (player.Find<UnityEngine.UI.Toggle> ("toggle720").isOn && player.Find<UnityEngine.UI.Dropdown> ("bitRateDropdown").value == 1);
+		player.Do ("choose frameRateDropdown 2", "press toggleVGA", "type ssidInput newap", "type passwordInput secret99", "press softApSaveButton", "press updateButton", "wait 1");
 		Assert.Equal (20L, settings.Realtek.Profile ["fps"]);
-		Assert.Equal ("1280x720", settings.Realtek.Profile ["resolution"]);
+		Assert.Equal ("640x480", settings.Realtek.Profile ["resolution"]);
 		Assert.Equal ("newap", settings.Realtek.SoftAp ["ssid"]);
 		Assert.Equal (150000, settings.Realtek.FirmwareBytes);
 		Assert.Equal ("firmware 上传完成", player.Text ("updateText"));

@@ -59,4 +59,12 @@ public class VoiceAndDrawingTests
 		Assert.False (player.Shown ("uiLineRenderer"));
 		Assert.Equal (1, player.Find<CanvasGroup> ("dirJoystickGroup").alpha);
 	}
+
+	[Fact]
+	public void TheHdBottomReturnButtonLeavesDrawing ()
+	{
+		Player player = Phone.Start ("HDControl");
+		player.Do ("wait 0.5", "press moreButton", "press drawingButton", "press bottomReturnButton", "touch rightJoystick 1 0");
+		Assert.Equal (255, player.Sent () [AIL]);
+	}
 }

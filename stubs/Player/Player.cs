@@ -281,6 +281,7 @@ public class Player
 			case CanvasGroup g: parts.Add ("alpha " + g.alpha); break;
 			case Toggle t: parts.Add (t.isOn ? "on" : "off"); break;
 			case Switch s: parts.Add (s.isOn ? "on" : "off"); break;
+			case Dropdown d: parts.Add ("entry " + d.value); break;
 			case Selectable s: if (!s.interactable) parts.Add ("not interactable"); break;
 			case Rigidbody r: parts.Add ("at " + r.transform.position + ", speed " + r.velocity.magnitude.ToString ("0.0")); break;
 			case UnityEngine.Camera view: parts.Add ("field of view " + view.fieldOfView.ToString ("0.0")); break;

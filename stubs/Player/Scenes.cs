@@ -240,7 +240,7 @@ public static class Scenes
 		"gasJoystickGroup", "leftJoystick",
 		"dirJoystickGroup", "rightJoystick",
 		"moreMenuGroup", "revButton vrButton noHeadButton gyroscopeButton sizeModeButton voiceButton drawingButton returnButton",
-		"bottomWrapper", "bottomBG bottomButton bottomReturnButton cardRecordButton",
+		"bottomWrapper", "bottomBG bottomButton cardRecordButton",
 	};
 
 	static readonly string[] controlButtons = {
@@ -259,7 +259,6 @@ public static class Scenes
 		GameObject main = Stage.MainController (types.ToArray ());
 		var controller = (Component)Engine.Components (main) [1];
 		if (Stage.Field<string> (controller, "realtekWifiName") == "") Stage.Set (controller, "realtekWifiName", "ipcam");
-		Stage.Bind (Stage.Get<NativeHelper> (main).onNetWorkStateChanged, controller, "OnNetworkStateChanged");
 		Stage.Buttons (main, controller, controlButtons);
 		Furnish (main, controller);
 		GameObject touchArea = Stage.Child (main, "touchArea", typeof (TouchHelper));

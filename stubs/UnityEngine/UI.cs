@@ -146,20 +146,25 @@ namespace UnityEngine.UI
 		// last one on stays on unless the group allows none.
 		public bool isOn {
 			get { return isOnValue; }
-			set {
-				if (isOnValue == value) return;
-				if (groupValue != null && !value && !groupValue.allowSwitchOff) return;
-				isOnValue = value;
-				if (groupValue != null && value) {
-					foreach (Toggle other in groupValue.toggles.ToArray ()) {
-						if (other != this && other.isOnValue) {
-							other.isOnValue = false;
-							other.onValueChanged.Invoke (false);
-						}
+			set { Set (value, true); }
+		}
+
+		// As isOn, but no toggle's event runs.
+		public void SetIsOnWithoutNotify (bool value) { Set (value, false); }
+
+		void Set (bool value, bool sendCallback) {
+			if (isOnValue == value) return;
+			if (groupValue != null && !value && !groupValue.allowSwitchOff) return;
+			isOnValue = value;
+			if (groupValue != null && value) {
+				foreach (Toggle other in groupValue.toggles.ToArray ()) {
+					if (other != this && other.isOnValue) {
+						other.isOnValue = false;
+						if (sendCallback) other.onValueChanged.Invoke (false);
 					}
 				}
-				onValueChanged.Invoke (value);
 			}
+			if (sendCallback) onValueChanged.Invoke (value);
 		}
 	}
 
@@ -193,5 +198,7 @@ namespace UnityEngine.UI
 				onValueChanged.Invoke (value);
 			}
 		}
+
+		public void SetValueWithoutNotify (int input) { valueValue = input; }
 	}
 }
