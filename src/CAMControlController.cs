@@ -162,7 +162,7 @@ public class CAMControlController : MonoBehaviour {
 
         HideWifiWarnningDialog();
         HardwardType type = DetectHardware();
-        SwitchHardware(HardwardType.JieLi);
+        SwitchHardware(type == HardwardType.Realtek ? type : HardwardType.JieLi);
         Connect(type);
 
 
@@ -354,6 +354,16 @@ public class CAMControlController : MonoBehaviour {
     {
         NotificationCenter.Instance.RemoveObserver("Message");
         GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+        foreach (Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton, stopButton, staticHeightButton,
+            gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton, speedButton,
+            sizeModeButton, drawingButton, voiceButton })
+        {
+            button.onClick.RemoveAllListeners();
+        }
+        if (returnButton)
+        {
+            returnButton.onClick.RemoveAllListeners();
+        }
     }
 
     void OnApplicationFocus(bool focus)
@@ -408,7 +418,7 @@ public class CAMControlController : MonoBehaviour {
             App.hardware = HardwardType.JieLi;
             App.preWifiName = nativeHelper.GetWifiSSID();
         }
-        else if (ssid.StartsWith(realtekWifiName.ToLower()))
+        else if (ssid.ToLower().StartsWith(realtekWifiName.ToLower()))
         {
             Debug.Log("Realtek的wifi");
             App.hardware = HardwardType.Realtek;
@@ -447,8 +457,15 @@ public class CAMControlController : MonoBehaviour {
             }
 
 
-            if (protocolController == null)
+            if (!(protocolController is CAMJL_SYSAREN_Controller))
             {
+                Realtek_SYSAREN_Controller realtekController = protocolController as Realtek_SYSAREN_Controller;
+                if (realtekController != null)
+                {
+                    Destroy(realtekController.rtPlayControl.gameObject);
+                    Destroy(realtekController.gameObject);
+                    dataClient.pause = false;
+                }
                 GameObject _protocolController = Instantiate(jieLiProtocolObj);
                 CAMJL_SYSAREN_Controller nd = _protocolController.GetComponent<CAMJL_SYSAREN_Controller>();
 
@@ -499,8 +516,16 @@ public class CAMControlController : MonoBehaviour {
                 GameObject temp = Instantiate(realtekDeviceObj);
             }
 
-            if (protocolController == null)
+            if (!(protocolController is Realtek_SYSAREN_Controller))
             {
+                CAMJL_SYSAREN_Controller jieLiController = protocolController as CAMJL_SYSAREN_Controller;
+                if (jieLiController != null)
+                {
+                    Destroy(jieLiController.rtPlayControl.gameObject);
+                    Destroy(jieLiController.gameObject);
+                    jieLiController.pause = true;
+                    dataClient.pause = true;
+                }
                 GameObject _protocolController = Instantiate(realtekprotocolObj);
                 Realtek_SYSAREN_Controller nd = _protocolController.GetComponent<Realtek_SYSAREN_Controller>();
 
@@ -508,6 +533,7 @@ public class CAMControlController : MonoBehaviour {
                 nd.rightJoystick = rightJoystick;
                 nd.recodingGroup = recodingGroup;
                 nd.usedTimeText = usedTimeText;
+                nd.realtekWifiName = realtekWifiName;
 
                 protocolController = nd;
 

@@ -142,7 +142,7 @@ public class ControlController : MonoBehaviour
         HideWifiWarnningDialog();
         HardwardType type = DetectHardware();
 
-        SwitchHardware(HardwardType.JieLi);
+        SwitchHardware(type == HardwardType.Realtek ? type : HardwardType.JieLi);
         Connect(type);
         
         int hidecontrol = PlayerPrefs.GetInt(Constants.SPKeys.hide_control);
@@ -336,6 +336,16 @@ public class ControlController : MonoBehaviour
     {
         NotificationCenter.Instance.RemoveObserver("Message");
         GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+        foreach (Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton, stopButton, staticHeightButton,
+            gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton, speedButton,
+            sizeModeButton, drawingButton, voiceButton })
+        {
+            button.onClick.RemoveAllListeners();
+        }
+        if (returnButton)
+        {
+            returnButton.onClick.RemoveAllListeners();
+        }
     }
 
     private void OnApplicationFocus(bool focus)
@@ -383,7 +393,7 @@ public class ControlController : MonoBehaviour
 
             App.preWifiName = nativeHelper.GetWifiSSID();
             
-        }else if(currentSSId.StartsWith(realtekWifiName.ToLower()))
+        }else if(currentSSId.ToLower().StartsWith(realtekWifiName.ToLower()))
         {
             Debug.Log("Realtek的wifi");
             App.hardware = HardwardType.Realtek;
@@ -416,8 +426,15 @@ public class ControlController : MonoBehaviour
             {
                 GameObject obj = GameObject.Instantiate(jieLiDeviceObj) as GameObject;
             }
-            if (protocolController == null)
+            if (!(protocolController is JL_SYSAREN_Controller))
             {
+                Realtek_SYSAREN_Controller realController = protocolController as Realtek_SYSAREN_Controller;
+                if (realController != null)
+                {
+                    Destroy(realController.rtPlayControl.gameObject);
+                    Destroy(realController.gameObject);
+                    dataClient.pause = false;
+                }
                 GameObject deviceObject = GameObject.Instantiate(jieLiProtocolObj) as GameObject;
                 JL_SYSAREN_Controller jLController = deviceObject.GetComponent<JL_SYSAREN_Controller>();
                 jLController.leftJoystick = leftJoystick;
@@ -469,6 +486,7 @@ public class ControlController : MonoBehaviour
                 {
                     Destroy(jLController.rtPlayControl.gameObject);
                     Destroy(jLController.gameObject);
+                    jLController.pause = true;
                     dataClient.pause = true;
                 }
                 GameObject deviceObject = GameObject.Instantiate(realtekprotocolObj) as GameObject;
@@ -477,6 +495,7 @@ public class ControlController : MonoBehaviour
                 realController.rightJoystick = rightJoystick;
                 realController.recodingGroup = recodingGroup;
                 realController.usedTimeText = usedTimeText;
+                realController.realtekWifiName = realtekWifiName;
                 protocolController = realController;
 
                 GameObject rtObj = GameObject.Instantiate(realtekRTViewObj) as GameObject;

@@ -165,7 +165,7 @@ public class F360ControlController : MonoBehaviour
     void Start()
     {
 
-        App.hardware = HardwardType.JieLi;
+        App.hardware = App.hardware == HardwardType.Realtek ? App.hardware : HardwardType.JieLi;
 
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
@@ -184,7 +184,7 @@ public class F360ControlController : MonoBehaviour
        
         HideWifiWarnningDialog();
         HardwardType type = DetectHardware();
-        SwitchHardware(HardwardType.JieLi);
+        SwitchHardware(type == HardwardType.Realtek ? type : HardwardType.JieLi);
         Connect(type);
 
         int hide = PlayerPrefs.GetInt("hide_control");
@@ -364,6 +364,16 @@ public class F360ControlController : MonoBehaviour
     {
         NotificationCenter.Instance.RemoveObserver("Message");
         GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+        foreach (Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton, stopButton, staticHeightButton,
+            gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton, speedButton,
+            sizeModeButton, drawingButton, voiceButton })
+        {
+            button.onClick.RemoveAllListeners();
+        }
+        if (returnButton)
+        {
+            returnButton.onClick.RemoveAllListeners();
+        }
     }
 
     
@@ -419,7 +429,7 @@ public class F360ControlController : MonoBehaviour
             App.preWifiName = nativeHelper.GetWifiSSID();
             
 
-        } else if (wifiName.StartsWith(realtekWifiName.ToLower()))
+        } else if (wifiName.ToLower().StartsWith(realtekWifiName.ToLower()))
         {
             Debug.Log("Realtek的wifi");
             App.hardware = HardwardType.Realtek;
@@ -456,8 +466,15 @@ public class F360ControlController : MonoBehaviour
                 GameObject obj = Instantiate(jieLiDeviceObj);
             }
         
-            if (protocolController == null)
+            if (!(protocolController is F360JL_SYSAREN_Controller))
             {
+                Realtek_SYSAREN_Controller realtekController = protocolController as Realtek_SYSAREN_Controller;
+                if (realtekController != null)
+                {
+                    Destroy(realtekController.rtPlayControl.gameObject);
+                    Destroy(realtekController.gameObject);
+                    dataClient.pause = false;
+                }
                 GameObject obj = Instantiate(jieLiProtocolObj);
                 F360JL_SYSAREN_Controller jlController = obj.GetComponent<F360JL_SYSAREN_Controller>();
                 jlController.leftJoystick = leftJoystick;
@@ -500,14 +517,23 @@ public class F360ControlController : MonoBehaviour
                 GameObject obj = Instantiate(realtekDeviceObj);
             }
              
-            if (protocolController == null)
+            if (!(protocolController is Realtek_SYSAREN_Controller))
             {
+                F360JL_SYSAREN_Controller jieLiController = protocolController as F360JL_SYSAREN_Controller;
+                if (jieLiController != null)
+                {
+                    Destroy(jieLiController.rtPlayControl.gameObject);
+                    Destroy(jieLiController.gameObject);
+                    jieLiController.pause = true;
+                    dataClient.pause = true;
+                }
                 GameObject obj = Instantiate(realtekprotocolObj);
                 Realtek_SYSAREN_Controller realtekController = obj.GetComponent<Realtek_SYSAREN_Controller>();
                 realtekController.leftJoystick = leftJoystick;
                 realtekController.rightJoystick = rightJoystick;
                 realtekController.recodingGroup = recodingGroup;
                 realtekController.usedTimeText = usedTimeText;//为了控制录像时间 这里传过去 2018.05.04
+                realtekController.realtekWifiName = realtekWifiName;
                 protocolController = realtekController;
                 GameObject rtObj = Instantiate(realtekRTViewObj);
                 rtObj.transform.SetParent(background);

@@ -171,7 +171,7 @@ public class FENLAROControlController : MonoBehaviour
         HideWifiWarnningDialog();
 
         HardwardType hardware = DetectHardware();
-        SwitchHardware(HardwardType.JieLi);
+        SwitchHardware(hardware == HardwardType.Realtek ? hardware : HardwardType.JieLi);
         Connect(hardware);
 
         int hide = PlayerPrefs.GetInt("hide_control");
@@ -337,6 +337,16 @@ public class FENLAROControlController : MonoBehaviour
         NotificationCenter.Instance.RemoveObserver("Message");
 
         GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+        foreach (Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton, stopButton, staticHeightButton,
+            gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton, speedButton,
+            sizeModeButton, drawingButton, voiceButton })
+        {
+            button.onClick.RemoveAllListeners();
+        }
+        if (returnButton)
+        {
+            returnButton.onClick.RemoveAllListeners();
+        }
     }
 
     void OnApplicationFocus(bool focus)
@@ -389,7 +399,7 @@ public class FENLAROControlController : MonoBehaviour
             App.hardware = HardwardType.JieLi;
             App.preWifiName = nativeHelper.GetWifiSSID();
         }
-        else if (wifiName.StartsWith(realtekWifiName.ToLower()))
+        else if (wifiName.ToLower().StartsWith(realtekWifiName.ToLower()))
         {
             Debug.Log("Realtek的wifi");
             App.hardware = HardwardType.Realtek;
@@ -423,8 +433,15 @@ public class FENLAROControlController : MonoBehaviour
             {
                 GameObject deviceObj = Instantiate(jieLiDeviceObj);
             }
-            if (protocolController == null)
+            if (!(protocolController is FENLARO_SYSAREN_Controller))
             {
+                Realtek_SYSAREN_Controller realtekController = protocolController as Realtek_SYSAREN_Controller;
+                if (realtekController != null)
+                {
+                    Destroy(realtekController.rtPlayControl.gameObject);
+                    Destroy(realtekController.gameObject);
+                    dataClient.pause = false;
+                }
                 GameObject fenlaroController = Instantiate(jieLiProtocolObj);
                 FENLARO_SYSAREN_Controller controller = fenlaroController.GetComponent<FENLARO_SYSAREN_Controller>();
                 controller.leftJoystick = leftJoystick;
@@ -467,14 +484,23 @@ public class FENLAROControlController : MonoBehaviour
             {
                 GameObject deviceObj = Instantiate(realtekDeviceObj);
             }
-            if (protocolController == null)
+            if (!(protocolController is Realtek_SYSAREN_Controller))
             {
+                FENLARO_SYSAREN_Controller jieLiController = protocolController as FENLARO_SYSAREN_Controller;
+                if (jieLiController != null)
+                {
+                    Destroy(jieLiController.rtPlayControl.gameObject);
+                    Destroy(jieLiController.gameObject);
+                    jieLiController.pause = true;
+                    dataClient.pause = true;
+                }
                 GameObject realtekController = Instantiate(realtekprotocolObj);
                 Realtek_SYSAREN_Controller controller = realtekController.GetComponent<Realtek_SYSAREN_Controller>();
                 controller.leftJoystick = leftJoystick;
                 controller.rightJoystick = rightJoystick;
                 controller.recodingGroup = recodingGroup;
                 controller.usedTimeText = usedTimeText;
+                controller.realtekWifiName = realtekWifiName;
                 this.protocolController = controller;
 
                 GameObject rtViewObj = Instantiate(realtekRTViewObj);

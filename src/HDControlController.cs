@@ -327,6 +327,12 @@ public class HDControlController : MonoBehaviour
         NotificationCenter.Instance.RemoveObserver("Message");
 
 		GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+		foreach (Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton, stopButton, staticHeightButton,
+			gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton, speedButton,
+			sizeModeButton, drawingButton, voiceButton, returnButton, bottomReturnButton, cardRecordButton })
+		{
+			button.onClick.RemoveAllListeners();
+		}
     }
 
     void OnApplicationFocus(bool focus)
@@ -379,7 +385,7 @@ public class HDControlController : MonoBehaviour
 			App.hardware = HardwardType.JieLi;
             App.preWifiName = nativeHelper.GetWifiSSID ();
 		}
-		else if (currentWifiName.StartsWith (realtekWifiName.ToLower()))
+		else if (currentWifiName.ToLower().StartsWith (realtekWifiName.ToLower()))
 		{
             
 			Debug.Log ("Realtek的wifi");

@@ -125,7 +125,7 @@ public class KGControlController : MonoBehaviour {
 
         HideWifiWarnningDialog();
         HardwardType hardwardType = DetectHardware();
-        SwitchHardware(HardwardType.JieLi);
+        SwitchHardware(hardwardType == HardwardType.Realtek ? hardwardType : HardwardType.JieLi);
         Connect(hardwardType);
 
         int hide = PlayerPrefs.GetInt("hide_control");
@@ -264,6 +264,14 @@ public class KGControlController : MonoBehaviour {
 
 
         GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+        foreach (Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton, stopButton, staticHeightButton,
+            gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton, speedButton,
+            sizeModeButton, drawingButton, voiceButton }) {
+            button.onClick.RemoveAllListeners();
+        }
+        if (returnButton) {
+            returnButton.onClick.RemoveAllListeners();
+        }
     }
 
     void OnApplicationFocus(bool focus) {
@@ -306,7 +314,7 @@ public class KGControlController : MonoBehaviour {
             Debug.Log("杰理的wifi");
             App.hardware = HardwardType.JieLi;
             App.preWifiName = nativeHelper.GetWifiSSID();
-        } else if (wifiName.StartsWith(realtekWifiName.ToLower())) {
+        } else if (wifiName.ToLower().StartsWith(realtekWifiName.ToLower())) {
             Debug.Log("Realtek的wifi");
             App.hardware = HardwardType.Realtek;
             App.preWifiName = nativeHelper.GetWifiSSID();
@@ -335,7 +343,13 @@ public class KGControlController : MonoBehaviour {
                 GameObject deviceObj = Instantiate(jieLiDeviceObj);
             }
 
-            if (protocolController == null) {
+            if (!(protocolController is KG_SYSAREN_Controller)) {
+                Realtek_SYSAREN_Controller realtekController = this.protocolController as Realtek_SYSAREN_Controller;
+                if (realtekController != null) {
+                    Destroy(realtekController.rtPlayControl.gameObject);
+                    Destroy(realtekController.gameObject);
+                    dataClient.pause = false;
+                }
                 GameObject protocolObj = Instantiate(jieLiProtocolObj);
                 KG_SYSAREN_Controller protocolController = protocolObj.GetComponent<KG_SYSAREN_Controller>();
                 protocolController.leftJoystick = leftJoystick;
@@ -382,7 +396,14 @@ public class KGControlController : MonoBehaviour {
                 GameObject deviceObj = Instantiate(realtekDeviceObj);
             }
 
-            if (protocolController == null) {
+            if (!(protocolController is Realtek_SYSAREN_Controller)) {
+                KG_SYSAREN_Controller jieLiController = this.protocolController as KG_SYSAREN_Controller;
+                if (jieLiController != null) {
+                    Destroy(jieLiController.rtPlayControl.gameObject);
+                    Destroy(jieLiController.gameObject);
+                    jieLiController.pause = true;
+                    dataClient.pause = true;
+                }
 
                 GameObject protocolObj = Instantiate(realtekprotocolObj);
                 Realtek_SYSAREN_Controller protocolController = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
@@ -391,6 +412,7 @@ public class KGControlController : MonoBehaviour {
                 
                 protocolController.recodingGroup = recodingGroup;
                 protocolController.usedTimeText = usedTimeText;
+                protocolController.realtekWifiName = realtekWifiName;
 
 
                 this.protocolController = protocolController;

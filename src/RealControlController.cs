@@ -65,7 +65,7 @@ public class RealControlController : MonoBehaviour
         HideWifiWarnningDialog();
 
         HardwardType type = DetectHardware();
-        SwitchHardware(HardwardType.JieLi);
+        SwitchHardware(type == HardwardType.Realtek ? type : HardwardType.JieLi);
         Connect(type);
 
 
@@ -244,6 +244,16 @@ public class RealControlController : MonoBehaviour
     {
         NotificationCenter.Instance.RemoveObserver("Message");
         GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+        foreach (Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton, stopButton, staticHeightButton,
+            gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton, speedButton,
+            sizeModeButton, drawingButton, voiceButton })
+        {
+            button.onClick.RemoveAllListeners();
+        }
+        if (returnButton)
+        {
+            returnButton.onClick.RemoveAllListeners();
+        }
     }
 
     /**
@@ -300,7 +310,7 @@ public class RealControlController : MonoBehaviour
 
 
         }
-        else if (SSID.StartsWith(realtekWifiName.ToLower()))
+        else if (SSID.ToLower().StartsWith(realtekWifiName.ToLower()))
         {
             Debug.Log("Realtek的wifi");
             App.hardware = HardwardType.Realtek;
@@ -398,8 +408,15 @@ public class RealControlController : MonoBehaviour
             {
                 GameObject g1 = Instantiate(jieLiDeviceObj);
             }
-            if (protocolController == null)
+            if (!(protocolController is Real_SYSAREN_Controller))
             {
+                Realtek_SYSAREN_Controller realtekController = protocolController as Realtek_SYSAREN_Controller;
+                if (realtekController != null)
+                {
+                    Destroy(realtekController.rtPlayControl.gameObject);
+                    Destroy(realtekController.gameObject);
+                    dataClient.pause = false;
+                }
                 GameObject g2 = Instantiate(jieLiProtocolObj);
                 Real_SYSAREN_Controller controller = g2.GetComponent<Real_SYSAREN_Controller>();
                 controller.leftJoystick = leftJoystick;
@@ -445,14 +462,23 @@ public class RealControlController : MonoBehaviour
                 GameObject g1 = Instantiate(realtekDeviceObj);
             }
 
-            if (protocolController == null)
+            if (!(protocolController is Realtek_SYSAREN_Controller))
             {
+                Real_SYSAREN_Controller jieLiController = protocolController as Real_SYSAREN_Controller;
+                if (jieLiController != null)
+                {
+                    Destroy(jieLiController.rtPlayControl.gameObject);
+                    Destroy(jieLiController.gameObject);
+                    jieLiController.pause = true;
+                    dataClient.pause = true;
+                }
                 GameObject g2 = Instantiate(realtekprotocolObj);
                 Realtek_SYSAREN_Controller controller = g2.GetComponent<Realtek_SYSAREN_Controller>();
                 controller.leftJoystick = leftJoystick;
                 controller.rightJoystick = rightJoystick;
                 controller.recodingGroup = recodingGroup;
                 controller.usedTimeText = usedTimeText;
+                controller.realtekWifiName = realtekWifiName;
 
 
 
@@ -467,6 +493,7 @@ public class RealControlController : MonoBehaviour
 
                 controller.rtPlayControl = g3.GetComponent<RealtekRTPlayControl>();
                 controller.rtPlayControl.fpsText = fpsText;
+                controller.rtPlayControl.delayText = delayText;
 
                 controller.rtPlayControl.delayText = delayText;
             }

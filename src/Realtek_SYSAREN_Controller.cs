@@ -40,7 +40,7 @@ public class Realtek_SYSAREN_Controller : ProtocolController
     private float endTime;
 
     private SYSAREN_Protocol protocol;
-    private ControlController mainController;
+    public string realtekWifiName;
 
     void Start()
     {
@@ -53,9 +53,6 @@ public class Realtek_SYSAREN_Controller : ProtocolController
 
         Debug.Log("Realtek_SYSAREN_Controller Start");
         remoteDevice = RealtekRemoteDevice.GetInstance();
-
-        GameObject main = GameObject.Find("MainController");
-        mainController = main.GetComponent<ControlController>();
     }
 
     void Update()
@@ -82,7 +79,7 @@ public class Realtek_SYSAREN_Controller : ProtocolController
             string json = Json.Serialize(obj);
 
             string ssid = GetComponent<NativeHelper>().GetWifiSSID().ToLower();
-            if (ssid.Contains(mainController.realtekWifiName) && !pause && usedSendCount < maxSendCount)
+            if (ssid.Contains(realtekWifiName.ToLower()) && !pause && usedSendCount < maxSendCount)
             {
                 Debug.Log("发送数据");
 

@@ -87,7 +87,7 @@ public class UFOControlController : MonoBehaviour
 
     public CustomDataClient dataClient;
 
-    private UFO_SYSAREN_Controller protocolController;
+    private ProtocolController protocolController;
 
     public Text consoleText;
 
@@ -122,7 +122,7 @@ public class UFOControlController : MonoBehaviour
         HideWifiWarnningDialog();
         //Detect Hardware
         var hardware = DetectHardware();
-        SwitchHardware(HardwardType.JieLi);
+        SwitchHardware(hardware == HardwardType.Realtek ? hardware : HardwardType.JieLi);
         
         //Connect Hardware
         Connect(hardware); 
@@ -278,9 +278,9 @@ public class UFOControlController : MonoBehaviour
 
         lockButton.onClick.AddListener(() =>
         {
-            if (protocolController != null)
+            if (protocolController is UFO_SYSAREN_Controller)
             {
-                protocolController.OnLockButtonClick(lockButton);
+                ((UFO_SYSAREN_Controller)protocolController).OnLockButtonClick(lockButton);
             }
         });
 
@@ -308,6 +308,16 @@ public class UFOControlController : MonoBehaviour
     {
         NotificationCenter.Instance.RemoveObserver("Message");
         GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+        foreach (Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton, stopButton, staticHeightButton,
+            gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton, speedButton,
+            sizeModeButton, drawingButton, lockButton, voiceButton })
+        {
+            button.onClick.RemoveAllListeners();
+        }
+        if (returnButton)
+        {
+            returnButton.onClick.RemoveAllListeners();
+        }
     }
 
     void OnApplicationFocus(bool focus)
@@ -355,7 +365,7 @@ public class UFOControlController : MonoBehaviour
             App.hardware = HardwardType.JieLi;
             App.preWifiName = nativeHelper.GetWifiSSID();
         }
-        else if (ssid.StartsWith(realtekWifiName.ToLower()))
+        else if (ssid.ToLower().StartsWith(realtekWifiName.ToLower()))
         {
             Debug.Log("Realtek的wifi");
             App.hardware = HardwardType.Realtek;
@@ -392,8 +402,15 @@ public class UFOControlController : MonoBehaviour
 
             }
 
-            if (protocolController == null)
+            if (!(protocolController is UFO_SYSAREN_Controller))
             {
+                Realtek_SYSAREN_Controller realtekController = protocolController as Realtek_SYSAREN_Controller;
+                if (realtekController != null)
+                {
+                    Destroy(realtekController.rtPlayControl.gameObject);
+                    Destroy(realtekController.gameObject);
+                    dataClient.pause = false;
+                }
                 GameObject protocolObj = Instantiate(jieLiProtocolObj);
 
                 UFO_SYSAREN_Controller c = protocolObj.GetComponent<UFO_SYSAREN_Controller>();
@@ -441,14 +458,24 @@ public class UFOControlController : MonoBehaviour
 
             }
 
-            if (protocolController == null)
+            if (!(protocolController is Realtek_SYSAREN_Controller))
             {
+                UFO_SYSAREN_Controller jieLiController = protocolController as UFO_SYSAREN_Controller;
+                if (jieLiController != null)
+                {
+                    Destroy(jieLiController.rtPlayControl.gameObject);
+                    Destroy(jieLiController.gameObject);
+                    jieLiController.pause = true;
+                    dataClient.pause = true;
+                }
                 GameObject protocolObj = Instantiate(realtekprotocolObj);
 
-                UFO_SYSAREN_Controller c = protocolObj.GetComponent<UFO_SYSAREN_Controller>();
+                Realtek_SYSAREN_Controller c = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
                 c.leftJoystick = this.leftJoystick;
                 c.rightJoystick = this.rightJoystick;
                 c.recodingGroup = this.recodingGroup;
+                c.usedTimeText = this.usedTimeText;
+                c.realtekWifiName = this.realtekWifiName;
                 protocolController = c;
 
                 //create ui object
@@ -458,6 +485,9 @@ public class UFOControlController : MonoBehaviour
                 rt_rect.offsetMin = new Vector2(0, 0);
                 rt_rect.offsetMax = new Vector2(0, 0);
                 rt_rect.localScale = new Vector3(1, 1, 1);
+                c.rtPlayControl = rtViewObj.GetComponent<RealtekRTPlayControl>();
+                c.rtPlayControl.fpsText = this.fpsText;
+                c.rtPlayControl.delayText = this.delayText;
             }
         }
 
@@ -489,7 +519,10 @@ public class UFOControlController : MonoBehaviour
             protocolController.littleDrone = this.littleDrone;
             protocolController.dataClient = this.dataClient;
             protocolController.returnButton = this.returnButton;
-            protocolController.lockButton = this.lockButton;
+            if (protocolController is UFO_SYSAREN_Controller)
+            {
+                ((UFO_SYSAREN_Controller)protocolController).lockButton = this.lockButton;
+            }
         }
     }
 

@@ -63,8 +63,8 @@ public class WelvaRelControlController : MonoBehaviour
     public Coroutine hideCoroutine;
 
     /// <summary>
-    /// DetectHardware lowercases this value and uses it as an SSID prefix to recognise a Realtek
-    /// network.
+    /// DetectHardware lowercases this value and the SSID, and uses it as an SSID prefix to
+    /// recognise a Realtek network.
     /// </summary>
     public string realtekWifiName;
 
@@ -196,11 +196,10 @@ public class WelvaRelControlController : MonoBehaviour
         nativeHelper = GetComponent<NativeHelper>();
         nativeHelper.onNetWorkStateChanged.AddListener(OnNetworkStateChanged);
         HideWifiWarnningDialog();
-        // The detected type is used only by Connect. The JieLi objects on the next line are
-        // created whatever type was found, and a later network change calls SwitchHardware with
-        // the detected type.
+        // The next line builds the Realtek objects on a Realtek network and the JieLi objects on
+        // any other, and a later network change calls SwitchHardware with the detected type.
         HardwardType type = DetectHardware();
-        SwitchHardware(HardwardType.JieLi);
+        SwitchHardware(type == HardwardType.Realtek ? type : HardwardType.JieLi);
         Connect(type);
 
         // GetInt returns 0 for a key that was never saved, so the overlay is shown by default. A
@@ -366,12 +365,23 @@ public class WelvaRelControlController : MonoBehaviour
     }
 
     /// <summary>
-    /// Removes the "Message" observer and every listener on the network-state event.
+    /// Removes the "Message" observer, every listener on the network-state event and the button
+    /// listeners that OnEnable adds, so that enabling the screen again adds each one once.
     /// </summary>
     void OnDisable()
     {
         NotificationCenter.Instance.RemoveObserver("Message");
         GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+        foreach (Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton, stopButton, staticHeightButton,
+            gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton, speedButton,
+            sizeModeButton, drawingButton, voiceButton })
+        {
+            button.onClick.RemoveAllListeners();
+        }
+        if (returnButton)
+        {
+            returnButton.onClick.RemoveAllListeners();
+        }
     }
 
     /// <summary>
@@ -430,10 +440,10 @@ public class WelvaRelControlController : MonoBehaviour
             App.hardware = HardwardType.JieLi;
             App.preWifiName = nativeHelper.GetWifiSSID();
         }
-        else if (wifiName.StartsWith(realtekWifiName.ToLower()))
+        else if (wifiName.ToLower().StartsWith(realtekWifiName.ToLower()))
         {
-            // Realtek is matched by prefix; e.g. with realtekWifiName "IPCam" the prefix becomes
-            // "ipcam", and the SSID "ipcam_01" matches.
+            // Realtek is matched by prefix in any case; e.g. with realtekWifiName "IPCam" the
+            // prefix becomes "ipcam", and the SSIDs "ipcam_01" and "IPCAM_01" match.
             Debug.Log("Realtek的wifi");
             App.hardware = HardwardType.Realtek;
             App.preWifiName = nativeHelper.GetWifiSSID();
@@ -452,10 +462,9 @@ public class WelvaRelControlController : MonoBehaviour
     }
     /// <summary>
     /// Destroys the other chipset's device singleton and creates this chipset's device if none
-    /// exists. Only when no protocol controller exists yet does it create the controller and live
-    /// view and set their chipset-specific fields. A later call with the other type therefore
-    /// replaces the device but keeps the existing controller. The shared UI references are set on
-    /// every call.
+    /// exists. When no protocol controller of this chipset exists yet, it destroys the other
+    /// chipset's controller and live view, then creates this chipset's controller and live view and
+    /// sets their chipset-specific fields. The shared UI references are set on every call.
     /// </summary>
     void SwitchHardware(HardwardType type)
     {
@@ -469,8 +478,15 @@ public class WelvaRelControlController : MonoBehaviour
             {
                 GameObject device = Instantiate(jieLiDeviceObj);
             }
-            if (protocolController == null)
+            if (!(protocolController is WelvaRel_SYSAREN_Controller))
             {
+                Realtek_SYSAREN_Controller realtekController = protocolController as Realtek_SYSAREN_Controller;
+                if (realtekController != null)
+                {
+                    Destroy(realtekController.rtPlayControl.gameObject);
+                    Destroy(realtekController.gameObject);
+                    dataClient.pause = false;
+                }
                 GameObject protocol = Instantiate(jieLiProtocolObj);
 
                 WelvaRel_SYSAREN_Controller jlcontroller = protocol.GetComponent<WelvaRel_SYSAREN_Controller>();
@@ -517,8 +533,16 @@ public class WelvaRelControlController : MonoBehaviour
             {
                 GameObject device = Instantiate(realtekDeviceObj);
             }
-            if (protocolController == null)
+            if (!(protocolController is Realtek_SYSAREN_Controller))
             {
+                WelvaRel_SYSAREN_Controller jieLiController = protocolController as WelvaRel_SYSAREN_Controller;
+                if (jieLiController != null)
+                {
+                    Destroy(jieLiController.rtPlayControl.gameObject);
+                    Destroy(jieLiController.gameObject);
+                    jieLiController.pause = true;
+                    dataClient.pause = true;
+                }
                 GameObject protocol = Instantiate(realtekprotocolObj);
 
                 Realtek_SYSAREN_Controller rtlcontroller = protocol.GetComponent<Realtek_SYSAREN_Controller>();
@@ -528,6 +552,7 @@ public class WelvaRelControlController : MonoBehaviour
                 // Unlike the JieLi path, the Realtek controller also gets the recording-time
                 // label, and its view also gets the delay label.
                 rtlcontroller.usedTimeText = usedTimeText;
+                rtlcontroller.realtekWifiName = realtekWifiName;
                 protocolController = rtlcontroller;
 
                 GameObject rtView = Instantiate(realtekRTViewObj);

@@ -165,7 +165,7 @@ public class WoolControlController : MonoBehaviour
         nativeHelper.onNetWorkStateChanged.AddListener(OnNetworkStateChanged);
         HideWifiWarnningDialog();
         HardwardType type = DetectHardware();
-        SwitchHardware(HardwardType.JieLi);
+        SwitchHardware(type == HardwardType.Realtek ? type : HardwardType.JieLi);
 
         Connect(type);
 		
@@ -331,6 +331,12 @@ public class WoolControlController : MonoBehaviour
     {
         NotificationCenter.Instance.RemoveObserver("Message");
         GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+        foreach (Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton, stopButton, staticHeightButton,
+            gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton, speedButton,
+            sizeModeButton, drawingButton })
+        {
+            button.onClick.RemoveAllListeners();
+        }
     }
 
     void OnApplicationFocus(bool focus)
@@ -378,7 +384,7 @@ public class WoolControlController : MonoBehaviour
             App.hardware = HardwardType.JieLi;
             App.preWifiName = nativeHelper.GetWifiSSID();
         }
-        else if (wifiName.StartsWith(realtekWifiName.ToLower()))
+        else if (wifiName.ToLower().StartsWith(realtekWifiName.ToLower()))
         {
             Debug.Log("Realtek的wifi");
             App.hardware = HardwardType.Realtek;
@@ -410,8 +416,15 @@ public class WoolControlController : MonoBehaviour
             {
                 GameObject deviceObj = Instantiate(jieLiDeviceObj);
             }
-            if (protocolController == null)
+            if (!(protocolController is ZendetecJL_SYSAREN_Controller))
             {
+                Realtek_SYSAREN_Controller realtekController = protocolController as Realtek_SYSAREN_Controller;
+                if (realtekController != null)
+                {
+                    Destroy(realtekController.rtPlayControl.gameObject);
+                    Destroy(realtekController.gameObject);
+                    dataClient.pause = false;
+                }
                 GameObject protocolObj = Instantiate(jieLiProtocolObj);
                 ZendetecJL_SYSAREN_Controller wxc = protocolObj.GetComponent<ZendetecJL_SYSAREN_Controller>();
 
@@ -455,8 +468,16 @@ public class WoolControlController : MonoBehaviour
                 GameObject deviceObj = Instantiate(realtekDeviceObj);
             }
 
-            if (protocolController == null)
+            if (!(protocolController is Realtek_SYSAREN_Controller))
             {
+                ZendetecJL_SYSAREN_Controller jieLiController = protocolController as ZendetecJL_SYSAREN_Controller;
+                if (jieLiController != null)
+                {
+                    Destroy(jieLiController.rtPlayControl.gameObject);
+                    Destroy(jieLiController.gameObject);
+                    jieLiController.pause = true;
+                    dataClient.pause = true;
+                }
                 GameObject protocolObj = Instantiate(realtekprotocolObj);
                 Realtek_SYSAREN_Controller rxc = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
 
@@ -464,6 +485,7 @@ public class WoolControlController : MonoBehaviour
                 rxc.rightJoystick = rightJoystick;
                 rxc.recodingGroup = recodingGroup;
                 rxc.usedTimeText = usedTimeText;
+                rxc.realtekWifiName = realtekWifiName;
                 protocolController = rxc;
 
                 GameObject rtViewObj = Instantiate(realtekRTViewObj);

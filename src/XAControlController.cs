@@ -1,7 +1,8 @@
 /*
  * Runs the flight-control screen. On enable it reads the SSID to classify the network as JieLi,
- * Realtek or unknown into the shared App.hardware. It then builds the JieLi device, protocol
- * controller and live-view prefabs, connects, restores the saved hide-controls setting and wires
+ * Realtek or unknown into the shared App.hardware. It then builds the device, protocol
+ * controller and live-view prefabs (Realtek on a Realtek network, JieLi on any other),
+ * connects, restores the saved hide-controls setting and wires
  * every button to the protocol controller, which carries out the drone commands. Network-change
  * events and regained focus rerun detection and connection, and SwitchHardware hands the
  * controller all of the screen's UI references. When controls are hidden, the top bar and border
@@ -163,11 +164,11 @@ public class XAControlController : MonoBehaviour
 		nativeHelper.onNetWorkStateChanged.AddListener(OnNetworkStateChanged);
 
 		HideWifiWarnningDialog();
-		// DetectHardware records its result in App.hardware. The first build below is always the
-		// JieLi stack, whatever was detected; the detected type only selects how Connect behaves.
+		// DetectHardware records its result in App.hardware. The first build below is the Realtek
+		// stack on a Realtek network and the JieLi stack on any other.
 		HardwardType wifi = DetectHardware();
 
-		SwitchHardware(HardwardType.JieLi);
+		SwitchHardware(wifi == HardwardType.Realtek ? wifi : HardwardType.JieLi);
 		Connect(wifi);
 	
 
@@ -308,6 +309,14 @@ public class XAControlController : MonoBehaviour
 	{
 		NotificationCenter.Instance.RemoveObserver ("Message");
 		GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+		foreach(Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton, stopButton, staticHeightButton,
+			gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton, speedButton,
+			sizeModeButton, drawingButton, voiceButton }){
+			button.onClick.RemoveAllListeners();
+		}
+		if(returnButton){
+			returnButton.onClick.RemoveAllListeners();
+		}
 	}
 
 	void OnApplicationFocus(bool focus)
@@ -359,7 +368,7 @@ public class XAControlController : MonoBehaviour
 			Debug.Log("杰理的wifi");
 			App.hardware = HardwardType.JieLi;
 			App.preWifiName = nativeHelper.GetWifiSSID();
-		}else if(wifiName.StartsWith(realtekWifiName.ToLower())){
+		}else if(wifiName.ToLower().StartsWith(realtekWifiName.ToLower())){
 			Debug.Log("Realtek的wifi");
 			App.hardware = HardwardType.Realtek;
 			App.preWifiName = nativeHelper.GetWifiSSID();
@@ -390,9 +399,15 @@ public class XAControlController : MonoBehaviour
 				GameObject model = GameObject.Instantiate(jieLiDeviceObj) as GameObject;
 			}
 
-			// A controller and live view are built only when none exists yet. A later switch to
-			// the other type replaces the device object but keeps the first controller.
-			if(protocolController == null){
+			// A controller and live view are built only when none of this type exists yet; the
+			// other type's controller and live view are destroyed first.
+			if(!(protocolController is MELVATIA_SYSAREN_Controller)){
+				Realtek_SYSAREN_Controller realtekController = protocolController as Realtek_SYSAREN_Controller;
+				if (realtekController != null) {
+					Destroy(realtekController.rtPlayControl.gameObject);
+					Destroy(realtekController.gameObject);
+					dataClient.pause = false;
+				}
 
 				GameObject protocolObj = GameObject.Instantiate(jieLiProtocolObj) as GameObject;
 				MELVATIA_SYSAREN_Controller melvaTiaController = protocolObj.GetComponent<MELVATIA_SYSAREN_Controller>();
@@ -437,7 +452,14 @@ public class XAControlController : MonoBehaviour
 			if(RealtekRemoteDevice.GetInstance() == null){
 				GameObject model = GameObject.Instantiate(realtekDeviceObj) as GameObject;
 			}
-			if(protocolController == null){
+			if(!(protocolController is Realtek_SYSAREN_Controller)){
+				MELVATIA_SYSAREN_Controller jieLiController = protocolController as MELVATIA_SYSAREN_Controller;
+				if (jieLiController != null) {
+					Destroy(jieLiController.rtPlayControl.gameObject);
+					Destroy(jieLiController.gameObject);
+					jieLiController.pause = true;
+					dataClient.pause = true;
+				}
 
 				GameObject protocolObj = GameObject.Instantiate(realtekprotocolObj) as GameObject;
 				Realtek_SYSAREN_Controller jlController = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
@@ -446,6 +468,7 @@ public class XAControlController : MonoBehaviour
 				jlController.rightJoystick = rightJoystick;
 				jlController.recodingGroup = recodingGroup;
 				jlController.usedTimeText = this.usedTimeText;
+				jlController.realtekWifiName = this.realtekWifiName;
 
 				this.protocolController = jlController;
 

@@ -112,6 +112,29 @@ public class ControlTests
 		Assert.Equal (0, player.Sent () [AIL]);
 	}
 
+	// A screen switched off and on again still runs each button's command once.
+	[Theory]
+	[InlineData ("VALLATROControl")]
+	[InlineData ("HDControl")]
+	[InlineData ("CAMControl")]
+	[InlineData ("F360Control")]
+	[InlineData ("FENLAROControl")]
+	[InlineData ("KGControl")]
+	[InlineData ("RealControl")]
+	[InlineData ("DHUFOControl")]
+	[InlineData ("WelvaRelControl")]
+	[InlineData ("ZendetecControl")]
+	[InlineData ("XAControl")]
+	public void AScreenSwitchedOffAndOnOpensItsMoreMenuWithOnePress (string scene)
+	{
+		Player player = Fly (scene);
+		GameObject main = player.Find ("MainController");
+		main.SetActive (false);
+		main.SetActive (true);
+		player.Do ("press moreButton");
+		Assert.True (player.Shown ("moreMenuGroup"));
+	}
+
 	[Fact]
 	public void HdReturnStopsWhenTheRightStickMoves ()
 	{

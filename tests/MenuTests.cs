@@ -100,6 +100,7 @@ public class MenuTests
 	[Theory]
 	[InlineData ("HDMainScene", "wifi_camera_demo", "Settings")]
 	[InlineData ("HDMainScene", "IPCAM-5G", "RealtekSettings")]
+	[InlineData ("HDControl", "IPCAM-5G", "RealtekSettings")]
 	[InlineData ("ZendetecMainScene", "Zendetec_UFO", "WoolSetting")]
 	public void SettingsOpenForTheWifiThePhoneIsOn (string scene, string wifi, string settingsScene)
 	{

@@ -77,6 +77,40 @@ public class SettingsTests
 		Assert.Single (Directory.GetFiles (media, "*.mp4"));
 	}
 
+	// Each screen with a Realtek controller builds the controller of the Wi-Fi that the phone is
+	// on (its name in any case), and swaps both ways when the Wi-Fi changes. The drone listens on an
+	// address of its own, which no sender left over from another run reaches.
+	[Theory]
+	[InlineData ("VALLATROControl", "IPCAM_1")]
+	[InlineData ("CAMControl", "IPCAM_1")]
+	[InlineData ("F360Control", "IPCAM_1")]
+	[InlineData ("FENLAROControl", "IPCAM_1")]
+	[InlineData ("KGControl", "RTL8721CSM_1")]
+	[InlineData ("RealControl", "IPCAM_1")]
+	[InlineData ("DHUFOControl", "IPCAM_1")]
+	[InlineData ("WelvaRelControl", "IPCAM_1")]
+	[InlineData ("ZendetecControl", "IPCAM_1")]
+	[InlineData ("XAControl", "IPCAM_1")]
+	public void EachWifiGetsTheControllerOfItsDrone (string scene, string realtek)
+	{
+		Settings settings = Phone.Settings (realtek);
+		settings.DroneAddress = "127.0.0.2";
+		Player player = Phone.Start (scene, settings);
+		foreach (string wifi in new [] { realtek, "wifi_camera_demo", realtek }) {
+			if (wifi != settings.WifiName) player.Do ("focus off", "wifi " + wifi, "focus on");
+			player.Do ("wait 0.6");
+			settings.WifiName = wifi;
+			settings.Drone.Clear ();
+			int sent = settings.Realtek.Frames.Count;
+			player.Wait (0.3);
+			bool onRealtek = wifi == realtek;
+			Assert.Equal (onRealtek ? HardwardType.Realtek : HardwardType.JieLi, App.hardware);
+			Assert.Equal (onRealtek, Engine.LiveObjects ().Single (o => Engine.ActiveInHierarchy (o) && o.GetComponent<ProtocolController> () != null).GetComponent<Realtek_SYSAREN_Controller> () != null);
+			Assert.Equal (onRealtek, settings.Realtek.Frames.Count > sent);
+			Assert.Equal (onRealtek, settings.Drone.Frames.Count == 0);
+		}
+	}
+
 	[Fact]
 	public void RealtekSettingsTalkToTheCamera ()
 	{
