@@ -84,6 +84,10 @@ public class CustomDataClient : MonoBehaviour
         socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
         isInited = true;
         isStared = false;
+        if (androidThread != null)
+        {
+            androidThread.Join();
+        }
         androidThread = new Thread(newThread);
         isStared = true;
         androidThread.Start();

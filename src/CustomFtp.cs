@@ -83,6 +83,9 @@ public class CustomFtp
             catch (System.Exception e)
             {
                 Debug.LogError(e.ToString());
+                localFileStream.Close();
+                File.Delete(localFile);
+                cancelDownload = true;
             }
             /* Resource Cleanup */
             localFileStream.Close();
@@ -94,6 +97,7 @@ public class CustomFtp
         catch (System.Exception e)
         {
             Debug.LogError(e.ToString());
+            return false;
         }
 
         if (cancelDownload)

@@ -272,6 +272,11 @@ public class IjkPlayer : MonoBehaviour
         VideoStop();
     }
 
+    void OnDestroy()
+    {
+        nativeObject.Dispose();
+    }
+
     public void VideoLoad()
     {
         Native_ijkmpSetMinFrames(minFrames);

@@ -5,9 +5,14 @@ public class JLBridge
 
     private static string AndroidBridge = "com.ralsaro.unity.jlvideoplugin.AndroidBridge";
 
+    private static AndroidJavaClass javaClass;
+
     private static AndroidJavaClass GetJavaClass()
     {
-        AndroidJavaClass javaClass = new AndroidJavaClass(AndroidBridge);
+        if (javaClass == null)
+        {
+            javaClass = new AndroidJavaClass(AndroidBridge);
+        }
         return javaClass;
     }
 

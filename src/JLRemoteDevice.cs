@@ -65,6 +65,7 @@ public class JLRemoteDevice : MonoBehaviour
 	{
 		if (instance != null) {
 			DestroyImmediate (this.gameObject);
+			return;
 		}
 		byte[] challenge = new byte[randomNum.Length];
 		RandomNumberGenerator rng = RandomNumberGenerator.Create ();

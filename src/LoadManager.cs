@@ -29,6 +29,11 @@ public class LoadManager : MonoBehaviour
     public void LoadScene(string name)
     {
         scenes.Add (Application.loadedLevelName);
+        if (loadingPrefab == null)
+        {
+            Application.LoadLevelAsync (name);
+            return;
+        }
         Transform parent = GameObject.Find ("Canvas").GetComponent<Transform> ();
         GameObject go = Instantiate (loadingPrefab) as GameObject;
         go.transform.SetParent (parent);
@@ -48,7 +53,7 @@ public class LoadManager : MonoBehaviour
         {
             string name = scenes [scenes.Count - 1];
             scenes.RemoveAt (scenes.Count - 1);
-            if (showLoading)
+            if (showLoading && loadingPrefab != null)
             {
                 Transform parent = GameObject.Find ("Canvas").GetComponent<Transform> ();
                 GameObject go = Instantiate (loadingPrefab) as GameObject;

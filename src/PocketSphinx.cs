@@ -62,7 +62,7 @@ public class PocketSphinx : MonoBehaviour
 
 	void sphinx_cancel()
 	{
-		bridge.Call("call");
+		bridge.Call("cancel");
 	}
 	
 	public static PocketSphinx Instance

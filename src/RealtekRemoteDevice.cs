@@ -75,7 +75,8 @@ public class RealtekRemoteDevice : MonoBehaviour
 
 	private string DigestAuthenticate(WWW www, string method, string path)
 	{
-		string auth = www.responseHeaders["WWW-Authenticate"];
+		string auth;
+		www.responseHeaders.TryGetValue ("WWW-Authenticate", out auth);
 
 		if (auth == null || !auth.StartsWith ("Digest "))
 		{
@@ -406,6 +407,10 @@ public class RealtekRemoteDevice : MonoBehaviour
 				if (!string.IsNullOrEmpty(error))
 				{
 					Debug.LogError("post /cgi-bin/firmware.cgi " + error);
+					if (finished != null)
+					{
+						finished(error, string.Empty);
+					}
 				}else{
 					Debug.Log(msg);
 					Dictionary<string, object> ret = Json.Deserialize(msg) as Dictionary<string, object>;
@@ -433,7 +438,7 @@ public class RealtekRemoteDevice : MonoBehaviour
 						Debug.LogError("return status error");
 						if (finished != null)
 						{
-							finished(null, "firmware 更新失败 请重试");
+							finished("firmware 更新失败 请重试", string.Empty);
 						}	
 					}
 				}
@@ -485,7 +490,7 @@ public class RealtekRemoteDevice : MonoBehaviour
 						Debug.LogError("return status error");
 						if (finished != null)
 						{
-							finished(null, "firmware 更新失败 请重试");
+							finished("firmware 更新失败 请重试", string.Empty);
 						}	
 					}
 

@@ -20,13 +20,18 @@ public class ControlTests
 	[InlineData ("HDMainScene", "press mode1Button")]
 	public void EnteringTheScreenConnectsAndStartsSendingWithOneDevice (string menu, string enter)
 	{
-		Player player = Phone.Start (menu);
+		Settings settings = Phone.Settings ();
+		settings.DroneAddress = "127.0.0.3";
+		Player player = Phone.Start (menu, settings);
 		player.Do ("wait 0.2", "press playButton", enter, "wait 0.6");
 		Assert.Equal (HardwardType.JieLi, App.hardware);
 		Assert.True (JLRemoteDevice.GetInstance ().isConnected);
 		Assert.Equal (JLCommon.ARGS_SDCARD_ONLINE, JLRemoteDevice.GetInstance ().sdCardState);
 		Assert.True (player.Shown ("background/JLRTView(Clone)"));
 		Assert.Equal (new byte[] { 0x66, 0x80, 0x80, 0x00, 0x80, 0x00, 0x80, 0x99 }, player.Sent ());
+		settings.Drone.Clear ();
+		player.Wait (0.6);
+		Assert.InRange (settings.Drone.Frames.Count, 1, 25);
 		player.Do ("call OnBack", "wait 0.2", "press playButton", enter, "wait 0.6");
 		Assert.Single (Engine.LiveObjects (), o => o.GetComponent<JLRemoteDevice> () != null);
 		Assert.Equal (0x66, player.Sent () [0]);

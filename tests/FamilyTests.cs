@@ -88,6 +88,9 @@ public class FamilyTests
 	{
 		Player player = Fly ("WSControl", "press connectButton", "wait 0.5", "press staticHeightButton", "press stopButton");
 		Assert.Equal (0x80, player.Sent () [FLAG] & 0x80);
+		player.Do ("load WSControl", "wait 0.5");
+		player.Settings.Drone.Clear ();
+		Assert.Equal (0x66, player.Sent (0.3) [HEAD]);
 	}
 
 	[Fact]

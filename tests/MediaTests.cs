@@ -97,6 +97,31 @@ public class MediaTests
 		Assert.False (File.Exists (Path.Combine (card, video)));
 	}
 
+	// A file that leaves the card before it is fetched, and a card that goes away during a download:
+	// the download is reported as failed and leaves no file behind.
+	[Fact]
+	public void AFailedDownloadLeavesNoFile ()
+	{
+		Settings settings = Phone.Settings ();
+		string card = Path.Combine (settings.CardFolder, "DCIMA");
+		Directory.CreateDirectory (card);
+		File.WriteAllBytes (Path.Combine (card, "GONE.AVI"), BlankMedia.Avi ());
+		using (FileStream big = File.Create (Path.Combine (card, "BIG.AVI"))) {
+			big.Write (BlankMedia.Avi ());
+			big.SetLength (256L << 20);
+		}
+		Player player = Phone.Start ("VALLATROControl", settings);
+		player.Do ("wait 0.6", "load MediaBrowser", "wait 0.3", "press tfVideoButton", "wait 1");
+		File.Delete (Path.Combine (card, "GONE.AVI"));
+		player.Do ("press GONE.AVI", "dialog 1", "wait 1");
+		Assert.True (player.Says ("Canceled"));
+		player.Do ("wait 2.5", "press BIG.AVI", "dialog 1", "wait 0.5");
+		settings.Release ();
+		player.Do ("wait 1.5");
+		Assert.True (player.Says ("Canceled"));
+		Assert.Empty (Directory.GetFiles (Media (settings), "*.AVI"));
+	}
+
 	[Fact]
 	public void ADownloadCanBeCancelled ()
 	{

@@ -127,5 +127,10 @@ public class SettingsTests
 		Assert.Equal ("newap", settings.Realtek.SoftAp ["ssid"]);
 		Assert.Equal (150000, settings.Realtek.FirmwareBytes);
 		Assert.Equal ("firmware 上传完成", player.Text ("updateText"));
+		// The camera goes away: the screen shows why each request failed.
+		settings.Realtek.Close ();
+		player.Do ("type ssidInput other", "press softApSaveButton", "press updateButton", "wait 1");
+		Assert.Contains ("refused", player.Text ("softApText"));
+		Assert.Contains ("refused", player.Text ("updateText"));
 	}
 }

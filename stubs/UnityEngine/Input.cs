@@ -67,6 +67,9 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Releases the Java reference; a stand-in holds none.</summary>
+		public void Dispose () { }
+
 		static ReturnType Convert<ReturnType> (object value) {
 			if (typeof (ReturnType) == typeof (AndroidJavaObject) && value != null && !(value is AndroidJavaObject))
 				value = new AndroidJavaObject (value.GetType (), value);
