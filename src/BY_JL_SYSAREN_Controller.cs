@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 /**
@@ -189,7 +190,7 @@ public class BY_JL_SYSAREN_Controller : ProtocolController
         Debug.Log("persistentDataPath " + Application.persistentDataPath);
         Debug.Log(DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
 
-        this.remoteDevice.onTakePhoto.AddListener(() =>
+        this.remoteDevice.onTakePhoto.AddListener(takePhotoListener = () =>
         {
             GameObject toast = Instantiate<GameObject>(this.toastPrefab);
             Toast toastComponent = toast.GetComponent<Toast>();
@@ -204,7 +205,7 @@ public class BY_JL_SYSAREN_Controller : ProtocolController
             this.dataClient.InitSocket();
         }
 
-        this.remoteDevice.onConnect.AddListener(() =>
+        this.remoteDevice.onConnect.AddListener(connectListener = () =>
         {
             this.remoteDevice.GetSDCardState((JLMessage msg) =>
             {
@@ -212,12 +213,12 @@ public class BY_JL_SYSAREN_Controller : ProtocolController
             this.dataClient.InitSocket();
         });
 
-        this.remoteDevice.onError.AddListener((string error) =>
+        this.remoteDevice.onError.AddListener(errorListener = (string error) =>
         {
             Debug.Log("Jie Li client onError: " + error);
         });
 
-        this.remoteDevice.onReceive.AddListener((JLMessage msg) =>
+        this.remoteDevice.onReceive.AddListener(receiveListener = (JLMessage msg) =>
         {
             if (msg.name.Equals(JLCommon.CMD_SDCARD_STATE))
             {
@@ -254,7 +255,7 @@ public class BY_JL_SYSAREN_Controller : ProtocolController
             }
         });
 
-        this.remoteDevice.onVerifyDevcie.AddListener((bool isVerified) =>
+        this.remoteDevice.onVerifyDevcie.AddListener(verifyListener = (bool isVerified) =>
         {
             Debug.Log("验证回调");
             if (!isVerified)
@@ -297,7 +298,7 @@ public class BY_JL_SYSAREN_Controller : ProtocolController
             }
         });
 
-        this.remoteDevice.onError.AddListener((string msg) =>
+        this.remoteDevice.onError.AddListener(reconnectListener = (string msg) =>
         {
             this.ShowToast("请靠近飞行器 " + msg);
             NativeHelper nativeHelper = this.GetComponent<NativeHelper>();
@@ -306,7 +307,7 @@ public class BY_JL_SYSAREN_Controller : ProtocolController
             {
                 Debug.Log("Error 重新连接");
                 this.remoteDevice.CreateClient();
-                Application.LoadLevel("sadsad");
+                Application.LoadLevel(Application.loadedLevelName);
             }
         });
         NotificationCenter.Instance.RemoveObserver("RtMessage");
@@ -549,6 +550,24 @@ public class BY_JL_SYSAREN_Controller : ProtocolController
         this.pocketSphinx.onParticalResult.RemoveListener(OnSphinxParticalResult);
         this.pocketSphinx.onResult.RemoveListener(OnSphinxResult);
         this.pocketSphinx.Stop();
+    }
+
+    UnityAction takePhotoListener, connectListener;
+    UnityAction<string> errorListener, reconnectListener;
+    UnityAction<JLMessage> receiveListener;
+    UnityAction<bool> verifyListener;
+
+    void OnDestroy()
+    {
+        if (this.remoteDevice != null)
+        {
+            this.remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
+            this.remoteDevice.onConnect.RemoveListener(connectListener);
+            this.remoteDevice.onError.RemoveListener(errorListener);
+            this.remoteDevice.onReceive.RemoveListener(receiveListener);
+            this.remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
+            this.remoteDevice.onError.RemoveListener(reconnectListener);
+        }
     }
 
     public void OnNetworkStateChanged()
@@ -922,14 +941,14 @@ public class BY_JL_SYSAREN_Controller : ProtocolController
                     {
                         ShowToast(I18n.Instance.s("SDCardStartRecord"));
                         this.recording = true;
+                        this.recodingGroup.SetActive(true);
+                        this.recodingGroup.GetComponent<RecordGroup>().StartRecord();
+                        this.StartCoroutine(this.RecordingCounter());
                     }
                     else
                     {
                         ShowToast("错误: " + msg.args[1]);
                     }
-                    this.recodingGroup.SetActive(true);
-                    this.recodingGroup.GetComponent<RecordGroup>().StartRecord();
-                    this.StartCoroutine(this.RecordingCounter());
                 }));
             }
             else
@@ -995,13 +1014,16 @@ public class BY_JL_SYSAREN_Controller : ProtocolController
                 this.rtPlayControl.StartRTPlay();
             }
             this.remoteDevice.StartNoCardRecord();
+            this.recording = true;
             ShowToast(I18n.Instance.s("StartRecord"));
             this.recodingGroup.SetActive(true);
             this.recodingGroup.GetComponent<RecordGroup>().StartRecord();
+            this.StartCoroutine(this.RecordingCounter());
         }
         else
         {
             this.remoteDevice.StopNoCardRecord();
+            this.recording = false;
             ShowToast(I18n.Instance.s("StopRecord"));
             this.recodingGroup.SetActive(false);
             this.recodingGroup.GetComponent<RecordGroup>().StopRecord();

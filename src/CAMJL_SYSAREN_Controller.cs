@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using System;
 using System.Collections;
@@ -211,7 +212,7 @@ public class CAMJL_SYSAREN_Controller : ProtocolController
 
 
 
-		remoteDevice.onTakePhoto.AddListener (delegate() {
+		remoteDevice.onTakePhoto.AddListener (takePhotoListener = delegate() {
 			GameObject g = Instantiate<GameObject> (toastPrefab);
 			Toast t = g.GetComponent<Toast> ();
 			g.GetComponentInChildren<Text> ().text = I18n.Instance.s ("takephotoSuccess");
@@ -226,7 +227,7 @@ public class CAMJL_SYSAREN_Controller : ProtocolController
 			dataClient.InitSocket ();
 		} 
 
-		remoteDevice.onConnect.AddListener (delegate() {
+		remoteDevice.onConnect.AddListener (connectListener = delegate() {
 			remoteDevice.GetSDCardState (delegate(JLMessage msg) {
 
 			});
@@ -235,11 +236,11 @@ public class CAMJL_SYSAREN_Controller : ProtocolController
 
 
 
-		remoteDevice.onError.AddListener (delegate(string error) {
+		remoteDevice.onError.AddListener (errorListener = delegate(string error) {
 			Debug.Log ("Jie Li client onError: " + error);
 		});
 			
-		remoteDevice.onReceive.AddListener (delegate(JLMessage msg) {
+		remoteDevice.onReceive.AddListener (receiveListener = delegate(JLMessage msg) {
 			if (msg.name.Equals (JLCommon.CMD_SDCARD_STATE)) {
 				if (msg.args [0].Equals (JLCommon.ARGS_SDCARD_ONLINE)) {
 					ShowToast (I18n.Instance.s ("SDCardOnline"));
@@ -260,7 +261,7 @@ public class CAMJL_SYSAREN_Controller : ProtocolController
 
 		});
 
-		remoteDevice.onVerifyDevcie.AddListener (delegate(bool isVerified) {
+		remoteDevice.onVerifyDevcie.AddListener (verifyListener = delegate(bool isVerified) {
 			Debug.Log ("验证回调");					
 			if (!isVerified) {
 				NotificationCenter.Instance.Post ("RtMessage", "验证失败");
@@ -290,14 +291,14 @@ public class CAMJL_SYSAREN_Controller : ProtocolController
 		});
 
 
-		remoteDevice.onError.AddListener (delegate(string msg) {
+		remoteDevice.onError.AddListener (reconnectListener = delegate(string msg) {
 			ShowToast ("请靠近飞行器 " + msg);
 			NativeHelper h = GetComponent<NativeHelper> ();
 			string ssid = h.GetWifiSSID ();
 			if (App.isJLWifi (ssid)) {
 				Debug.Log ("Error 重新连接");
 				remoteDevice.CreateClient ();
-				Application.LoadLevel ("sadsad");
+				Application.LoadLevel (controlScene);
 			}
 			return;
 		});
@@ -495,6 +496,24 @@ public class CAMJL_SYSAREN_Controller : ProtocolController
 		pocketSphinx.onResult.RemoveListener (OnSphinxResult);
 
 		pocketSphinx.Stop ();
+	}
+
+	UnityAction takePhotoListener, connectListener;
+	UnityAction<string> errorListener, reconnectListener;
+	UnityAction<JLMessage> receiveListener;
+	UnityAction<bool> verifyListener;
+
+	void OnDestroy ()
+	{
+		if (remoteDevice != null)
+		{
+			remoteDevice.onTakePhoto.RemoveListener (takePhotoListener);
+			remoteDevice.onConnect.RemoveListener (connectListener);
+			remoteDevice.onError.RemoveListener (errorListener);
+			remoteDevice.onReceive.RemoveListener (receiveListener);
+			remoteDevice.onVerifyDevcie.RemoveListener (verifyListener);
+			remoteDevice.onError.RemoveListener (reconnectListener);
+		}
 	}
 
 
@@ -816,13 +835,12 @@ public class CAMJL_SYSAREN_Controller : ProtocolController
 					if (msg.args [0].Equals (JLCommon.ARGS_START_RECORD_SUCCESS)) {
 						ShowToast (I18n.Instance.s ("SDCardStartRecord"));
 						recording = true;
+						recodingGroup.SetActive (true);
+						recodingGroup.GetComponent<RecordGroup> ().StartRecord ();	
+						StartCoroutine (RecordingCounter ());
 					} else {
 						ShowToast ("错误: " + msg.args [1]);
 					}
-														
-					recodingGroup.SetActive (true);
-					recodingGroup.GetComponent<RecordGroup> ().StartRecord ();	
-					StartCoroutine (RecordingCounter ());
 				});
 			} else {
 				// SDCard Record Stop

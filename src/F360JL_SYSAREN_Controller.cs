@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
@@ -217,7 +218,7 @@ public class F360JL_SYSAREN_Controller : ProtocolController
 		Debug.Log ("persistentDataPath " + Application.persistentDataPath);
 		Debug.Log (DateTime.Now.ToString ("yyyy-MM-dd hh:mm:ss"));
 
-		remoteDevice.onTakePhoto.AddListener (delegate {
+		remoteDevice.onTakePhoto.AddListener (takePhotoListener = delegate {
 			GameObject toastObject = Instantiate(toastPrefab) as GameObject;
 			Toast t = toastObject.GetComponent<Toast>();
 			toastObject.GetComponentInChildren<Text>().text = I18n.Instance.s("takephotoSuccess");
@@ -231,18 +232,18 @@ public class F360JL_SYSAREN_Controller : ProtocolController
 			dataClient.InitSocket ();
 		}
 
-		remoteDevice.onConnect.AddListener (delegate {
+		remoteDevice.onConnect.AddListener (connectListener = delegate {
 			remoteDevice.GetSDCardState(delegate(JLMessage msg) 
 			{   
 			});
 			dataClient.InitSocket ();	
 		});
 
-		remoteDevice.onError.AddListener (delegate(string error) {
+		remoteDevice.onError.AddListener (errorListener = delegate(string error) {
 			Debug.Log("Jie Li client onError: " + error);
 		});
 
-		remoteDevice.onReceive.AddListener (delegate(JLMessage msg) {
+		remoteDevice.onReceive.AddListener (receiveListener = delegate(JLMessage msg) {
 			if(msg.name.Equals(JLCommon.CMD_SDCARD_STATE)) 
 			{
 				if(msg.args[0].Equals(JLCommon.ARGS_SDCARD_ONLINE)) 
@@ -269,7 +270,7 @@ public class F360JL_SYSAREN_Controller : ProtocolController
 			}
 		});	
 
-		remoteDevice.onVerifyDevcie.AddListener(delegate (bool isVerified) {
+		remoteDevice.onVerifyDevcie.AddListener(verifyListener = delegate (bool isVerified) {
 			Debug.Log("验证回调");
 			if(isVerified == false) 
 			{
@@ -305,7 +306,7 @@ public class F360JL_SYSAREN_Controller : ProtocolController
 		});
 
 
-		remoteDevice.onError.AddListener (delegate(string msg) {
+		remoteDevice.onError.AddListener (reconnectListener = delegate(string msg) {
 
 			ShowToast("请靠近飞行器 "+msg);
 
@@ -315,7 +316,7 @@ public class F360JL_SYSAREN_Controller : ProtocolController
 			{
 				Debug.Log("Error 重新连接");
 				remoteDevice.CreateClient();
-				Application.LoadLevel("sadsad");
+				Application.LoadLevel(Application.loadedLevelName);
 			}
 
 		});
@@ -536,6 +537,24 @@ public class F360JL_SYSAREN_Controller : ProtocolController
 		pocketSphinx.Stop ();
 	}
 
+	UnityAction takePhotoListener, connectListener;
+	UnityAction<string> errorListener, reconnectListener;
+	UnityAction<JLMessage> receiveListener;
+	UnityAction<bool> verifyListener;
+
+	void OnDestroy ()
+	{
+		if (remoteDevice != null)
+		{
+			remoteDevice.onTakePhoto.RemoveListener (takePhotoListener);
+			remoteDevice.onConnect.RemoveListener (connectListener);
+			remoteDevice.onError.RemoveListener (errorListener);
+			remoteDevice.onReceive.RemoveListener (receiveListener);
+			remoteDevice.onVerifyDevcie.RemoveListener (verifyListener);
+			remoteDevice.onError.RemoveListener (reconnectListener);
+		}
+	}
+
 	public void OnNetworkStateChanged ()
 	{
 
@@ -752,6 +771,7 @@ public class F360JL_SYSAREN_Controller : ProtocolController
 	{
 		base.TakeOff ();
 		if(StaticHeightMode) {
+			isLanding = false;
 			StartCoroutine (AddFlag(TAKE_OFF));
 		}
 	}
@@ -894,13 +914,13 @@ public class F360JL_SYSAREN_Controller : ProtocolController
 					{
 						ShowToast(I18n.Instance.s("SDCardStartRecord"));
 						recording = true;
+						recodingGroup.SetActive(true);
+						recodingGroup.GetComponent<RecordGroup> ().StartRecord();
+						StartCoroutine(RecordingCounter());
 					} else 
 					{
 						ShowToast("错误: " + msg.args[1]);
 					}
-					recodingGroup.SetActive(true);
-					recodingGroup.GetComponent<RecordGroup> ().StartRecord();
-					StartCoroutine(RecordingCounter());
 				});
 			} else 
 			{

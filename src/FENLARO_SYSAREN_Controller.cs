@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using System;
 using System.Collections;
@@ -215,7 +216,7 @@ public class FENLARO_SYSAREN_Controller : ProtocolController
         Debug.Log("persistentDataPath " + Application.persistentDataPath);
         Debug.Log(System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
 
-        remoteDevice.onTakePhoto.AddListener(delegate
+        remoteDevice.onTakePhoto.AddListener(takePhotoListener = delegate
         {
             GameObject toast = Instantiate(toastPrefab);
             Toast toastScript = toast.GetComponent<Toast>();
@@ -231,7 +232,7 @@ public class FENLARO_SYSAREN_Controller : ProtocolController
             dataClient.InitSocket();
         }
 
-        remoteDevice.onConnect.AddListener(delegate ()
+        remoteDevice.onConnect.AddListener(connectListener = delegate ()
         {
             remoteDevice.GetSDCardState((JLMessage msg) =>
             {
@@ -240,11 +241,11 @@ public class FENLARO_SYSAREN_Controller : ProtocolController
             dataClient.InitSocket();
         });
 
-        remoteDevice.onError.AddListener(delegate (string error) {
+        remoteDevice.onError.AddListener(errorListener = delegate (string error) {
             Debug.Log("Jie Li client onError: " + error);
         });
 
-        remoteDevice.onReceive.AddListener(delegate(JLMessage msg) {
+        remoteDevice.onReceive.AddListener(receiveListener = delegate(JLMessage msg) {
             if (msg.name.Equals(JLCommon.CMD_SDCARD_STATE))
             {
                 if (msg.args[0].Equals(JLCommon.ARGS_SDCARD_ONLINE))
@@ -273,7 +274,7 @@ public class FENLARO_SYSAREN_Controller : ProtocolController
             }
         });
 
-        remoteDevice.onVerifyDevcie.AddListener(delegate (bool isVerified) {
+        remoteDevice.onVerifyDevcie.AddListener(verifyListener = delegate (bool isVerified) {
             Debug.Log("验证回调");
             if(!isVerified) {
                 NotificationCenter.Instance.Post("RtMessage", "验证失败");
@@ -302,7 +303,7 @@ public class FENLARO_SYSAREN_Controller : ProtocolController
             }
         });
 
-        remoteDevice.onError.AddListener(delegate (string msg) {
+        remoteDevice.onError.AddListener(reconnectListener = delegate (string msg) {
             ShowToast("请靠近飞行器 " + msg);
             NativeHelper helper = GetComponent<NativeHelper>();
             string ssid = helper.GetWifiSSID();
@@ -310,7 +311,7 @@ public class FENLARO_SYSAREN_Controller : ProtocolController
             {
                 Debug.Log("Error 重新连接");
                 remoteDevice.CreateClient();
-                Application.LoadLevel("sadsad");
+                Application.LoadLevel(controlScene);
             }
         });
 
@@ -525,6 +526,24 @@ public class FENLARO_SYSAREN_Controller : ProtocolController
         pocketSphinx.onParticalResult.RemoveListener(OnSphinxParticalResult);
         pocketSphinx.onResult.RemoveListener(OnSphinxResult);
         pocketSphinx.Stop();
+    }
+
+    UnityAction takePhotoListener, connectListener;
+    UnityAction<string> errorListener, reconnectListener;
+    UnityAction<JLMessage> receiveListener;
+    UnityAction<bool> verifyListener;
+
+    void OnDestroy()
+    {
+        if (remoteDevice != null)
+        {
+            remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
+            remoteDevice.onConnect.RemoveListener(connectListener);
+            remoteDevice.onError.RemoveListener(errorListener);
+            remoteDevice.onReceive.RemoveListener(receiveListener);
+            remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
+            remoteDevice.onError.RemoveListener(reconnectListener);
+        }
     }
 
     public void OnNetworkStateChanged()
@@ -872,14 +891,14 @@ public class FENLARO_SYSAREN_Controller : ProtocolController
                     {
                         ShowToast(I18n.Instance.s("SDCardStartRecord"));
                         recording = true;
+                        recodingGroup.SetActive(true);
+                        recodingGroup.GetComponent<RecordGroup>().StartRecord();
+                        StartCoroutine(RecordingCounter());
                     }
                     else
                     {
                         ShowToast("错误: " + msg.args[1]);
                     }
-                    recodingGroup.SetActive(true);
-                    recodingGroup.GetComponent<RecordGroup>().StartRecord();
-                    StartCoroutine(RecordingCounter());
                 });
             }
             else

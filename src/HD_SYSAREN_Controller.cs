@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using System;
 using System.Collections;
@@ -197,7 +198,7 @@ public class HD_SYSAREN_Controller : ProtocolController {
         Debug.Log(DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
 
         remoteDevice.onTakePhoto.AddListener (
-            () => {
+            takePhotoListener = () => {
                 GameObject g = Instantiate(toastPrefab);
                 Toast toast = g.GetComponent<Toast> ();
                 g.GetComponentInChildren<Text>().text = I18n.Instance.s("takephotoSuccess");
@@ -215,7 +216,7 @@ public class HD_SYSAREN_Controller : ProtocolController {
 
 
         remoteDevice.onConnect.AddListener (
-            () => {
+            connectListener = () => {
                 remoteDevice.GetSDCardState(delegate(JLMessage msg){
                 });
                 dataClient.InitSocket ();
@@ -223,13 +224,13 @@ public class HD_SYSAREN_Controller : ProtocolController {
         );
 
         remoteDevice.onError.AddListener(
-            (error)=>{
+            errorListener = (error)=>{
                 Debug.Log("Jie Li client onError: " +error);
             }
         );
 
         remoteDevice.onReceive.AddListener (
-            (msg) => {
+            receiveListener = (msg) => {
                 //sd卡状态
                 if (msg.name.Equals (JLCommon.CMD_SDCARD_STATE)) {
                     if (msg.args [0].Equals (JLCommon.ARGS_SDCARD_ONLINE)) {
@@ -266,7 +267,7 @@ public class HD_SYSAREN_Controller : ProtocolController {
         );
 
 
-        remoteDevice.onVerifyDevcie.AddListener ((isVerified) => {
+        remoteDevice.onVerifyDevcie.AddListener (verifyListener = (isVerified) => {
             Debug.Log("验证回调");
             if (!isVerified) {
                 NotificationCenter.Instance.Post ("RtMessage", "验证失败");
@@ -295,7 +296,7 @@ public class HD_SYSAREN_Controller : ProtocolController {
         });
 
         remoteDevice.onError.AddListener(
-            (msg)=>{
+            reconnectListener = (msg)=>{
                 ShowToast("请靠近飞行器 "+msg);
                 remoteDevice.CreateClient();
             }
@@ -500,6 +501,22 @@ public class HD_SYSAREN_Controller : ProtocolController {
             }
         }
         protocol.FLAG &= (byte)~STOP;
+    }
+
+    UnityAction takePhotoListener, connectListener;
+    UnityAction<string> errorListener, reconnectListener;
+    UnityAction<JLMessage> receiveListener;
+    UnityAction<bool> verifyListener;
+
+    void OnDestroy () {
+        if (remoteDevice != null) {
+            remoteDevice.onTakePhoto.RemoveListener (takePhotoListener);
+            remoteDevice.onConnect.RemoveListener (connectListener);
+            remoteDevice.onError.RemoveListener (errorListener);
+            remoteDevice.onReceive.RemoveListener (receiveListener);
+            remoteDevice.onVerifyDevcie.RemoveListener (verifyListener);
+            remoteDevice.onError.RemoveListener (reconnectListener);
+        }
     }
 
     public void OnNetworkStateChanged ()
@@ -770,12 +787,12 @@ public class HD_SYSAREN_Controller : ProtocolController {
 					if (msg.args [0].Equals (JLCommon.ARGS_START_RECORD_SUCCESS)) {
 						ShowToast (I18n.Instance.s("SDCardStartRecord"));
 						recording = true;
+						recodingGroup.SetActive (true);
+						recodingGroup.GetComponent<RecordGroup> ().StartRecord ();
+						StartCoroutine (RecordingCounter ());
 					} else {
 						ShowToast ("错误: " + msg.args [1]);
 					}
-					recodingGroup.SetActive (true);
-					recodingGroup.GetComponent<RecordGroup> ().StartRecord ();
-					StartCoroutine (RecordingCounter ());
 
 				});
 			} else {
@@ -846,12 +863,12 @@ public class HD_SYSAREN_Controller : ProtocolController {
 					if (msg.args [0].Equals (JLCommon.ARGS_START_RECORD_SUCCESS)) {
 						ShowToast (I18n.Instance.s("SDCardStartRecord"));
 						recording = true;
+						cardRecodingGroup.SetActive (true);
+						cardRecodingGroup.GetComponent<RecordGroup> ().StartRecord ();
+						StartCoroutine (RecordingCounter ());
 					} else {
 						ShowToast ("错误: " + msg.args [1]);
 					}
-					cardRecodingGroup.SetActive (true);
-					cardRecodingGroup.GetComponent<RecordGroup> ().StartRecord ();
-					StartCoroutine (RecordingCounter ());
 				});
 			} else {
 				remoteDevice.SDCardStopRecord (delegate(JLMessage msg) {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 using System.Collections;
 using System;
 using UnityEngine.UI;
@@ -188,7 +189,7 @@ public class JL_SYSAREN_Controller : ProtocolController
 			rtPlayControl.SizeMode = JLCommon.ARGS_RT_STREAM_720P;
 			rtPlayControl.UpdateChanged ();
 		}
-		remoteDevice.onTakePhoto.AddListener (() => {
+		remoteDevice.onTakePhoto.AddListener (takePhotoListener = () => {
 			GameObject go = Instantiate (toastPrefab);
 			Toast toast = go.GetComponent<Toast> ();
 			go.GetComponentInChildren<Text> ().text = I18n.Instance.s ("takephotoSuccess");
@@ -200,16 +201,16 @@ public class JL_SYSAREN_Controller : ProtocolController
 		if(remoteDevice.isConnected){
 			dataClient.InitSocket ();
 		}
-		remoteDevice.onConnect.AddListener (() => {
+		remoteDevice.onConnect.AddListener (connectListener = () => {
 			remoteDevice.GetSDCardState (msg => {
 			});
 			dataClient.InitSocket ();
 		});
-		remoteDevice.onError.AddListener ((error) => {
+		remoteDevice.onError.AddListener (errorListener = (error) => {
 			Debug.Log ("Jie Li client onError: " + error);
 		}); 
 
-		remoteDevice.onReceive.AddListener ((msg) => {
+		remoteDevice.onReceive.AddListener (receiveListener = (msg) => {
 			if (msg.name.Equals (JLCommon.CMD_SDCARD_STATE)) {
 				if (msg.args [0].Equals (JLCommon.ARGS_SDCARD_ONLINE)) {
 					ShowToast (I18n.Instance.s ("SDCardOnline"));
@@ -227,7 +228,7 @@ public class JL_SYSAREN_Controller : ProtocolController
 			}
 		});
 
-		remoteDevice.onVerifyDevcie.AddListener ((isVerified) => {
+		remoteDevice.onVerifyDevcie.AddListener (verifyListener = (isVerified) => {
 			Debug.Log ("验证回调");
 			if (!isVerified) {
 				NotificationCenter.Instance.Post ("RtMessage", "验证失败");
@@ -254,14 +255,14 @@ public class JL_SYSAREN_Controller : ProtocolController
 			}
 		});
 
-		remoteDevice.onError.AddListener ((msg) => {
+		remoteDevice.onError.AddListener (reconnectListener = (msg) => {
 			ShowToast ("请靠近飞行器 " + msg);
 			NativeHelper helper = GetComponent<NativeHelper> ();
 			string ssid = helper.GetWifiSSID ();
 			if (App.isJLWifi (ssid)) {
 				Debug.Log ("Error 重新连接");
 				remoteDevice.CreateClient ();
-				Application.LoadLevel ("sadsad");
+				Application.LoadLevel (controlScene);
 			}
 		});
 
@@ -459,6 +460,24 @@ public class JL_SYSAREN_Controller : ProtocolController
 		pocketSphinx.onParticalResult.RemoveListener (OnSphinxParticalResult);
 		pocketSphinx.onResult.RemoveListener (OnSphinxResult);
 		pocketSphinx.Stop ();
+	}
+
+	UnityAction takePhotoListener, connectListener;
+	UnityAction<string> errorListener, reconnectListener;
+	UnityAction<JLMessage> receiveListener;
+	UnityAction<bool> verifyListener;
+
+	void OnDestroy ()
+	{
+		if (remoteDevice != null)
+		{
+			remoteDevice.onTakePhoto.RemoveListener (takePhotoListener);
+			remoteDevice.onConnect.RemoveListener (connectListener);
+			remoteDevice.onError.RemoveListener (errorListener);
+			remoteDevice.onReceive.RemoveListener (receiveListener);
+			remoteDevice.onVerifyDevcie.RemoveListener (verifyListener);
+			remoteDevice.onError.RemoveListener (reconnectListener);
+		}
 	}
 
 
@@ -759,13 +778,12 @@ public class JL_SYSAREN_Controller : ProtocolController
 					if (msg.args [0].Equals (JLCommon.ARGS_START_RECORD_SUCCESS)) {
 						ShowToast (I18n.Instance.s ("SDCardStartRecord"));
 						recording = true;
+						recodingGroup.SetActive (true);
+						recodingGroup.GetComponent<RecordGroup> ().StartRecord ();
+						StartCoroutine (RecordingCounter ());
 					} else {
 						ShowToast ("错误: " + msg.args [1]);
 					}
-
-					recodingGroup.SetActive (true);
-					recodingGroup.GetComponent<RecordGroup> ().StartRecord ();
-					StartCoroutine (RecordingCounter ());
 				});
 			} else {
 				remoteDevice.SDCardStopRecord (msg => {

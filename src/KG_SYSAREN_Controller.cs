@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using System.Collections;
 using System;
@@ -172,7 +173,7 @@ public class KG_SYSAREN_Controller : ProtocolController {
 			rtPlayControl.SizeMode = JLCommon.ARGS_RT_STREAM_720P;
 			rtPlayControl.UpdateChanged();
 		}
-		this.remoteDevice.onTakePhoto.AddListener(() => {
+		this.remoteDevice.onTakePhoto.AddListener(takePhotoListener = () => {
 			GameObject instance = GameObject.Instantiate(this.toastPrefab);
 			Toast toast = instance.GetComponent<Toast>();
 			instance.GetComponentInChildren<Text>().text = I18n.Instance.s("takephotoSuccess");
@@ -183,16 +184,16 @@ public class KG_SYSAREN_Controller : ProtocolController {
 		if (remoteDevice.isConnected) {
 			this.dataClient.InitSocket();
 		}
-		this.remoteDevice.onConnect.AddListener(() => {
+		this.remoteDevice.onConnect.AddListener(connectListener = () => {
 			this.remoteDevice.GetSDCardState((msg) =>
 			{
 			});
 			this.dataClient.InitSocket();
 		});
-		this.remoteDevice.onError.AddListener((error) => {
+		this.remoteDevice.onError.AddListener(errorListener = (error) => {
 			Debug.Log("Jie Li client onError: " + error);
 		});
-		this.remoteDevice.onReceive.AddListener((msg) => {
+		this.remoteDevice.onReceive.AddListener(receiveListener = (msg) => {
 			if (msg.name.Equals(JLCommon.CMD_SDCARD_STATE)) {
 				if (msg.args[0].Equals(JLCommon.ARGS_SDCARD_ONLINE)) {
 					this.ShowToast(I18n.Instance.s("SDCardOnline"));
@@ -213,7 +214,7 @@ public class KG_SYSAREN_Controller : ProtocolController {
 				}
 			}
 		});
-		this.remoteDevice.onVerifyDevcie.AddListener((isVerified)=>{
+		this.remoteDevice.onVerifyDevcie.AddListener(verifyListener = (isVerified)=>{
 			Debug.Log("验证回调");
 			if(!isVerified){
 				NotificationCenter.Instance.Post("RtMessage", "验证失败");
@@ -239,7 +240,7 @@ public class KG_SYSAREN_Controller : ProtocolController {
 				}
 			}
 		});
-		remoteDevice.onError.AddListener((msg)=>{
+		remoteDevice.onError.AddListener(reconnectListener = (msg)=>{
 			ShowToast("请靠近飞行器 " + msg);
 			NativeHelper helper = GetComponent<NativeHelper>();
 			string wifi = helper.GetWifiSSID();
@@ -247,7 +248,7 @@ public class KG_SYSAREN_Controller : ProtocolController {
 			{
 				Debug.Log("Error 重新连接");
 				remoteDevice.CreateClient();
-				Application.LoadLevel("sadsad");
+				Application.LoadLevel(controlScene);
 			}
 		});
 		NotificationCenter.Instance.RemoveObserver("RtMessage");
@@ -445,6 +446,25 @@ public class KG_SYSAREN_Controller : ProtocolController {
 		pocketSphinx.onResult.RemoveListener(OnSphinxResult);
 		pocketSphinx.Stop();
 	}
+
+	UnityAction takePhotoListener, connectListener;
+	UnityAction<string> errorListener, reconnectListener;
+	UnityAction<JLMessage> receiveListener;
+	UnityAction<bool> verifyListener;
+
+	void OnDestroy()
+	{
+		if (this.remoteDevice != null)
+		{
+			this.remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
+			this.remoteDevice.onConnect.RemoveListener(connectListener);
+			this.remoteDevice.onError.RemoveListener(errorListener);
+			this.remoteDevice.onReceive.RemoveListener(receiveListener);
+			this.remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
+			this.remoteDevice.onError.RemoveListener(reconnectListener);
+		}
+	}
+
 	public void OnNetworkStateChanged()
 	{
 	}
@@ -694,12 +714,12 @@ public class KG_SYSAREN_Controller : ProtocolController {
 					if (msg.args[0].Equals(JLCommon.ARGS_START_RECORD_SUCCESS)) {
 						ShowToast(I18n.Instance.s("SDCardStartRecord"));
 						recording = true;
+						recodingGroup.SetActive(true);
+						recodingGroup.GetComponent<RecordGroup>().StartRecord();
+						StartCoroutine(RecordingCounter());
 					} else {
 						ShowToast("错误: " + msg.args[1]);
 					}
-					recodingGroup.SetActive(true);
-					recodingGroup.GetComponent<RecordGroup>().StartRecord();
-					StartCoroutine(RecordingCounter());
 				});
 			} else {
 				this.remoteDevice.SDCardStopRecord((msg) => {
@@ -750,11 +770,14 @@ public class KG_SYSAREN_Controller : ProtocolController {
 				this.rtPlayControl.StartRTPlay();
 			}
 			this.remoteDevice.StartNoCardRecord();
+			recording = true;
 			ShowToast(I18n.Instance.s("StartRecord"));
 			recodingGroup.SetActive(true);
 			recodingGroup.GetComponent<RecordGroup>().StartRecord();
+			StartCoroutine(RecordingCounter());
 		} else {
 			this.remoteDevice.StopNoCardRecord();
+			recording = false;
 			ShowToast(I18n.Instance.s("StopRecord"));
 			recodingGroup.SetActive(false);
 			recodingGroup.GetComponent<RecordGroup>().StopRecord();

@@ -307,7 +307,7 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
         protocol = SYSAREN_Protocol.Instance;
         Debug.Log("persistentDataPath " + Application.persistentDataPath);
         Debug.Log(System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
-        remoteDevice.onTakePhoto.AddListener(() =>
+        remoteDevice.onTakePhoto.AddListener(takePhotoListener = () =>
         {
             GameObject p = Instantiate(toastPrefab);
             Toast toast = p.GetComponent<Toast>();
@@ -325,7 +325,7 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
             dataClient.InitSocket();
         }
 
-        remoteDevice.onConnect.AddListener(() =>
+        remoteDevice.onConnect.AddListener(connectListener = () =>
         {
             // On every connect, the SD card state is requested before the data socket is opened.
             remoteDevice.GetSDCardState((JLMessage msg) =>
@@ -335,12 +335,12 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
             dataClient.InitSocket();
         });
 
-        remoteDevice.onError.AddListener((error) =>
+        remoteDevice.onError.AddListener(errorListener = (error) =>
         {
             Debug.Log("Jie Li client onError: " + error);
         });
 
-        remoteDevice.onReceive.AddListener((JLMessage msg) =>
+        remoteDevice.onReceive.AddListener(receiveListener = (JLMessage msg) =>
         {
             // SD card messages map args[0] to an online toast, an offline toast, or, for any other
             // value, an error toast.
@@ -376,7 +376,7 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
 
         // A failed verification shows a dialog whose button quits the app; FixedUpdate sends
         // nothing until JLRemoteDevice.isVerified is true.
-        remoteDevice.onVerifyDevcie.AddListener((isVerified) =>
+        remoteDevice.onVerifyDevcie.AddListener(verifyListener = (isVerified) =>
         {
             Debug.Log("验证回调");
             if (!isVerified)
@@ -418,8 +418,8 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
         });
 
         // On a connection error, if App.isJLWifi says the phone is still on the drone's WiFi, the
-        // client is recreated and the named level is loaded.
-        remoteDevice.onError.AddListener((string msg) =>
+        // client is recreated and the current control scene is loaded again.
+        remoteDevice.onError.AddListener(reconnectListener = (string msg) =>
         {
             ShowToast("请靠近飞行器 " + msg);
             NativeHelper nativeHelper = GetComponent<NativeHelper>();
@@ -428,7 +428,7 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
             {
                 Debug.Log("Error 重新连接");
                 remoteDevice.CreateClient();
-                Application.LoadLevel("sadsad");
+                Application.LoadLevel(Application.loadedLevelName);
             }
         });
 
@@ -719,6 +719,24 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
         pocketSphinx.onResult.RemoveListener(OnSphinxResult);
         pocketSphinx.Stop();
         
+    }
+
+    UnityAction takePhotoListener, connectListener;
+    UnityAction<string> errorListener, reconnectListener;
+    UnityAction<JLMessage> receiveListener;
+    UnityAction<bool> verifyListener;
+
+    void OnDestroy()
+    {
+        if (remoteDevice != null)
+        {
+            remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
+            remoteDevice.onConnect.RemoveListener(connectListener);
+            remoteDevice.onError.RemoveListener(errorListener);
+            remoteDevice.onReceive.RemoveListener(receiveListener);
+            remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
+            remoteDevice.onError.RemoveListener(reconnectListener);
+        }
     }
 
     public void OnNetworkStateChanged()
@@ -1223,15 +1241,14 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
                     {
                         ShowToast(I18n.Instance.s("SDCardStartRecord"));
                         recording = true;
+                        recodingGroup.SetActive(true);
+                        recodingGroup.GetComponent<RecordGroup>().StartRecord();
+                        StartCoroutine(RecordingCounter());
                     }
                     else
                     {
                         ShowToast("错误: " + msg.args[1]);
                     }
-
-                    recodingGroup.SetActive(true);
-                    recodingGroup.GetComponent<RecordGroup>().StartRecord();
-                    StartCoroutine(RecordingCounter());
                 });
             }
             else

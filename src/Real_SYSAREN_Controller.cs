@@ -213,7 +213,7 @@ public class Real_SYSAREN_Controller : global::ProtocolController
         protocol = Real_Protocol.Instance;
         Debug.Log("persistentDataPath " + Application.persistentDataPath);
         Debug.Log(DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
-        remoteDevice.onTakePhoto.AddListener(() =>
+        remoteDevice.onTakePhoto.AddListener(takePhotoListener = () =>
         {
             GameObject toast = Instantiate(toastPrefab);
             var toastScript = toast.GetComponent<Toast>();
@@ -226,7 +226,7 @@ public class Real_SYSAREN_Controller : global::ProtocolController
         {
             dataClient.InitSocket();
         }
-        remoteDevice.onConnect.AddListener(() =>
+        remoteDevice.onConnect.AddListener(connectListener = () =>
         {
             remoteDevice.GetSDCardState((msg) =>
             {
@@ -235,12 +235,12 @@ public class Real_SYSAREN_Controller : global::ProtocolController
             dataClient.InitSocket();
         });
 
-        remoteDevice.onError.AddListener((error) =>
+        remoteDevice.onError.AddListener(errorListener = (error) =>
         {
             Debug.Log("Jie Li client onError: " + error);
         });
 
-        remoteDevice.onReceive.AddListener((msg) =>
+        remoteDevice.onReceive.AddListener(receiveListener = (msg) =>
         {
             if (msg.name.Equals(JLCommon.CMD_SDCARD_STATE))
             {
@@ -271,7 +271,7 @@ public class Real_SYSAREN_Controller : global::ProtocolController
             }
         });
 
-        remoteDevice.onVerifyDevcie.AddListener((isVerified) =>
+        remoteDevice.onVerifyDevcie.AddListener(verifyListener = (isVerified) =>
         {
             Debug.Log("验证回调");
             if (isVerified == false)
@@ -309,7 +309,7 @@ public class Real_SYSAREN_Controller : global::ProtocolController
             }
         });
 
-        remoteDevice.onError.AddListener((msg) =>
+        remoteDevice.onError.AddListener(reconnectListener = (msg) =>
         {
             ShowToast("请靠近飞行器 " + msg);
             var nav = GetComponent<NativeHelper>();
@@ -555,6 +555,24 @@ public class Real_SYSAREN_Controller : global::ProtocolController
         pocketSphinx.onParticalResult.RemoveListener(OnSphinxParticalResult);
         pocketSphinx.onResult.RemoveListener(OnSphinxResult);
         pocketSphinx.Stop();
+    }
+
+    UnityAction takePhotoListener, connectListener;
+    UnityAction<string> errorListener, reconnectListener;
+    UnityAction<JLMessage> receiveListener;
+    UnityAction<bool> verifyListener;
+
+    void OnDestroy()
+    {
+        if (remoteDevice != null)
+        {
+            remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
+            remoteDevice.onConnect.RemoveListener(connectListener);
+            remoteDevice.onError.RemoveListener(errorListener);
+            remoteDevice.onReceive.RemoveListener(receiveListener);
+            remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
+            remoteDevice.onError.RemoveListener(reconnectListener);
+        }
     }
 
     public void OnNetworkStateChanged()
@@ -939,14 +957,14 @@ public class Real_SYSAREN_Controller : global::ProtocolController
                     {
                         ShowToast(I18n.Instance.s("SDCardStartRecord"));
                         recording = true;
+                        recodingGroup.SetActive(true);
+                        recodingGroup.GetComponent<RecordGroup>().StartRecord();
+                        StartCoroutine(RecordingCounter());
                     }
                     else
                     {
                         ShowToast("错误: " + msg.args[1]);
                     }
-                    recodingGroup.SetActive(true);
-                    recodingGroup.GetComponent<RecordGroup>().StartRecord();
-                    StartCoroutine(RecordingCounter());
                 });
             }
             else

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class UFO2017_JL_SYSAREN_Controller : ProtocolController
@@ -187,7 +188,7 @@ public class UFO2017_JL_SYSAREN_Controller : ProtocolController
 
         Debug.Log(DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
 
-        remoteDevice.onTakePhoto.AddListener(() => { ShowToast("拍照成功"); });
+        remoteDevice.onTakePhoto.AddListener(takePhotoListener = () => { ShowToast("拍照成功"); });
 
         recodingGroup.SetActive(false);
 
@@ -196,18 +197,18 @@ public class UFO2017_JL_SYSAREN_Controller : ProtocolController
             dataClient.InitSocket();
         }
 
-        remoteDevice.onConnect.AddListener(() =>
+        remoteDevice.onConnect.AddListener(connectListener = () =>
         {
             remoteDevice.GetSDCardState((msg) => { });
             dataClient.InitSocket();
         });
 
-        remoteDevice.onError.AddListener((error) =>
+        remoteDevice.onError.AddListener(errorListener = (error) =>
         {
             Debug.Log("Jie Li client onError: " + error);
         });
 
-        remoteDevice.onReceive.AddListener((msg) =>
+        remoteDevice.onReceive.AddListener(receiveListener = (msg) =>
         {
             if (msg.name.Equals(JLCommon.CMD_SDCARD_STATE))
             {
@@ -239,7 +240,7 @@ public class UFO2017_JL_SYSAREN_Controller : ProtocolController
             }
         });
 
-        remoteDevice.onVerifyDevcie.AddListener((isVerified) =>
+        remoteDevice.onVerifyDevcie.AddListener(verifyListener = (isVerified) =>
         {
             Debug.Log("验证回调");
             if (isVerified == false)
@@ -279,7 +280,7 @@ public class UFO2017_JL_SYSAREN_Controller : ProtocolController
             }
         });
 
-        remoteDevice.onError.AddListener((msg) =>
+        remoteDevice.onError.AddListener(reconnectListener = (msg) =>
         {
             ShowToast("请靠近飞行器 " + msg);
             remoteDevice.CreateClient();
@@ -508,6 +509,24 @@ public class UFO2017_JL_SYSAREN_Controller : ProtocolController
         pocketSphinx.onParticalResult.RemoveListener(OnSphinxParticalResult);
         pocketSphinx.onResult.RemoveListener(OnSphinxResult);
         pocketSphinx.Stop();
+    }
+
+    UnityAction takePhotoListener, connectListener;
+    UnityAction<string> errorListener, reconnectListener;
+    UnityAction<JLMessage> receiveListener;
+    UnityAction<bool> verifyListener;
+
+    void OnDestroy()
+    {
+        if (remoteDevice != null)
+        {
+            remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
+            remoteDevice.onConnect.RemoveListener(connectListener);
+            remoteDevice.onError.RemoveListener(errorListener);
+            remoteDevice.onReceive.RemoveListener(receiveListener);
+            remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
+            remoteDevice.onError.RemoveListener(reconnectListener);
+        }
     }
 
     void Update()
@@ -781,14 +800,13 @@ public class UFO2017_JL_SYSAREN_Controller : ProtocolController
                     {
                         ShowToast(I18n.Instance.s("SDCardStartRecord"));
                         recording = true;
+                        recodingGroup.SetActive(true);
+                        recodingGroup.GetComponent<RecordGroup>().StartRecord();
                     }
                     else
                     {
                         ShowToast("错误: " + msg.args[1]);
                     }
-
-                    recodingGroup.SetActive(true);
-                    recodingGroup.GetComponent<RecordGroup>().StartRecord();
                 });
             }
             else

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using System.Collections;
 using System;
@@ -244,7 +245,7 @@ public class UFO_SYSAREN_Controller : ProtocolController
         }
 
 
-        remoteDevice.onTakePhoto.AddListener(() =>
+        remoteDevice.onTakePhoto.AddListener(takePhotoListener = () =>
         {
             GameObject g = GameObject.Instantiate(toastPrefab);
             Toast toast = g.GetComponent<Toast>();
@@ -261,7 +262,7 @@ public class UFO_SYSAREN_Controller : ProtocolController
 
         }
 
-        remoteDevice.onConnect.AddListener(() =>
+        remoteDevice.onConnect.AddListener(connectListener = () =>
         {
             remoteDevice.GetSDCardState((msg) =>
             {
@@ -270,13 +271,13 @@ public class UFO_SYSAREN_Controller : ProtocolController
             dataClient.InitSocket();
         });
 
-        remoteDevice.onError.AddListener((String error) =>
+        remoteDevice.onError.AddListener(errorListener = (String error) =>
         {
             Debug.Log("Jie Li client onError: " + error);
         });
 
 
-        remoteDevice.onReceive.AddListener((JLMessage msg) =>
+        remoteDevice.onReceive.AddListener(receiveListener = (JLMessage msg) =>
         {
             if (msg.name.Equals(JLCommon.CMD_SDCARD_STATE))
             {
@@ -311,7 +312,7 @@ public class UFO_SYSAREN_Controller : ProtocolController
             }
         });
 
-        remoteDevice.onVerifyDevcie.AddListener((bool isVerified) =>
+        remoteDevice.onVerifyDevcie.AddListener(verifyListener = (bool isVerified) =>
         {
             Debug.Log("验证回调");
             if (!isVerified)
@@ -351,7 +352,7 @@ public class UFO_SYSAREN_Controller : ProtocolController
             }
         });
 
-        remoteDevice.onError.AddListener((string msg) =>
+        remoteDevice.onError.AddListener(reconnectListener = (string msg) =>
         {
             ShowToast("请靠近飞行器 " + msg);
 
@@ -363,7 +364,7 @@ public class UFO_SYSAREN_Controller : ProtocolController
             {
                 Debug.Log("Error 重新连接");
                 remoteDevice.CreateClient();
-                Application.LoadLevel("sadsad");
+                Application.LoadLevel(controlScene);
             }
         });
 
@@ -642,6 +643,24 @@ public class UFO_SYSAREN_Controller : ProtocolController
         pocketSphinx.onResult.RemoveListener(OnSphinxResult);
         pocketSphinx.Stop();
 
+    }
+
+    UnityAction takePhotoListener, connectListener;
+    UnityAction<string> errorListener, reconnectListener;
+    UnityAction<JLMessage> receiveListener;
+    UnityAction<bool> verifyListener;
+
+    void OnDestroy()
+    {
+        if (remoteDevice != null)
+        {
+            remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
+            remoteDevice.onConnect.RemoveListener(connectListener);
+            remoteDevice.onError.RemoveListener(errorListener);
+            remoteDevice.onReceive.RemoveListener(receiveListener);
+            remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
+            remoteDevice.onError.RemoveListener(reconnectListener);
+        }
     }
 
     //关闭飞机电源不会从RuntimeException返回，会进这个回调
@@ -1011,14 +1030,14 @@ public class UFO_SYSAREN_Controller : ProtocolController
                     {
                         ShowToast(I18n.Instance.s("SDCardStartRecord"));
                         recording = true;
+                        recodingGroup.SetActive(true);
+                        recodingGroup.GetComponent<RecordGroup>().StartRecord();
+                        StartCoroutine(RecordingCounter());
                     }
                     else
                     {
                         ShowToast("错误: " + msg.args[1]);
                     }
-                    recodingGroup.SetActive(true);
-                    recodingGroup.GetComponent<RecordGroup>().StartRecord();
-                    StartCoroutine(RecordingCounter());
                 }));
             }
             else

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
@@ -212,7 +213,7 @@ public class WS_SYSAREN_Controller : ProtocolController
         Debug.Log(DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
 
 
-        remoteDevice.onTakePhoto.AddListener(delegate ()
+        remoteDevice.onTakePhoto.AddListener(takePhotoListener = delegate ()
         {
             ShowToast("拍照成功");
         });
@@ -224,7 +225,7 @@ public class WS_SYSAREN_Controller : ProtocolController
             dataClient.InitSocket();
         }
 
-        remoteDevice.onConnect.AddListener(delegate ()
+        remoteDevice.onConnect.AddListener(connectListener = delegate ()
         {
             remoteDevice.GetSDCardState((JLMessage msg) =>
             {
@@ -233,12 +234,12 @@ public class WS_SYSAREN_Controller : ProtocolController
             dataClient.InitSocket();
         });
 
-        remoteDevice.onError.AddListener(delegate (string error)
+        remoteDevice.onError.AddListener(errorListener = delegate (string error)
         {
             Debug.Log("Jie Li client onError: " + error);
         });
 
-        remoteDevice.onReceive.AddListener(delegate (JLMessage msg)
+        remoteDevice.onReceive.AddListener(receiveListener = delegate (JLMessage msg)
         {
             if (msg.name.Equals(JLCommon.CMD_SDCARD_STATE))
             {
@@ -289,7 +290,7 @@ public class WS_SYSAREN_Controller : ProtocolController
 
         });
 
-        remoteDevice.onVerifyDevcie.AddListener(delegate (bool isVerified)
+        remoteDevice.onVerifyDevcie.AddListener(verifyListener = delegate (bool isVerified)
         {
             Debug.Log("验证回调");
             if (!isVerified)
@@ -327,7 +328,7 @@ public class WS_SYSAREN_Controller : ProtocolController
             }
         });
 
-        remoteDevice.onError.AddListener(delegate (string msg)
+        remoteDevice.onError.AddListener(reconnectListener = delegate (string msg)
         {
             ShowToast("请靠近飞行器 " + msg);
             remoteDevice.CreateClient();
@@ -611,6 +612,24 @@ public class WS_SYSAREN_Controller : ProtocolController
         pocketSphinx.Stop();
     }
 
+    UnityAction takePhotoListener, connectListener;
+    UnityAction<string> errorListener, reconnectListener;
+    UnityAction<JLMessage> receiveListener;
+    UnityAction<bool> verifyListener;
+
+    void OnDestroy()
+    {
+        if (remoteDevice != null)
+        {
+            remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
+            remoteDevice.onConnect.RemoveListener(connectListener);
+            remoteDevice.onError.RemoveListener(errorListener);
+            remoteDevice.onReceive.RemoveListener(receiveListener);
+            remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
+            remoteDevice.onError.RemoveListener(reconnectListener);
+        }
+    }
+
     // Update is called once per frame
     void Update()
     {
@@ -853,13 +872,13 @@ public class WS_SYSAREN_Controller : ProtocolController
                     {
                         ShowToast(I18n.Instance.s("SDCardStartRecord"));
                         recording = true;
+                        recodingGroup.SetActive(true);
+                        recodingGroup.GetComponent<RecordGroup>().StartRecord();
                     }
                     else
                     {
                         ShowToast("错误: " + msg.args[1]);
                     }
-                    recodingGroup.SetActive(true);
-                    recodingGroup.GetComponent<RecordGroup>().StartRecord();
                 });
             }
             else

@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using System;
 
@@ -185,7 +186,7 @@ public class WelvaRel_SYSAREN_Controller : ProtocolController
         Debug.Log("persistentDataPath " + Application.persistentDataPath);
         Debug.Log(System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
 
-        remoteDevice.onTakePhoto.AddListener(delegate {
+        remoteDevice.onTakePhoto.AddListener(takePhotoListener = delegate {
             GameObject toast = GameObject.Instantiate(toastPrefab);
             Toast t = toast.GetComponent<Toast>();
             toast.GetComponentInChildren<Text>().text = I18n.Instance.s("takephotoSuccess");
@@ -199,16 +200,16 @@ public class WelvaRel_SYSAREN_Controller : ProtocolController
         {
             dataClient.InitSocket();
         }
-        remoteDevice.onConnect.AddListener(delegate {
+        remoteDevice.onConnect.AddListener(connectListener = delegate {
             remoteDevice.GetSDCardState((msg) => {
             });
             dataClient.InitSocket();
         });
-        remoteDevice.onError.AddListener(delegate (string error) {
+        remoteDevice.onError.AddListener(errorListener = delegate (string error) {
             Debug.Log("Jie Li client onError: " + error);
         });
 
-        remoteDevice.onReceive.AddListener(delegate (JLMessage msg) {
+        remoteDevice.onReceive.AddListener(receiveListener = delegate (JLMessage msg) {
             if (msg.name.Equals(JLCommon.CMD_SDCARD_STATE))
             {
                 if (msg.args[0].Equals(JLCommon.ARGS_SDCARD_ONLINE))
@@ -242,7 +243,7 @@ public class WelvaRel_SYSAREN_Controller : ProtocolController
             }
         });
 
-        remoteDevice.onVerifyDevcie.AddListener(delegate (bool isVerified) {
+        remoteDevice.onVerifyDevcie.AddListener(verifyListener = delegate (bool isVerified) {
             Debug.Log("验证回调");
             if (!isVerified)
             {
@@ -280,7 +281,7 @@ public class WelvaRel_SYSAREN_Controller : ProtocolController
                 }
             }
         });
-        remoteDevice.onError.AddListener(delegate (string msg) {
+        remoteDevice.onError.AddListener(reconnectListener = delegate (string msg) {
             ShowToast("请靠近飞行器 " + msg);
 
             NativeHelper helper = GetComponent<NativeHelper>();
@@ -290,7 +291,7 @@ public class WelvaRel_SYSAREN_Controller : ProtocolController
                 Debug.Log("Error 重新连接");
                 remoteDevice.CreateClient();
 
-                Application.LoadLevel("sadsad");
+                Application.LoadLevel(Application.loadedLevelName);
             }
         });
 
@@ -526,6 +527,24 @@ public class WelvaRel_SYSAREN_Controller : ProtocolController
         pocketSphinx.onParticalResult.RemoveListener(OnSphinxParticalResult);
         pocketSphinx.onResult.RemoveListener(OnSphinxResult);
         pocketSphinx.Stop();
+    }
+
+    UnityAction takePhotoListener, connectListener;
+    UnityAction<string> errorListener, reconnectListener;
+    UnityAction<JLMessage> receiveListener;
+    UnityAction<bool> verifyListener;
+
+    void OnDestroy()
+    {
+        if (remoteDevice != null)
+        {
+            remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
+            remoteDevice.onConnect.RemoveListener(connectListener);
+            remoteDevice.onError.RemoveListener(errorListener);
+            remoteDevice.onReceive.RemoveListener(receiveListener);
+            remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
+            remoteDevice.onError.RemoveListener(reconnectListener);
+        }
     }
 
     public void OnNetworkStateChanged()
@@ -895,15 +914,14 @@ public class WelvaRel_SYSAREN_Controller : ProtocolController
                     {
                         ShowToast(I18n.Instance.s("SDCardStartRecord"));
                         recording = true;
+                        recodingGroup.SetActive(true);
+                        recodingGroup.GetComponent<RecordGroup>().StartRecord();
+                        StartCoroutine(RecordingCounter());
                     }
                     else
                     {
                         ShowToast("错误: " + msg.args[1]);
                     }
-
-                    recodingGroup.SetActive(true);
-                    recodingGroup.GetComponent<RecordGroup>().StartRecord();
-                    StartCoroutine(RecordingCounter());
 
                 });
             }

@@ -11,6 +11,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using System;
 using System.Linq;
@@ -299,7 +300,7 @@ public class ZendetecJL_SYSAREN_Controller : ProtocolController
         Debug.Log("persistentDataPath " + Application.persistentDataPath);
         Debug.Log(DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
 
-        remoteDevice.onTakePhoto.AddListener(() =>
+        remoteDevice.onTakePhoto.AddListener(takePhotoListener = () =>
         {
             ShowToast("拍照成功");
         });
@@ -313,7 +314,7 @@ public class ZendetecJL_SYSAREN_Controller : ProtocolController
         {
             dataClient.InitSocket();
         }
-        remoteDevice.onConnect.AddListener(() =>
+        remoteDevice.onConnect.AddListener(connectListener = () =>
         {
             remoteDevice.GetSDCardState(msg =>
             {
@@ -321,7 +322,7 @@ public class ZendetecJL_SYSAREN_Controller : ProtocolController
             dataClient.InitSocket();
         });
 
-        remoteDevice.onError.AddListener(error =>
+        remoteDevice.onError.AddListener(errorListener = error =>
         {
             Debug.Log("Jie Li client onError: " + error);
         });
@@ -329,7 +330,7 @@ public class ZendetecJL_SYSAREN_Controller : ProtocolController
         // SD card state messages produce a toast. If the card goes offline or reports an error
         // during a recording, OnRecordClick toggles recording off. A connection reply saying the
         // device is taken shows a single dialog, and any button on it quits the app.
-        remoteDevice.onReceive.AddListener((msg) =>
+        remoteDevice.onReceive.AddListener(receiveListener = (msg) =>
         {
             if (msg.name.Equals(JLCommon.CMD_SDCARD_STATE))
             {
@@ -373,7 +374,7 @@ public class ZendetecJL_SYSAREN_Controller : ProtocolController
 
         // A failed verification shows a dialog that quits on any button. Independently,
         // FixedUpdate sends nothing until JLRemoteDevice.isVerified is true.
-        remoteDevice.onVerifyDevcie.AddListener(isVerified =>
+        remoteDevice.onVerifyDevcie.AddListener(verifyListener = isVerified =>
         {
             Debug.Log("验证回调");
             if (!isVerified)
@@ -418,7 +419,7 @@ public class ZendetecJL_SYSAREN_Controller : ProtocolController
         // This is a second onError listener, and both listeners run. If the phone is still on the
         // drone's Wi-Fi according to App.isJLWifi, the client is recreated and the live stream
         // restarted. Otherwise only the toast appears.
-        remoteDevice.onError.AddListener((msg) =>
+        remoteDevice.onError.AddListener(reconnectListener = (msg) =>
         {
             ShowToast("请靠近飞行器 " + msg);
             NativeHelper helper = GetComponent<NativeHelper>();
@@ -699,6 +700,24 @@ public class ZendetecJL_SYSAREN_Controller : ProtocolController
         if (recording)
         {
             OnRecordClick(recordButton);
+        }
+    }
+
+    UnityAction takePhotoListener, connectListener;
+    UnityAction<string> errorListener, reconnectListener;
+    UnityAction<JLMessage> receiveListener;
+    UnityAction<bool> verifyListener;
+
+    void OnDestroy()
+    {
+        if (remoteDevice != null)
+        {
+            remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
+            remoteDevice.onConnect.RemoveListener(connectListener);
+            remoteDevice.onError.RemoveListener(errorListener);
+            remoteDevice.onReceive.RemoveListener(receiveListener);
+            remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
+            remoteDevice.onError.RemoveListener(reconnectListener);
         }
     }
 
@@ -1032,14 +1051,14 @@ public class ZendetecJL_SYSAREN_Controller : ProtocolController
                     {
                         ShowToast(I18n.Instance.s("SDCardStartRecord"));
                         recording = true;
+                        recodingGroup.SetActive(true);
+                        recodingGroup.GetComponent<RecordGroup>().StartRecord();
+                        StartCoroutine(RecordingCounter());
                     }
                     else
                     {
                         ShowToast("错误: " + msg.args[1]);
                     }
-                    recodingGroup.SetActive(true);
-                    recodingGroup.GetComponent<RecordGroup>().StartRecord();
-                    StartCoroutine(RecordingCounter());
                 });
             }
             else

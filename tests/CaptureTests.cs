@@ -97,15 +97,31 @@ public class CaptureTests
 		Assert.Equal (2, Files (player.Settings.CardFolder, "*.AVI").Length);
 	}
 
+	// The camera has been switched to photo mode on the drone, so it refuses to record.
 	[Theory]
-	[InlineData ("VALLATROControl")]
-	[InlineData ("HDControl")]
-	public void RecordingOnThePhoneStopsWhenTheAppGoesToTheBackground (string scene)
+	[InlineData ("CAMControl")]
+	[InlineData ("F360Control")]
+	public void ACardRecordingTheCameraRefusesShowsNoCounter (string scene)
+	{
+		Player player = Fly (scene);
+		Camera.deviceMode = "1";
+		player.Do ("press recordButton", "wait 0.3");
+		Assert.Contains ("command 0014 1", Camera.log);
+		Assert.False (Camera.cardRecording);
+		Assert.False (player.Shown ("recodingGroup"));
+	}
+
+	[Theory]
+	[InlineData ("VALLATROControl", "wait 0")]
+	[InlineData ("HDControl", "wait 0")]
+	[InlineData ("BYControl", "press connectButton")]
+	public void RecordingOnThePhoneStopsWhenTheAppGoesToTheBackground (string scene, string connect)
 	{
 		Player player = Fly (scene, "offline");
-		player.Do ("press recordButton", "wait 0.3");
+		player.Do (connect, "wait 0.5", "press recordButton", "wait 2.2");
 		Assert.True (Camera.isRecording ());
 		Assert.True (player.Shown ("recodingGroup"));
+		Assert.NotEqual ("00:00", player.Text ("recodingGroup/text"));
 		Assert.Single (Files (Path.Combine (player.Settings.Storage, "Drone", "DroneRecord"), "REC_*.avi"));
 		player.Do ("focus off");
 		Assert.False (Camera.isRecording ());

@@ -35,6 +35,31 @@ public class ControlTests
 		player.Do ("call OnBack", "wait 0.2", "press playButton", enter, "wait 0.6");
 		Assert.Single (Engine.LiveObjects (), o => o.GetComponent<JLRemoteDevice> () != null);
 		Assert.Equal (0x66, player.Sent () [0]);
+		// The link breaks and comes back: only the screen that is up answers it.
+		player.Do ("callback JLDevice(Clone) OnError lost", "wait 0.8");
+		settings.Drone.Clear ();
+		player.Wait (0.6);
+		Assert.InRange (settings.Drone.Frames.Count, 1, 25);
+	}
+
+	// A lost link while the phone is still on the drone's Wi-Fi reconnects and loads the screen
+	// again; a screen loaded before it no longer answers.
+	[Theory]
+	[InlineData ("VALLATROControl")]
+	[InlineData ("KGControl")]
+	public void ALostLinkLoadsTheScreenAgain (string scene)
+	{
+		Settings settings = Phone.Settings ();
+		settings.DroneAddress = "127.0.0.4";
+		Player player = Phone.Start (scene, settings);
+		player.Do ("wait 0.6", "load " + scene, "wait 0.6");
+		GameObject screen = player.Find ("MainController");
+		player.Do ("callback JLDevice(Clone) OnError lost", "wait 0.8");
+		Assert.Equal (scene, player.Scene);
+		Assert.NotSame (screen, player.Find ("MainController"));
+		settings.Drone.Clear ();
+		player.Wait (0.6);
+		Assert.InRange (settings.Drone.Frames.Count, 1, 25);
 	}
 
 	[Theory]

@@ -28,6 +28,15 @@ public class FamilyTests
 	}
 
 	[Fact]
+	public void F360LandsAgainAfterATakeOff ()
+	{
+		Player player = Fly ("F360Control", "press landButton");
+		Assert.Equal (0x02, player.Sent () [FLAG]);
+		player.Do ("wait 1", "press takeOffButton", "wait 1.2", "press landButton");
+		Assert.Equal (0x02, player.Sent () [FLAG]);
+	}
+
+	[Fact]
 	public void ZendetecHeadlessSetsItsBitUntilPressedAgain ()
 	{
 		Player player = Fly ("ZendetecControl", "press moreButton", "press noHeadButton");

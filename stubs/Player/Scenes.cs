@@ -14,6 +14,8 @@ public static class Scenes
 	};
 
 	static Settings settings;
+	// The scene that the table is building.
+	static string building;
 
 	/// <summary>The table, for the settings of a run (its Menu names the brand whose main menu
 	/// VALLATROMainScene holds; the Realtek camera's address goes into its device).</summary>
@@ -62,7 +64,10 @@ public static class Scenes
 			table [help] = Help;
 		}
 		table ["NotRightWifiScene"] = Common;
-		return name => table.TryGetValue (name, out Action build) ? build : null;
+		return name => {
+			building = name;
+			return table.TryGetValue (name, out Action build) ? build : null;
+		};
 	}
 
 	/// <summary>What every scene holds: the Canvas, the NativeHelper object that the devices look
@@ -249,7 +254,8 @@ public static class Scenes
 		"bottomButton", "OnBottomButonTouch", "fullReturnButton", "OnFullReturnButtonClick",
 	};
 
-	/// <summary>A flight-control screen: its controller, the JieLi and Realtek prefabs, the sticks,
+	/// <summary>A flight-control screen: its controller (with its scene's name in controlScene, as a
+	/// scene sets it), the JieLi and Realtek prefabs, the sticks,
 	/// trims and buttons, and the device's own NativeHelper object.</summary>
 	static void Control (Type screen, Type protocol, params Type[] more)
 	{
@@ -259,6 +265,7 @@ public static class Scenes
 		GameObject main = Stage.MainController (types.ToArray ());
 		var controller = (Component)Engine.Components (main) [1];
 		if (Stage.Field<string> (controller, "realtekWifiName") == "") Stage.Set (controller, "realtekWifiName", "ipcam");
+		if (controller.GetType ().GetField ("controlScene") != null) Stage.Set (controller, "controlScene", building);
 		Stage.Buttons (main, controller, controlButtons);
 		Furnish (main, controller);
 		GameObject touchArea = Stage.Child (main, "touchArea", typeof (TouchHelper));
