@@ -897,11 +897,14 @@ public class CAMJL_SYSAREN_Controller : ProtocolController
 				rtPlayControl.StartRTPlay (); // 如果当前界面流是关闭的，打开视频流
 			}
 			remoteDevice.StartNoCardRecord ();
+			recording = true;
 			ShowToast (I18n.Instance.s ("StartRecord"));
 			recodingGroup.SetActive (true);
 			recodingGroup.GetComponent<RecordGroup> ().StartRecord ();	
+			StartCoroutine (RecordingCounter ());
 		} else {
 			remoteDevice.StopNoCardRecord ();
+			recording = false;
 			ShowToast (I18n.Instance.s ("StopRecord"));
 			recodingGroup.SetActive (false);
 			recodingGroup.GetComponent<RecordGroup> ().StopRecord ();

@@ -966,13 +966,16 @@ public class FENLARO_SYSAREN_Controller : ProtocolController
                 rtPlayControl.StartRTPlay();
             }
             remoteDevice.StartNoCardRecord();
+            recording = true;
             ShowToast(I18n.Instance.s("StartRecord"));
             recodingGroup.SetActive(true);
             recodingGroup.GetComponent<RecordGroup>().StartRecord();
+            StartCoroutine(RecordingCounter());
         }
         else
         {
             remoteDevice.StopNoCardRecord();
+            recording = false;
             ShowToast(I18n.Instance.s("StopRecord"));
             recodingGroup.SetActive(false);
             recodingGroup.GetComponent<RecordGroup>().StopRecord();

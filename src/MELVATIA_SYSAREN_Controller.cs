@@ -937,7 +937,7 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
 
         // While a flip is armed, the TURN_OUT bit is held. The first right-stick axis past ±0.75,
         // with horizontal checked first, forces AIL or ELE to 0 or 255, disarms the flip and
-        // starts StartTurnOut.
+        // starts StartTurnOut, which clears the bit 0.3 s later.
         if (readyToTurnOut)
         {
             if (rightJoystick.Horizontal() >= 0.75f)
@@ -969,7 +969,7 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
                 StartCoroutine(StartTurnOut());
             }
         }
-        else
+        else if (!beingTurnOut)
         {
             protocol.FLAG &= (byte)~TURN_OUT;
         }

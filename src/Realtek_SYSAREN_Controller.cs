@@ -36,7 +36,6 @@ public class Realtek_SYSAREN_Controller : ProtocolController
     public Text usedTimeText;
     private int usedSendCount = 0;
 
-    private float startTime;
     private float endTime;
 
     private SYSAREN_Protocol protocol;
@@ -84,7 +83,7 @@ public class Realtek_SYSAREN_Controller : ProtocolController
                 Debug.Log("发送数据");
 
                 usedSendCount++;
-                startTime = Time.timeSinceLevelLoad;
+                float startTime = Time.timeSinceLevelLoad;
 
                 remoteDevice.Post("/cgi-bin/ufoCtrl.cgi", json, delegate (string error, string msg) {
                     if (!string.IsNullOrEmpty(error))

@@ -874,6 +874,7 @@ public class UFO2017_JL_SYSAREN_Controller : ProtocolController
             }
 
             remoteDevice.StartNoCardRecord();
+            recording = true;
 
             ShowToast(I18n.Instance.s("StartRecord"));
 
@@ -883,6 +884,7 @@ public class UFO2017_JL_SYSAREN_Controller : ProtocolController
         else
         {
             remoteDevice.StopNoCardRecord();
+            recording = false;
 
             ShowToast(I18n.Instance.s("StopRecord"));
 

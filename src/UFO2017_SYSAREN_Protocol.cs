@@ -80,6 +80,8 @@ public class UFO2017_SYSAREN_Protocol : MonoBehaviour
 	{
 		string text = string.Empty;
 		byte[] array = data;
+		// Reading data turns the header over; a printout leaves it as the next packet needs it.
+		changeHead = !changeHead;
 		foreach (byte b in array)
 		{
 			text = text + " " + b;

@@ -1118,14 +1118,17 @@ public class UFO_SYSAREN_Controller : ProtocolController
                 }
 
                 remoteDevice.StartNoCardRecord();
+                recording = true;
                 ShowToast(I18n.Instance.s("StartRecord"));
                 recodingGroup.SetActive(true);
                 recodingGroup.GetComponent<RecordGroup>().StartRecord();
+                StartCoroutine(RecordingCounter());
             }
             else
             {
 
                 remoteDevice.StopNoCardRecord();
+                recording = false;
                 ShowToast(I18n.Instance.s("StopRecord"));
 
                 recodingGroup.SetActive(false);

@@ -946,6 +946,7 @@ public class WS_SYSAREN_Controller : ProtocolController
             }
 
             remoteDevice.StartNoCardRecord();
+            recording = true;
 
             ShowToast(I18n.Instance.s("StartRecord"));
             recodingGroup.SetActive(true);
@@ -954,6 +955,7 @@ public class WS_SYSAREN_Controller : ProtocolController
         else
         {
             remoteDevice.StopNoCardRecord();
+            recording = false;
 
             ShowToast(I18n.Instance.s("StopRecord"));
             recodingGroup.SetActive(false);
@@ -1036,10 +1038,7 @@ public class WS_SYSAREN_Controller : ProtocolController
 
     public override void OnGyroscopeButtonClick(Button button)
     {
-        if (!EnableGyroscope)
-        {
-            EnableGyroscope = true;
-        }
+        EnableGyroscope = !EnableGyroscope;
     }
 
     public override void OnSpeedButtonClick(Button button)

@@ -543,6 +543,8 @@ public class ZendetecJL_SYSAREN_Controller : ProtocolController
             littleDrone.gameObject.SetActive(false);
         }
 
+        SetupPocketSphinx();
+
         // If the device is already recording, the overlay, the timer (seeded from the device's
         // recording time) and the recording flag are restored, so OnDisable can still stop the
         // recording.
@@ -718,6 +720,11 @@ public class ZendetecJL_SYSAREN_Controller : ProtocolController
             remoteDevice.onReceive.RemoveListener(receiveListener);
             remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
             remoteDevice.onError.RemoveListener(reconnectListener);
+        }
+        if (pocketSphinx != null)
+        {
+            pocketSphinx.onParticalResult.RemoveListener(OnSphinxParticalResult);
+            pocketSphinx.onResult.RemoveListener(OnSphinxResult);
         }
     }
 
@@ -1129,13 +1136,16 @@ public class ZendetecJL_SYSAREN_Controller : ProtocolController
                     rtPlayControl.StartRTPlay();
                 }
                 remoteDevice.StartNoCardRecord();
+                recording = true;
                 ShowToast(I18n.Instance.s("StartRecord"));
                 recodingGroup.SetActive(true);
                 recodingGroup.GetComponent<RecordGroup>().StartRecord();
+                StartCoroutine(RecordingCounter());
             }
             else
             {
                 remoteDevice.StopNoCardRecord();
+                recording = false;
                 ShowToast(I18n.Instance.s("StopRecord"));
                 recodingGroup.SetActive(false);
                 recodingGroup.GetComponent<RecordGroup>().StopRecord();

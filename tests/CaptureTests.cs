@@ -97,10 +97,23 @@ public class CaptureTests
 		Assert.Equal (2, Files (player.Settings.CardFolder, "*.AVI").Length);
 	}
 
+	[Theory]
+	[InlineData ("WSControl")]
+	[InlineData ("UFO2017Control")]
+	public void RecordingOnThePhoneStopsWhenTheScreenCloses (string scene)
+	{
+		Player player = Fly (scene, "offline");
+		player.Do ("press connectButton", "wait 0.5", "press recordButton", "wait 0.3");
+		Assert.True (Camera.isRecording ());
+		player.Do ("load VALLATROMainScene", "wait 0.2");
+		Assert.False (Camera.isRecording ());
+	}
+
 	// The camera has been switched to photo mode on the drone, so it refuses to record.
 	[Theory]
 	[InlineData ("CAMControl")]
 	[InlineData ("F360Control")]
+	[InlineData ("RealControl")]
 	public void ACardRecordingTheCameraRefusesShowsNoCounter (string scene)
 	{
 		Player player = Fly (scene);

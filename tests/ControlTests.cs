@@ -47,6 +47,9 @@ public class ControlTests
 	[Theory]
 	[InlineData ("VALLATROControl")]
 	[InlineData ("KGControl")]
+	[InlineData ("XAControl")]
+	[InlineData ("FENLAROControl")]
+	[InlineData ("DHUFOControl")]
 	public void ALostLinkLoadsTheScreenAgain (string scene)
 	{
 		Settings settings = Phone.Settings ();

@@ -93,6 +93,14 @@ public class FamilyTests
 	}
 
 	[Fact]
+	public void XaFlipHoldsItsBitWhileTheStickFlips ()
+	{
+		Player player = Fly ("XAControl", "press turnOutButton", "touch rightJoystick 0 1");
+		Assert.Equal (0x40, player.Sent (0.1) [FLAG] & 0x40);
+		Assert.Equal (0, player.Sent (0.4) [FLAG] & 0x40);
+	}
+
+	[Fact]
 	public void WsStopIsTheTopBit ()
 	{
 		Player player = Fly ("WSControl", "press connectButton", "wait 0.5", "press staticHeightButton", "press stopButton");
