@@ -105,7 +105,7 @@ public class AREMainController : MonoBehaviour {
 		if ((Application.platform == RuntimePlatform.Android) )
 		{  
 			if (Input.GetKeyDown (KeyCode.Escape)) {
-				Application.Quit ();
+				Quit ();
 			}
 		}  
 	}

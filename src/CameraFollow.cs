@@ -47,7 +47,7 @@ public class CameraFollow : MonoBehaviour {
 			offsetX = screenPos.x - 0.6f;
 
 		} else if (screenPos.x < 0.4f) {
-			offsetX = screenPos.y - 0.4f;
+			offsetX = screenPos.x - 0.4f;
 		}
 
 		Vector3 v3Center = new Vector3 (screenPos.x, 0.5f+offsetY, screenPos.z);

@@ -262,7 +262,6 @@ public class HDListContainerController : MonoBehaviour
         if (string.IsNullOrEmpty(www.error))
         {
            
-            Texture2D texture = new Texture2D(1, 1);
             rawImage.texture = www.textureNonReadable;
         }
         else
@@ -569,6 +568,7 @@ public class HDListContainerController : MonoBehaviour
 						nativeHelper.ExportVideo(videoPath);
 						ijkPlayer.videoPath = videoPath;
 						ijkPlayer.VideoLoad();
+						ijkPlayer.onReady.RemoveListener(OnVideoReady);
 						ijkPlayer.onReady.AddListener(OnVideoReady);
 					}
 				}

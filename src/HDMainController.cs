@@ -94,7 +94,7 @@ public class HDMainController : MonoBehaviour
 		#if UNITY_ANDROID
 		if (Application.platform == RuntimePlatform.Android) {
 			if (Input.GetKeyDown (KeyCode.Escape)) {
-				Application.Quit ();
+				Quit ();
 			}
 		}
 		#endif

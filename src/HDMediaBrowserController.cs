@@ -173,8 +173,8 @@ public class HDMediaBrowserController : MonoBehaviour
         while (minVec.x > 0f)
         {
             used += Time.deltaTime;
-            minVec.x = Mathf.Lerp(minValue, 0, 1);
-            maxVec.x = Mathf.Lerp(maxValue, 0, 1);
+            minVec.x = Mathf.Lerp(minValue, 0, used / duration);
+            maxVec.x = Mathf.Lerp(maxValue, 0, used / duration);
             Debug.Log("minx " + minVec.x);
             rt.offsetMax = maxVec;
             rt.offsetMin = minVec;
@@ -206,8 +206,8 @@ public class HDMediaBrowserController : MonoBehaviour
         while (minVec.x < 1280f)
         {
             used += Time.deltaTime;
-            minVec.x = Mathf.Lerp(minValue, 1280f, 1);
-            maxVec.x = Mathf.Lerp(maxValue, 1280f, 1);
+            minVec.x = Mathf.Lerp(minValue, 1280f, used / duration);
+            maxVec.x = Mathf.Lerp(maxValue, 1280f, used / duration);
             Debug.Log("minx " + minVec.x);
             rt.offsetMax = maxVec;
             rt.offsetMin = minVec;

@@ -188,7 +188,6 @@ public class ListContainerController : MonoBehaviour {
         WWW www = new WWW("file://" + filePath);
         yield return www;
         if (string.IsNullOrEmpty(www.error)) {
-            Texture2D texture = new Texture2D(1, 1);
             rawImage.texture = www.textureNonReadable;
         } else {
             Debug.LogError("ShowImage error: " + www.error);
@@ -421,6 +420,7 @@ public class ListContainerController : MonoBehaviour {
                     helper.ExportVideo(videoPath);
                     ijkPlayer.videoPath = videoPath;
                     ijkPlayer.VideoLoad();
+                    ijkPlayer.onReady.RemoveListener(OnVideoReady);
                     ijkPlayer.onReady.AddListener(OnVideoReady);
                 }
             }

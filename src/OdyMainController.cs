@@ -145,7 +145,7 @@ public class OdyMainController : MonoBehaviour {
         // quits the app.
         if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape))
         {
-            Application.Quit();
+            Quit();
         }
     }
 

@@ -140,7 +140,7 @@ public class RadioMainController : MonoBehaviour {
     {
         if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape))
         {
-            Application.Quit();
+            Quit();
         }
     }
 

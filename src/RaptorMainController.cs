@@ -139,7 +139,7 @@ public class RaptorMainController: MonoBehaviour {
         // The Android back button arrives as KeyCode.Escape and exits the app from the menu.
         if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape))
         {
-            Application.Quit();
+            Quit();
         }
     }
 

@@ -130,7 +130,7 @@ public class VALLATROMainController : MonoBehaviour
 		if (Application.platform == RuntimePlatform.Android) { 
 			if (Input.GetKeyDown (KeyCode.Escape)) {
 				// 如果用户按下了返回键
-				Application.Quit();
+				Quit();
 			}    
 		}
 	}

@@ -135,7 +135,7 @@ public class WelvaRelMainController : MonoBehaviour
         {
             if (Input.GetKeyDown(KeyCode.Escape))
             {
-                Application.Quit();
+                Quit();
             }
         }
     }

@@ -197,7 +197,6 @@ public class WoolListContainerController : MonoBehaviour {
 		
 		yield return www;
 		if (string.IsNullOrEmpty(www.error)) {
-			Texture2D t = new Texture2D(1, 1);
 			rawImage.texture = www.textureNonReadable;
 		} else {
 			Debug.LogError("ShowImage error: " + www.error);
@@ -219,7 +218,7 @@ public class WoolListContainerController : MonoBehaviour {
             ImagePreview imagePreview = imageObj.GetComponent<ImagePreview>();
             imagePreview.texture = texture;
 			imagePreview.onDelete.AddListener(() => {
-                DeleteFile (filePath);
+                DeleteFile (deletePath);
 				imagePreview.Hide ();
                 mediaBrowserController.OnDeleteFile ();
 			});
@@ -431,7 +430,7 @@ public class WoolListContainerController : MonoBehaviour {
         Looper.RunInNewThread(() => {
             for (int i = 0; i < selections.Count; i++) {
                 string path = paths[selections[i]];
-                if (path.ToLower().EndsWith("avi")) {
+                if (path.ToLower().EndsWith("avi") || path.ToLower().EndsWith("mp4")) {
                     nativeHelper.ExportVideo(path);    
                 } else {
                     nativeHelper.ExportImage(path);    

@@ -133,8 +133,8 @@ public class WoolMediaBrowserController : MonoBehaviour {
 		float used = 0;
 		while (offsetMin.x > 0) {
 			used += Time.deltaTime;
-			offsetMin.x = Mathf.Lerp(minX, 0, 1);
-			offsetMax.x = Mathf.Lerp(maxX, 0, 1);
+			offsetMin.x = Mathf.Lerp(minX, 0, used / duration);
+			offsetMax.x = Mathf.Lerp(maxX, 0, used / duration);
 			Debug.Log("minx " + offsetMin.x);
 			rectTransform.offsetMax = offsetMax;
 			rectTransform.offsetMin = offsetMin;
@@ -158,8 +158,8 @@ public class WoolMediaBrowserController : MonoBehaviour {
 		float used = 0;
 		while (offsetMin.x < 1280) {
 			used += Time.deltaTime;
-			offsetMin.x = Mathf.Lerp(minX, 1280, 1);
-			offsetMax.x = Mathf.Lerp(maxX, 1280, 1);
+			offsetMin.x = Mathf.Lerp(minX, 1280, used / duration);
+			offsetMax.x = Mathf.Lerp(maxX, 1280, used / duration);
 			Debug.Log("minx " + offsetMin.x);
 			rectTransform.offsetMax = offsetMax;
 			rectTransform.offsetMin = offsetMin;

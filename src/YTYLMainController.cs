@@ -85,10 +85,10 @@ public class YTYLMainController : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if (Application.platform == RuntimePlatform.Android) {
-			// Escape is the Android back key; quitting here skips the device disconnect that Quit
-			// performs.
+			// Escape is the Android back key; it quits through Quit, which first disconnects the
+			// device.
 			if (Input.GetKeyDown (KeyCode.Escape)) {
-				Application.Quit ();
+				Quit ();
 			}
 		}
 	}   

@@ -90,7 +90,7 @@ public class ZendetecMainController : MonoBehaviour
 		{
 			if (Input.GetKeyDown(KeyCode.Escape))
 			{
-				Application.Quit();
+				Quit();
 			}
 		}
 	}

@@ -73,11 +73,12 @@ public class MediaTests
 		Assert.Equal ("0", player.Text ("imageNumberText"));
 	}
 
+	// Only the Zendetec browser offers to delete a photo of the card from its preview.
 	[Theory]
-	[InlineData ("MediaBrowser")]
-	[InlineData ("ZendetecMediaBrowser")]
-	[InlineData ("360FMediaBrowser")]
-	public void TheCardsPhotosAndVideosComeOverFtp (string scene)
+	[InlineData ("MediaBrowser", false)]
+	[InlineData ("ZendetecMediaBrowser", true)]
+	[InlineData ("360FMediaBrowser", false)]
+	public void TheCardsPhotosAndVideosComeOverFtp (string scene, bool deletes)
 	{
 		Settings settings = Phone.Settings ();
 		Player player = Phone.Start ("VALLATROControl", settings);
@@ -88,6 +89,10 @@ public class MediaTests
 		player.Do ("load " + scene, "wait 0.3", "press tfImageButton", "wait 1");
 		Assert.True (File.Exists (Path.Combine (Media (settings), photo)));
 		Assert.True (player.Says (photo));
+		player.Do ("press " + photo, "wait 0.2");
+		Assert.Equal (deletes, player.Shown ("ImagePreview(Clone)/delButton"));
+		player.Do (deletes ? "press ImagePreview(Clone)/delButton" : "press ImagePreview(Clone)/backButton", "wait 1");
+		Assert.Equal (deletes, !File.Exists (Path.Combine (card, photo)));
 		player.Do ("press closeButton", "press tfVideoButton", "wait 1");
 		Assert.True (File.Exists (Path.Combine (Media (settings), "preview", video + ".jpg")));
 		player.Do ("press " + video, "dialog 1", "wait 1");
