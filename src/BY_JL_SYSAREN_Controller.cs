@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 /**
@@ -550,24 +549,6 @@ public class BY_JL_SYSAREN_Controller : ProtocolController
         this.pocketSphinx.onParticalResult.RemoveListener(OnSphinxParticalResult);
         this.pocketSphinx.onResult.RemoveListener(OnSphinxResult);
         this.pocketSphinx.Stop();
-    }
-
-    UnityAction takePhotoListener, connectListener;
-    UnityAction<string> errorListener, reconnectListener;
-    UnityAction<JLMessage> receiveListener;
-    UnityAction<bool> verifyListener;
-
-    void OnDestroy()
-    {
-        if (this.remoteDevice != null)
-        {
-            this.remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
-            this.remoteDevice.onConnect.RemoveListener(connectListener);
-            this.remoteDevice.onError.RemoveListener(errorListener);
-            this.remoteDevice.onReceive.RemoveListener(receiveListener);
-            this.remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
-            this.remoteDevice.onError.RemoveListener(reconnectListener);
-        }
     }
 
     public void OnNetworkStateChanged()

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
@@ -535,24 +534,6 @@ public class F360JL_SYSAREN_Controller : ProtocolController
 		pocketSphinx.onParticalResult.RemoveListener (OnSphinxParticalResult);
 		pocketSphinx.onResult.RemoveListener (OnSphinxResult);
 		pocketSphinx.Stop ();
-	}
-
-	UnityAction takePhotoListener, connectListener;
-	UnityAction<string> errorListener, reconnectListener;
-	UnityAction<JLMessage> receiveListener;
-	UnityAction<bool> verifyListener;
-
-	void OnDestroy ()
-	{
-		if (remoteDevice != null)
-		{
-			remoteDevice.onTakePhoto.RemoveListener (takePhotoListener);
-			remoteDevice.onConnect.RemoveListener (connectListener);
-			remoteDevice.onError.RemoveListener (errorListener);
-			remoteDevice.onReceive.RemoveListener (receiveListener);
-			remoteDevice.onVerifyDevcie.RemoveListener (verifyListener);
-			remoteDevice.onError.RemoveListener (reconnectListener);
-		}
 	}
 
 	public void OnNetworkStateChanged ()

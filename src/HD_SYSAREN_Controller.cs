@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using System;
 using System.Collections;
@@ -501,22 +500,6 @@ public class HD_SYSAREN_Controller : ProtocolController {
             }
         }
         protocol.FLAG &= (byte)~STOP;
-    }
-
-    UnityAction takePhotoListener, connectListener;
-    UnityAction<string> errorListener, reconnectListener;
-    UnityAction<JLMessage> receiveListener;
-    UnityAction<bool> verifyListener;
-
-    void OnDestroy () {
-        if (remoteDevice != null) {
-            remoteDevice.onTakePhoto.RemoveListener (takePhotoListener);
-            remoteDevice.onConnect.RemoveListener (connectListener);
-            remoteDevice.onError.RemoveListener (errorListener);
-            remoteDevice.onReceive.RemoveListener (receiveListener);
-            remoteDevice.onVerifyDevcie.RemoveListener (verifyListener);
-            remoteDevice.onError.RemoveListener (reconnectListener);
-        }
     }
 
     public void OnNetworkStateChanged ()

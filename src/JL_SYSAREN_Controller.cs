@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using System.Collections;
 using System;
 using UnityEngine.UI;
@@ -460,24 +459,6 @@ public class JL_SYSAREN_Controller : ProtocolController
 		pocketSphinx.onParticalResult.RemoveListener (OnSphinxParticalResult);
 		pocketSphinx.onResult.RemoveListener (OnSphinxResult);
 		pocketSphinx.Stop ();
-	}
-
-	UnityAction takePhotoListener, connectListener;
-	UnityAction<string> errorListener, reconnectListener;
-	UnityAction<JLMessage> receiveListener;
-	UnityAction<bool> verifyListener;
-
-	void OnDestroy ()
-	{
-		if (remoteDevice != null)
-		{
-			remoteDevice.onTakePhoto.RemoveListener (takePhotoListener);
-			remoteDevice.onConnect.RemoveListener (connectListener);
-			remoteDevice.onError.RemoveListener (errorListener);
-			remoteDevice.onReceive.RemoveListener (receiveListener);
-			remoteDevice.onVerifyDevcie.RemoveListener (verifyListener);
-			remoteDevice.onError.RemoveListener (reconnectListener);
-		}
 	}
 
 

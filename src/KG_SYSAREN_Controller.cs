@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using System.Collections;
 using System;
@@ -445,24 +444,6 @@ public class KG_SYSAREN_Controller : ProtocolController {
 		pocketSphinx.onParticalResult.RemoveListener(OnSphinxParticalResult);
 		pocketSphinx.onResult.RemoveListener(OnSphinxResult);
 		pocketSphinx.Stop();
-	}
-
-	UnityAction takePhotoListener, connectListener;
-	UnityAction<string> errorListener, reconnectListener;
-	UnityAction<JLMessage> receiveListener;
-	UnityAction<bool> verifyListener;
-
-	void OnDestroy()
-	{
-		if (this.remoteDevice != null)
-		{
-			this.remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
-			this.remoteDevice.onConnect.RemoveListener(connectListener);
-			this.remoteDevice.onError.RemoveListener(errorListener);
-			this.remoteDevice.onReceive.RemoveListener(receiveListener);
-			this.remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
-			this.remoteDevice.onError.RemoveListener(reconnectListener);
-		}
 	}
 
 	public void OnNetworkStateChanged()

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class ProtocolController : MonoBehaviour {
@@ -69,6 +70,26 @@ public class ProtocolController : MonoBehaviour {
     public bool drawingMode = false;
 
     public CustomDataClient dataClient = null;
+
+    // What a JieLi controller adds to the device, which outlives its screen; OnDestroy removes them.
+    protected UnityAction takePhotoListener, connectListener;
+    protected UnityAction<string> errorListener, reconnectListener;
+    protected UnityAction<JLMessage> receiveListener;
+    protected UnityAction<bool> verifyListener;
+
+    protected virtual void OnDestroy()
+    {
+        JLRemoteDevice remoteDevice = JLRemoteDevice.GetInstance();
+        if (remoteDevice != null)
+        {
+            remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
+            remoteDevice.onConnect.RemoveListener(connectListener);
+            remoteDevice.onError.RemoveListener(errorListener);
+            remoteDevice.onReceive.RemoveListener(receiveListener);
+            remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
+            remoteDevice.onError.RemoveListener(reconnectListener);
+        }
+    }
 
     public virtual void OnPhotoClick(Button button)
     {

@@ -557,24 +557,6 @@ public class Real_SYSAREN_Controller : global::ProtocolController
         pocketSphinx.Stop();
     }
 
-    UnityAction takePhotoListener, connectListener;
-    UnityAction<string> errorListener, reconnectListener;
-    UnityAction<JLMessage> receiveListener;
-    UnityAction<bool> verifyListener;
-
-    void OnDestroy()
-    {
-        if (remoteDevice != null)
-        {
-            remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
-            remoteDevice.onConnect.RemoveListener(connectListener);
-            remoteDevice.onError.RemoveListener(errorListener);
-            remoteDevice.onReceive.RemoveListener(receiveListener);
-            remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
-            remoteDevice.onError.RemoveListener(reconnectListener);
-        }
-    }
-
     public void OnNetworkStateChanged()
     {
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class UFO2017_JL_SYSAREN_Controller : ProtocolController
@@ -509,24 +508,6 @@ public class UFO2017_JL_SYSAREN_Controller : ProtocolController
         pocketSphinx.onParticalResult.RemoveListener(OnSphinxParticalResult);
         pocketSphinx.onResult.RemoveListener(OnSphinxResult);
         pocketSphinx.Stop();
-    }
-
-    UnityAction takePhotoListener, connectListener;
-    UnityAction<string> errorListener, reconnectListener;
-    UnityAction<JLMessage> receiveListener;
-    UnityAction<bool> verifyListener;
-
-    void OnDestroy()
-    {
-        if (remoteDevice != null)
-        {
-            remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
-            remoteDevice.onConnect.RemoveListener(connectListener);
-            remoteDevice.onError.RemoveListener(errorListener);
-            remoteDevice.onReceive.RemoveListener(receiveListener);
-            remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
-            remoteDevice.onError.RemoveListener(reconnectListener);
-        }
     }
 
     void Update()

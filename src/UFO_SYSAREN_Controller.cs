@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using System.Collections;
 using System;
@@ -643,24 +642,6 @@ public class UFO_SYSAREN_Controller : ProtocolController
         pocketSphinx.onResult.RemoveListener(OnSphinxResult);
         pocketSphinx.Stop();
 
-    }
-
-    UnityAction takePhotoListener, connectListener;
-    UnityAction<string> errorListener, reconnectListener;
-    UnityAction<JLMessage> receiveListener;
-    UnityAction<bool> verifyListener;
-
-    void OnDestroy()
-    {
-        if (remoteDevice != null)
-        {
-            remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
-            remoteDevice.onConnect.RemoveListener(connectListener);
-            remoteDevice.onError.RemoveListener(errorListener);
-            remoteDevice.onReceive.RemoveListener(receiveListener);
-            remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
-            remoteDevice.onError.RemoveListener(reconnectListener);
-        }
     }
 
     //关闭飞机电源不会从RuntimeException返回，会进这个回调

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
@@ -610,24 +609,6 @@ public class WS_SYSAREN_Controller : ProtocolController
         pocketSphinx.onParticalResult.RemoveListener(OnSphinxParticalResult);
         pocketSphinx.onResult.RemoveListener(OnSphinxResult);
         pocketSphinx.Stop();
-    }
-
-    UnityAction takePhotoListener, connectListener;
-    UnityAction<string> errorListener, reconnectListener;
-    UnityAction<JLMessage> receiveListener;
-    UnityAction<bool> verifyListener;
-
-    void OnDestroy()
-    {
-        if (remoteDevice != null)
-        {
-            remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
-            remoteDevice.onConnect.RemoveListener(connectListener);
-            remoteDevice.onError.RemoveListener(errorListener);
-            remoteDevice.onReceive.RemoveListener(receiveListener);
-            remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
-            remoteDevice.onError.RemoveListener(reconnectListener);
-        }
     }
 
     // Update is called once per frame

@@ -11,7 +11,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using System;
 using System.Linq;
@@ -705,22 +704,9 @@ public class ZendetecJL_SYSAREN_Controller : ProtocolController
         }
     }
 
-    UnityAction takePhotoListener, connectListener;
-    UnityAction<string> errorListener, reconnectListener;
-    UnityAction<JLMessage> receiveListener;
-    UnityAction<bool> verifyListener;
-
-    void OnDestroy()
+    protected override void OnDestroy()
     {
-        if (remoteDevice != null)
-        {
-            remoteDevice.onTakePhoto.RemoveListener(takePhotoListener);
-            remoteDevice.onConnect.RemoveListener(connectListener);
-            remoteDevice.onError.RemoveListener(errorListener);
-            remoteDevice.onReceive.RemoveListener(receiveListener);
-            remoteDevice.onVerifyDevcie.RemoveListener(verifyListener);
-            remoteDevice.onError.RemoveListener(reconnectListener);
-        }
+        base.OnDestroy();
         if (pocketSphinx != null)
         {
             pocketSphinx.onParticalResult.RemoveListener(OnSphinxParticalResult);
