@@ -151,7 +151,7 @@ public class CAMControlController : MonoBehaviour {
     void OnEnable()
     {
 
-        NotificationCenter.Instance.AddObserver("Message", delegate (string evetName, object data)
+        NotificationCenter.Instance.AddObserver("Message", delegate (string eventName, object data)
         {
             consoleText.text = consoleText.text + (string)data + "\n";
         });
@@ -453,7 +453,7 @@ public class CAMControlController : MonoBehaviour {
             //初始化杰理设备
             if (JLRemoteDevice.GetInstance() == null)
             {
-                GameObject temp = Instantiate(jieLiDeviceObj);
+                Instantiate(jieLiDeviceObj);
             }
 
 
@@ -466,16 +466,16 @@ public class CAMControlController : MonoBehaviour {
                     Destroy(realtekController.gameObject);
                     dataClient.pause = false;
                 }
-                GameObject _protocolController = Instantiate(jieLiProtocolObj);
-                CAMJL_SYSAREN_Controller nd = _protocolController.GetComponent<CAMJL_SYSAREN_Controller>();
+                GameObject protocolObj = Instantiate(jieLiProtocolObj);
+                CAMJL_SYSAREN_Controller jlController = protocolObj.GetComponent<CAMJL_SYSAREN_Controller>();
 
-                nd.leftJoystick = leftJoystick;
-                nd.rightJoystick = rightJoystick;
-                nd.recodingGroup = recodingGroup;
-                nd.controlScene = this.controlScene;
-                nd.isDefaultVGA = this.isDefaultVGA;
+                jlController.leftJoystick = leftJoystick;
+                jlController.rightJoystick = rightJoystick;
+                jlController.recodingGroup = recodingGroup;
+                jlController.controlScene = this.controlScene;
+                jlController.isDefaultVGA = this.isDefaultVGA;
 
-                protocolController = nd;
+                protocolController = jlController;
 
 
                 //初始化杰理飞行器的图传界面
@@ -485,8 +485,8 @@ public class CAMControlController : MonoBehaviour {
                 rt.offsetMin = new Vector2(0.0f, 0.0f);
                 rt.offsetMax = new Vector2(0.0f, 0.0f);
                 rt.localScale = new Vector3(1.0f, 1.0f, 1.0f);
-                nd.rtPlayControl = jlRTView.GetComponent<JLRTPlayControl>();
-                nd.rtPlayControl.fpsText = fpsText;
+                jlController.rtPlayControl = jlRTView.GetComponent<JLRTPlayControl>();
+                jlController.rtPlayControl.fpsText = fpsText;
 
                 usedTimeText.gameObject.SetActive(false);
                 delayText.gameObject.SetActive(false);
@@ -494,11 +494,11 @@ public class CAMControlController : MonoBehaviour {
                 int hide = PlayerPrefs.GetInt("hide_control");
                 if (hide == 1)
                 {
-                    nd.pause = true;
+                    jlController.pause = true;
                 }
                 else
                 {
-                    nd.pause = false;
+                    jlController.pause = false;
                 }
             }
         }
@@ -513,7 +513,7 @@ public class CAMControlController : MonoBehaviour {
             if (RealtekRemoteDevice.GetInstance() == null)
             {
                 
-                GameObject temp = Instantiate(realtekDeviceObj);
+                Instantiate(realtekDeviceObj);
             }
 
             if (!(protocolController is Realtek_SYSAREN_Controller))
@@ -526,16 +526,16 @@ public class CAMControlController : MonoBehaviour {
                     jieLiController.pause = true;
                     dataClient.pause = true;
                 }
-                GameObject _protocolController = Instantiate(realtekprotocolObj);
-                Realtek_SYSAREN_Controller nd = _protocolController.GetComponent<Realtek_SYSAREN_Controller>();
+                GameObject protocolObj = Instantiate(realtekprotocolObj);
+                Realtek_SYSAREN_Controller realtekController = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
 
-                nd.leftJoystick = leftJoystick;
-                nd.rightJoystick = rightJoystick;
-                nd.recodingGroup = recodingGroup;
-                nd.usedTimeText = usedTimeText;
-                nd.realtekWifiName = realtekWifiName;
+                realtekController.leftJoystick = leftJoystick;
+                realtekController.rightJoystick = rightJoystick;
+                realtekController.recodingGroup = recodingGroup;
+                realtekController.usedTimeText = usedTimeText;
+                realtekController.realtekWifiName = realtekWifiName;
 
-                protocolController = nd;
+                protocolController = realtekController;
 
 
                 //初始化Realtek飞行器的图传界面
@@ -545,9 +545,9 @@ public class CAMControlController : MonoBehaviour {
                 rt.offsetMin = new Vector2(0.0f, 0.0f);
                 rt.offsetMax = new Vector2(0.0f, 0.0f);
                 rt.localScale = new Vector3(1.0f, 1.0f, 1.0f);
-                nd.rtPlayControl = realtekRTView.GetComponent<RealtekRTPlayControl>();
-                nd.rtPlayControl.fpsText = fpsText;
-                nd.rtPlayControl.delayText = delayText;
+                realtekController.rtPlayControl = realtekRTView.GetComponent<RealtekRTPlayControl>();
+                realtekController.rtPlayControl.fpsText = fpsText;
+                realtekController.rtPlayControl.delayText = delayText;
             }
         }
 
@@ -701,8 +701,8 @@ public class CAMControlController : MonoBehaviour {
 
             if (protocolController is CAMJL_SYSAREN_Controller)
             {
-                CAMJL_SYSAREN_Controller td = protocolController as CAMJL_SYSAREN_Controller;
-                td.pause = false;
+                CAMJL_SYSAREN_Controller jlController = protocolController as CAMJL_SYSAREN_Controller;
+                jlController.pause = false;
             }
         }
         else
@@ -716,20 +716,19 @@ public class CAMControlController : MonoBehaviour {
 
             if (protocolController is CAMJL_SYSAREN_Controller)
             {
-                CAMJL_SYSAREN_Controller td = protocolController as CAMJL_SYSAREN_Controller;
-                td.pause = true;
+                CAMJL_SYSAREN_Controller jlController = protocolController as CAMJL_SYSAREN_Controller;
+                jlController.pause = true;
             }
         }
 
         if (protocolController != null)
         {
-            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1 ? true : false);
+            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1);
         }
     }
 
     public void HideViews()
     {
-        int hide = PlayerPrefs.GetInt("hide_control");
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 0f;
@@ -745,7 +744,6 @@ public class CAMControlController : MonoBehaviour {
 
     public void ShowViews()
     {
-        int hide = PlayerPrefs.GetInt("hide_control");
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 1f;
@@ -795,6 +793,4 @@ public class CAMControlController : MonoBehaviour {
     public Text consoleText;
 
     public NotificationCenter.Observer observer;
-
-    private static RealtekRemoteDevice.Finished ow;
 }

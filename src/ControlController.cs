@@ -57,7 +57,7 @@ public class ControlController : MonoBehaviour
 
     public GameObject realtekRTViewObj;
 
-    #region protocotl param
+    #region protocol param
     //=================Joystick Api=========//
     public Joystick leftJoystick;
 	public Joystick rightJoystick;
@@ -133,7 +133,7 @@ public class ControlController : MonoBehaviour
     public NotificationCenter.Observer observer;
     private void OnEnable()
     {
-        NotificationCenter.Instance.AddObserver("Message", (evetName, data) => {
+        NotificationCenter.Instance.AddObserver("Message", (eventName, data) => {
             consoleText.text += data + "\n";
         });
         
@@ -424,7 +424,7 @@ public class ControlController : MonoBehaviour
 
             if (JLRemoteDevice.GetInstance() == null)
             {
-                GameObject obj = GameObject.Instantiate(jieLiDeviceObj) as GameObject;
+                GameObject.Instantiate(jieLiDeviceObj);
             }
             if (!(protocolController is JL_SYSAREN_Controller))
             {
@@ -435,8 +435,8 @@ public class ControlController : MonoBehaviour
                     Destroy(realController.gameObject);
                     dataClient.pause = false;
                 }
-                GameObject deviceObject = GameObject.Instantiate(jieLiProtocolObj) as GameObject;
-                JL_SYSAREN_Controller jLController = deviceObject.GetComponent<JL_SYSAREN_Controller>();
+                GameObject protocolObj = GameObject.Instantiate(jieLiProtocolObj);
+                JL_SYSAREN_Controller jLController = protocolObj.GetComponent<JL_SYSAREN_Controller>();
                 jLController.leftJoystick = leftJoystick;
                 jLController.rightJoystick = rightJoystick;
                 jLController.recodingGroup = recodingGroup;
@@ -445,7 +445,7 @@ public class ControlController : MonoBehaviour
 
                 protocolController = jLController;
 
-                GameObject rtObj = GameObject.Instantiate(jieLiRTViewObj) as GameObject;
+                GameObject rtObj = GameObject.Instantiate(jieLiRTViewObj);
                 rtObj.transform.SetParent(background);
                 RectTransform rectTransform = rtObj.GetComponent<RectTransform>();
                 rectTransform.offsetMin = new Vector2(0, 0);
@@ -476,7 +476,7 @@ public class ControlController : MonoBehaviour
 
             if (RealtekRemoteDevice.GetInstance() == null)
             {
-                GameObject obj = GameObject.Instantiate(realtekDeviceObj) as GameObject;
+                GameObject.Instantiate(realtekDeviceObj);
                 
             }
             if (!(protocolController is Realtek_SYSAREN_Controller))
@@ -489,8 +489,8 @@ public class ControlController : MonoBehaviour
                     jLController.pause = true;
                     dataClient.pause = true;
                 }
-                GameObject deviceObject = GameObject.Instantiate(realtekprotocolObj) as GameObject;
-                Realtek_SYSAREN_Controller realController = deviceObject.GetComponent<Realtek_SYSAREN_Controller>();
+                GameObject protocolObj = GameObject.Instantiate(realtekprotocolObj);
+                Realtek_SYSAREN_Controller realController = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
                 realController.leftJoystick = leftJoystick;
                 realController.rightJoystick = rightJoystick;
                 realController.recodingGroup = recodingGroup;
@@ -498,7 +498,7 @@ public class ControlController : MonoBehaviour
                 realController.realtekWifiName = realtekWifiName;
                 protocolController = realController;
 
-                GameObject rtObj = GameObject.Instantiate(realtekRTViewObj) as GameObject;
+                GameObject rtObj = GameObject.Instantiate(realtekRTViewObj);
                 rtObj.transform.SetParent(background);
                 RectTransform rectTransform = rtObj.GetComponent<RectTransform>();
                 rectTransform.offsetMin = new Vector2(0, 0);
@@ -594,8 +594,8 @@ public class ControlController : MonoBehaviour
 
     public void OnNetworkStateChanged()
     {
-        string netWorkType = GetComponent<NativeHelper>().GetWifiSSID();
-        Debug.Log("当前SSID " + netWorkType);
+        string ssid = GetComponent<NativeHelper>().GetWifiSSID();
+        Debug.Log("当前SSID " + ssid);
         HardwardType type = DetectHardware();
         if (type == HardwardType.Unknown)
         {
@@ -671,13 +671,12 @@ public class ControlController : MonoBehaviour
         }
         if (protocolController != null)
         {
-            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt(Constants.SPKeys.hide_control) == 1 ? true : false);
+            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt(Constants.SPKeys.hide_control) == 1);
         }
     }
 
     public void HideViews()
     {
-        int hidecontrol = PlayerPrefs.GetInt(Constants.SPKeys.hide_control);
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 0;
@@ -693,7 +692,6 @@ public class ControlController : MonoBehaviour
 
     public void ShowViews()
     {
-        int hidecontrol = PlayerPrefs.GetInt(Constants.SPKeys.hide_control);
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 1;

@@ -175,7 +175,7 @@ public class F360ControlController : MonoBehaviour
     void OnEnable()
     {
        
-        NotificationCenter.Instance.AddObserver("Message", delegate (string evetName, System.Object data) {
+        NotificationCenter.Instance.AddObserver("Message", delegate (string eventName, System.Object data) {
              consoleText.text += (string)data+"\n";
         });
         
@@ -463,7 +463,7 @@ public class F360ControlController : MonoBehaviour
             }
             if (JLRemoteDevice.GetInstance() == null)
             {
-                GameObject obj = Instantiate(jieLiDeviceObj);
+                Instantiate(jieLiDeviceObj);
             }
         
             if (!(protocolController is F360JL_SYSAREN_Controller))
@@ -514,7 +514,7 @@ public class F360ControlController : MonoBehaviour
 
             if (RealtekRemoteDevice.GetInstance() == null)
             {
-                GameObject obj = Instantiate(realtekDeviceObj);
+                Instantiate(realtekDeviceObj);
             }
              
             if (!(protocolController is Realtek_SYSAREN_Controller))
@@ -730,15 +730,13 @@ public class F360ControlController : MonoBehaviour
         }
         if (protocolController != null)
         {
-            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1 ? true : false);
+            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1);
         }
     }
 
    
     public void HideViews()
     {
-        int hide = PlayerPrefs.GetInt("hide_control");
-
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 0;
@@ -754,8 +752,6 @@ public class F360ControlController : MonoBehaviour
 
     public void ShowViews()
     {
-        int hide = PlayerPrefs.GetInt("hide_control");
-
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 1;

@@ -161,7 +161,7 @@ public class FENLAROControlController : MonoBehaviour
     public NotificationCenter.Observer observer;
     void OnEnable()
     {
-        NotificationCenter.Instance.AddObserver("Message", (string evetName, object data) =>
+        NotificationCenter.Instance.AddObserver("Message", (string eventName, object data) =>
         {
             consoleText.text = consoleText.text + (string)data + "\n";
         });
@@ -431,7 +431,7 @@ public class FENLAROControlController : MonoBehaviour
             }
             if (JLRemoteDevice.GetInstance() == null)
             {
-                GameObject deviceObj = Instantiate(jieLiDeviceObj);
+                Instantiate(jieLiDeviceObj);
             }
             if (!(protocolController is FENLARO_SYSAREN_Controller))
             {
@@ -442,8 +442,8 @@ public class FENLAROControlController : MonoBehaviour
                     Destroy(realtekController.gameObject);
                     dataClient.pause = false;
                 }
-                GameObject fenlaroController = Instantiate(jieLiProtocolObj);
-                FENLARO_SYSAREN_Controller controller = fenlaroController.GetComponent<FENLARO_SYSAREN_Controller>();
+                GameObject protocolObj = Instantiate(jieLiProtocolObj);
+                FENLARO_SYSAREN_Controller controller = protocolObj.GetComponent<FENLARO_SYSAREN_Controller>();
                 controller.leftJoystick = leftJoystick;
                 controller.rightJoystick = rightJoystick;
                 controller.recodingGroup = recodingGroup;
@@ -482,7 +482,7 @@ public class FENLAROControlController : MonoBehaviour
             }
             if (RealtekRemoteDevice.GetInstance() == null)
             {
-                GameObject deviceObj = Instantiate(realtekDeviceObj);
+                Instantiate(realtekDeviceObj);
             }
             if (!(protocolController is Realtek_SYSAREN_Controller))
             {
@@ -494,8 +494,8 @@ public class FENLAROControlController : MonoBehaviour
                     jieLiController.pause = true;
                     dataClient.pause = true;
                 }
-                GameObject realtekController = Instantiate(realtekprotocolObj);
-                Realtek_SYSAREN_Controller controller = realtekController.GetComponent<Realtek_SYSAREN_Controller>();
+                GameObject protocolObj = Instantiate(realtekprotocolObj);
+                Realtek_SYSAREN_Controller controller = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
                 controller.leftJoystick = leftJoystick;
                 controller.rightJoystick = rightJoystick;
                 controller.recodingGroup = recodingGroup;
@@ -594,8 +594,8 @@ public class FENLAROControlController : MonoBehaviour
 
     public void OnNetworkStateChanged()
     {
-        string name = GetComponent<NativeHelper>().GetWifiSSID();
-        Debug.Log("当前SSID " + name);
+        string ssid = GetComponent<NativeHelper>().GetWifiSSID();
+        Debug.Log("当前SSID " + ssid);
         HardwardType type = DetectHardware();
         //未连接
         if (type == HardwardType.Unknown)
@@ -610,7 +610,6 @@ public class FENLAROControlController : MonoBehaviour
         Connect(type);
     }
 
-    private static RealtekRemoteDevice.Finished vu;
     public void OpenMediaBrowserScene()
     {
         LoadManager.Instance.LoadSceneSync("MediaBrowser");
@@ -680,12 +679,11 @@ public class FENLAROControlController : MonoBehaviour
 
         if (protocolController != null)
         {
-            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1 ? true : false);
+            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1);
         }
     }
     public void HideViews()
     {
-        int hide = PlayerPrefs.GetInt("hide_control");
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 0f;
@@ -701,7 +699,6 @@ public class FENLAROControlController : MonoBehaviour
     }
     public void ShowViews()
     {
-        int hide = PlayerPrefs.GetInt("hide_control");
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 1f;

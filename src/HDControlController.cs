@@ -141,7 +141,7 @@ public class HDControlController : MonoBehaviour
 
     void OnEnable()
     {
-        NotificationCenter.Instance.AddObserver("Message", (evetName, data) => {
+        NotificationCenter.Instance.AddObserver("Message", (eventName, data) => {
             consoleText.text += (string)data + "\n";
         });
 
@@ -418,13 +418,13 @@ public class HDControlController : MonoBehaviour
             if(JLRemoteDevice.GetInstance() == null)
             {
                 //Instantiate device
-                GameObject device = (GameObject)Instantiate(jieLiDeviceObj);
+                Instantiate(jieLiDeviceObj);
             }
 
             if(protocolController == null)
             {
                 //Instantiate proto
-                GameObject jieliProtocolObject = (GameObject)Instantiate(jieLiProtocolObj);
+                GameObject jieliProtocolObject = Instantiate(jieLiProtocolObj);
                 HD_SYSAREN_Controller controller = jieliProtocolObject.GetComponent<HD_SYSAREN_Controller>();
                 controller.leftJoystick = leftJoystick;
                 controller.rightJoystick = rightJoystick;
@@ -434,7 +434,7 @@ public class HDControlController : MonoBehaviour
                 protocolController = controller;
 
                 //Instantiate views
-                GameObject jlRTViewObject = (GameObject)Instantiate(jieLiRTViewObj);
+                GameObject jlRTViewObject = Instantiate(jieLiRTViewObj);
                 jlRTViewObject.transform.SetParent(this.background);
                 var rect = jlRTViewObject.GetComponent<RectTransform>();
                 rect.offsetMin = new Vector2(0,0);
@@ -467,7 +467,7 @@ public class HDControlController : MonoBehaviour
             if(RealtekRemoteDevice.GetInstance() == null)
             {
                 //Instantiate device
-                GameObject device = (GameObject)Instantiate(realtekDeviceObj);
+                Instantiate(realtekDeviceObj);
             }
 		}
 
@@ -626,9 +626,9 @@ public class HDControlController : MonoBehaviour
             controlWrapper.gameObject.SetActive(true);
             bottomWrapper.gameObject.SetActive(true);
          
-            if(protocolController is HD_SYSAREN_Controller)
+            if (protocolController != null)
             {
-               (protocolController as HD_SYSAREN_Controller).pause = false;
+               protocolController.pause = false;
             }
         }
         else
@@ -652,16 +652,15 @@ public class HDControlController : MonoBehaviour
             recordButton.gameObject.SetActive(false);
             isFullScreen = true;
 
-            if (protocolController is HD_SYSAREN_Controller)
+            if (protocolController != null)
             {
-                (protocolController as HD_SYSAREN_Controller).pause = true;
+                protocolController.pause = true;
             }
         }
     }
 
     public void HideViews()
     {
-        int hide = PlayerPrefs.GetInt("hide_control");
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 0;
@@ -676,8 +675,6 @@ public class HDControlController : MonoBehaviour
 
     public void ShowViews()
     {
-        int hide = PlayerPrefs.GetInt("hide_control");
-
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 1;
@@ -776,9 +773,9 @@ public class HDControlController : MonoBehaviour
         photoButton.gameObject.SetActive(true);
         recordButton.gameObject.SetActive(true);
 
-        if (protocolController is HD_SYSAREN_Controller)
+        if (protocolController != null)
         {
-            (protocolController as HD_SYSAREN_Controller).pause = false;
+            protocolController.pause = false;
         }
 
         protocolController.rtPlayControl.VRMode = false;
