@@ -115,9 +115,9 @@ public class KGControlController : MonoBehaviour {
     public NotificationCenter.Observer observer;
 
     void OnEnable() {
-        NotificationCenter.Instance.AddObserver("Message", new NotificationCenter.Observer((evetName, data) => {
+        NotificationCenter.Instance.AddObserver("Message", (eventName, data) => {
             consoleText.text += (string)data + "\n";
-        }));
+        });
 
 
         nativeHelper = GetComponent<NativeHelper>();
@@ -340,7 +340,7 @@ public class KGControlController : MonoBehaviour {
             }
 
             if (JLRemoteDevice.GetInstance() == null) {
-                GameObject deviceObj = Instantiate(jieLiDeviceObj);
+                Instantiate(jieLiDeviceObj);
             }
 
             if (!(protocolController is KG_SYSAREN_Controller)) {
@@ -351,16 +351,16 @@ public class KGControlController : MonoBehaviour {
                     dataClient.pause = false;
                 }
                 GameObject protocolObj = Instantiate(jieLiProtocolObj);
-                KG_SYSAREN_Controller protocolController = protocolObj.GetComponent<KG_SYSAREN_Controller>();
-                protocolController.leftJoystick = leftJoystick;
-                protocolController.rightJoystick = rightJoystick;
+                KG_SYSAREN_Controller jlController = protocolObj.GetComponent<KG_SYSAREN_Controller>();
+                jlController.leftJoystick = leftJoystick;
+                jlController.rightJoystick = rightJoystick;
 
-                protocolController.recodingGroup = recodingGroup;
+                jlController.recodingGroup = recodingGroup;
 
-                protocolController.controlScene = this.controlScene;
-                protocolController.isDefaultVGA = isDefaultVGA;
+                jlController.controlScene = this.controlScene;
+                jlController.isDefaultVGA = isDefaultVGA;
 
-                this.protocolController = protocolController;
+                protocolController = jlController;
 
                 GameObject rtViewObj = Instantiate(jieLiRTViewObj);
                 rtViewObj.transform.SetParent(background);
@@ -370,8 +370,8 @@ public class KGControlController : MonoBehaviour {
                 rt.offsetMax = new Vector2(0, 0);
                 rt.localScale = new Vector3(1, 1, 1);
 
-                protocolController.rtPlayControl = rtViewObj.GetComponent<JLRTPlayControl>();
-                protocolController.rtPlayControl.fpsText = fpsText;
+                jlController.rtPlayControl = rtViewObj.GetComponent<JLRTPlayControl>();
+                jlController.rtPlayControl.fpsText = fpsText;
 
                 usedTimeText.gameObject.SetActive(false);
                 delayText.gameObject.SetActive(false);
@@ -379,9 +379,9 @@ public class KGControlController : MonoBehaviour {
 
                 int hide = PlayerPrefs.GetInt("hide_control");
                 if (hide == 1) {
-                    protocolController.pause = true;
+                    jlController.pause = true;
                 } else {
-                    protocolController.pause = false;
+                    jlController.pause = false;
                 }
             }
         }
@@ -393,7 +393,7 @@ public class KGControlController : MonoBehaviour {
 
             if (RealtekRemoteDevice.GetInstance() == null) {
 
-                GameObject deviceObj = Instantiate(realtekDeviceObj);
+                Instantiate(realtekDeviceObj);
             }
 
             if (!(protocolController is Realtek_SYSAREN_Controller)) {
@@ -406,16 +406,16 @@ public class KGControlController : MonoBehaviour {
                 }
 
                 GameObject protocolObj = Instantiate(realtekprotocolObj);
-                Realtek_SYSAREN_Controller protocolController = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
-                protocolController.leftJoystick = leftJoystick;
-                protocolController.rightJoystick = rightJoystick;
+                Realtek_SYSAREN_Controller realtekController = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
+                realtekController.leftJoystick = leftJoystick;
+                realtekController.rightJoystick = rightJoystick;
                 
-                protocolController.recodingGroup = recodingGroup;
-                protocolController.usedTimeText = usedTimeText;
-                protocolController.realtekWifiName = realtekWifiName;
+                realtekController.recodingGroup = recodingGroup;
+                realtekController.usedTimeText = usedTimeText;
+                realtekController.realtekWifiName = realtekWifiName;
 
 
-                this.protocolController = protocolController;
+                protocolController = realtekController;
 
                 GameObject rtViewObj = Instantiate(realtekRTViewObj);
                 rtViewObj.transform.SetParent(background);
@@ -425,9 +425,9 @@ public class KGControlController : MonoBehaviour {
                 rt.offsetMax = new Vector2(0, 0);
                 rt.localScale =new Vector3(1,1,1);
 
-                protocolController.rtPlayControl = rtViewObj.GetComponent<RealtekRTPlayControl>();
-                protocolController.rtPlayControl.fpsText = fpsText;
-                protocolController.rtPlayControl.delayText = delayText;
+                realtekController.rtPlayControl = rtViewObj.GetComponent<RealtekRTPlayControl>();
+                realtekController.rtPlayControl.fpsText = fpsText;
+                realtekController.rtPlayControl.delayText = delayText;
             }
         }
 
@@ -560,8 +560,8 @@ public class KGControlController : MonoBehaviour {
             showHideButton.GetComponentInChildren<Text>().text = "On";
 
             if(protocolController is KG_SYSAREN_Controller) {
-                KG_SYSAREN_Controller sysaren_Controller = protocolController as KG_SYSAREN_Controller;
-                sysaren_Controller.pause = false;
+                KG_SYSAREN_Controller jlController = protocolController as KG_SYSAREN_Controller;
+                jlController.pause = false;
             }
 
         } else {
@@ -575,19 +575,17 @@ public class KGControlController : MonoBehaviour {
             showHideButton.GetComponentInChildren<Text>().text = "Off";
 
             if(protocolController is KG_SYSAREN_Controller) {
-                KG_SYSAREN_Controller sysaren_Controller = protocolController as KG_SYSAREN_Controller;
-                sysaren_Controller.pause = true;
+                KG_SYSAREN_Controller jlController = protocolController as KG_SYSAREN_Controller;
+                jlController.pause = true;
             }
         }
 
         if (protocolController != null) {
-            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1 ? true : false);
+            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1);
         }
     }
 
     public void HideViews() {
-        int hide = PlayerPrefs.GetInt("hide_control");
-
         if (!controlWrapper.gameObject.activeSelf) {
             topBarGroup.alpha = 0f;
             borderGroup.alpha = 0f;
@@ -600,8 +598,6 @@ public class KGControlController : MonoBehaviour {
     }
 
     public void ShowViews() {
-        int hide = PlayerPrefs.GetInt("hide_control");
-
         if (!controlWrapper.gameObject.activeSelf) {
             topBarGroup.alpha = 1f;
             borderGroup.alpha = 1f;

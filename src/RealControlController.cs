@@ -56,7 +56,7 @@ public class RealControlController : MonoBehaviour
 
     void OnEnable()
     {
-        NotificationCenter.Instance.AddObserver("Message", delegate (string evetName, object data)
+        NotificationCenter.Instance.AddObserver("Message", delegate (string eventName, object data)
         {
             consoleText.text += (string)data + "\n";
         });
@@ -406,7 +406,7 @@ public class RealControlController : MonoBehaviour
             }
             if (JLRemoteDevice.GetInstance() == null)
             {
-                GameObject g1 = Instantiate(jieLiDeviceObj);
+                Instantiate(jieLiDeviceObj);
             }
             if (!(protocolController is Real_SYSAREN_Controller))
             {
@@ -417,23 +417,23 @@ public class RealControlController : MonoBehaviour
                     Destroy(realtekController.gameObject);
                     dataClient.pause = false;
                 }
-                GameObject g2 = Instantiate(jieLiProtocolObj);
-                Real_SYSAREN_Controller controller = g2.GetComponent<Real_SYSAREN_Controller>();
+                GameObject protocolObj = Instantiate(jieLiProtocolObj);
+                Real_SYSAREN_Controller controller = protocolObj.GetComponent<Real_SYSAREN_Controller>();
                 controller.leftJoystick = leftJoystick;
                 controller.rightJoystick = rightJoystick;
                 controller.recodingGroup = recodingGroup;
 
 
                 protocolController = controller;
-                GameObject g3 = Instantiate(jieLiRTViewObj);
-                g3.transform.SetParent(background);
-                RectTransform r = (RectTransform)g3.GetComponent<RectTransform>();
-                r.offsetMin = new Vector2(0, 0);
-                r.offsetMax = new Vector2(0, 0);
-                r.localScale = new Vector3(1, 1, 1);
+                GameObject rtViewObj = Instantiate(jieLiRTViewObj);
+                rtViewObj.transform.SetParent(background);
+                RectTransform rect = rtViewObj.GetComponent<RectTransform>();
+                rect.offsetMin = new Vector2(0, 0);
+                rect.offsetMax = new Vector2(0, 0);
+                rect.localScale = new Vector3(1, 1, 1);
 
 
-                controller.rtPlayControl = g3.GetComponent<JLRTPlayControl>();
+                controller.rtPlayControl = rtViewObj.GetComponent<JLRTPlayControl>();
                 controller.rtPlayControl.fpsText = fpsText;
                 //不是瑞昱的，隐藏相应的控件
                 usedTimeText.gameObject.SetActive(false);
@@ -459,7 +459,7 @@ public class RealControlController : MonoBehaviour
             }
             if (RealtekRemoteDevice.GetInstance() == null)
             {
-                GameObject g1 = Instantiate(realtekDeviceObj);
+                Instantiate(realtekDeviceObj);
             }
 
             if (!(protocolController is Realtek_SYSAREN_Controller))
@@ -472,8 +472,8 @@ public class RealControlController : MonoBehaviour
                     jieLiController.pause = true;
                     dataClient.pause = true;
                 }
-                GameObject g2 = Instantiate(realtekprotocolObj);
-                Realtek_SYSAREN_Controller controller = g2.GetComponent<Realtek_SYSAREN_Controller>();
+                GameObject protocolObj = Instantiate(realtekprotocolObj);
+                Realtek_SYSAREN_Controller controller = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
                 controller.leftJoystick = leftJoystick;
                 controller.rightJoystick = rightJoystick;
                 controller.recodingGroup = recodingGroup;
@@ -484,17 +484,15 @@ public class RealControlController : MonoBehaviour
 
 
                 protocolController = controller;
-                GameObject g3 = Instantiate(realtekRTViewObj);
-                g3.transform.SetParent(background);
-                RectTransform r = (RectTransform)g3.GetComponent<RectTransform>();
-                r.offsetMin = new Vector2(0, 0);
-                r.offsetMax = new Vector2(0, 0);
-                r.localScale = new Vector3(1, 1, 1);
+                GameObject rtViewObj = Instantiate(realtekRTViewObj);
+                rtViewObj.transform.SetParent(background);
+                RectTransform rect = rtViewObj.GetComponent<RectTransform>();
+                rect.offsetMin = new Vector2(0, 0);
+                rect.offsetMax = new Vector2(0, 0);
+                rect.localScale = new Vector3(1, 1, 1);
 
-                controller.rtPlayControl = g3.GetComponent<RealtekRTPlayControl>();
+                controller.rtPlayControl = rtViewObj.GetComponent<RealtekRTPlayControl>();
                 controller.rtPlayControl.fpsText = fpsText;
-                controller.rtPlayControl.delayText = delayText;
-
                 controller.rtPlayControl.delayText = delayText;
             }
         }
@@ -676,14 +674,13 @@ public class RealControlController : MonoBehaviour
         }
         if (protocolController != null)
         {
-            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1 ? true : false);
+            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1);
         }
     }
 
 
     public void HideViews()
     {
-        int hide = PlayerPrefs.GetInt("hide_control");
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 0;
@@ -698,7 +695,6 @@ public class RealControlController : MonoBehaviour
     }
     public void ShowViews()
     {
-        int hide = PlayerPrefs.GetInt("hide_control");
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 1;

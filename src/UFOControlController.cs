@@ -111,7 +111,7 @@ public class UFOControlController : MonoBehaviour
     void OnEnable()
     {
 
-        NotificationCenter.Instance.AddObserver("Message", (evetName, data) =>
+        NotificationCenter.Instance.AddObserver("Message", (eventName, data) =>
         {
 
             consoleText.text += (string)data + "\n";
@@ -397,7 +397,7 @@ public class UFOControlController : MonoBehaviour
 
             if (JLRemoteDevice.GetInstance() == null)
             {
-                GameObject deviceObj = Instantiate(jieLiDeviceObj);
+                Instantiate(jieLiDeviceObj);
 
 
             }
@@ -413,13 +413,13 @@ public class UFOControlController : MonoBehaviour
                 }
                 GameObject protocolObj = Instantiate(jieLiProtocolObj);
 
-                UFO_SYSAREN_Controller c = protocolObj.GetComponent<UFO_SYSAREN_Controller>();
-                c.leftJoystick = this.leftJoystick;
-                c.rightJoystick = this.rightJoystick;
-                c.recodingGroup = this.recodingGroup;
-                c.controlScene = this.controlScene;
-                c.isDefaultVGA = this.isDefaultVGA;
-                protocolController = c;
+                UFO_SYSAREN_Controller jlController = protocolObj.GetComponent<UFO_SYSAREN_Controller>();
+                jlController.leftJoystick = this.leftJoystick;
+                jlController.rightJoystick = this.rightJoystick;
+                jlController.recodingGroup = this.recodingGroup;
+                jlController.controlScene = this.controlScene;
+                jlController.isDefaultVGA = this.isDefaultVGA;
+                protocolController = jlController;
 
                 GameObject rtViewObj = Instantiate(jieLiRTViewObj);
                 rtViewObj.transform.SetParent(background);
@@ -427,19 +427,19 @@ public class UFOControlController : MonoBehaviour
                 rt_rect.offsetMin = new Vector2(0, 0);
                 rt_rect.offsetMax = new Vector2(0, 0);
                 rt_rect.localScale = new Vector3(1, 1, 1);
-                c.rtPlayControl = rtViewObj.GetComponent<JLRTPlayControl>();
-                c.rtPlayControl.fpsText = fpsText;
+                jlController.rtPlayControl = rtViewObj.GetComponent<JLRTPlayControl>();
+                jlController.rtPlayControl.fpsText = fpsText;
                 usedTimeText.gameObject.SetActive(false);
                 delayText.gameObject.SetActive(false);
 
                 int hide = PlayerPrefs.GetInt("hide_control");
                 if (hide == 1)
                 {
-                    c.pause = true;
+                    jlController.pause = true;
                 }
                 else
                 {
-                    c.pause = false;
+                    jlController.pause = false;
                 }
             }
 
@@ -454,7 +454,7 @@ public class UFOControlController : MonoBehaviour
             if (RealtekRemoteDevice.GetInstance() == null)
             {
                 //create remoteDevice object
-                GameObject deviceObj = Instantiate(realtekDeviceObj);
+                Instantiate(realtekDeviceObj);
 
             }
 
@@ -470,13 +470,13 @@ public class UFOControlController : MonoBehaviour
                 }
                 GameObject protocolObj = Instantiate(realtekprotocolObj);
 
-                Realtek_SYSAREN_Controller c = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
-                c.leftJoystick = this.leftJoystick;
-                c.rightJoystick = this.rightJoystick;
-                c.recodingGroup = this.recodingGroup;
-                c.usedTimeText = this.usedTimeText;
-                c.realtekWifiName = this.realtekWifiName;
-                protocolController = c;
+                Realtek_SYSAREN_Controller realtekController = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
+                realtekController.leftJoystick = this.leftJoystick;
+                realtekController.rightJoystick = this.rightJoystick;
+                realtekController.recodingGroup = this.recodingGroup;
+                realtekController.usedTimeText = this.usedTimeText;
+                realtekController.realtekWifiName = this.realtekWifiName;
+                protocolController = realtekController;
 
                 //create ui object
                var rtViewObj = Instantiate(realtekRTViewObj);
@@ -485,9 +485,9 @@ public class UFOControlController : MonoBehaviour
                 rt_rect.offsetMin = new Vector2(0, 0);
                 rt_rect.offsetMax = new Vector2(0, 0);
                 rt_rect.localScale = new Vector3(1, 1, 1);
-                c.rtPlayControl = rtViewObj.GetComponent<RealtekRTPlayControl>();
-                c.rtPlayControl.fpsText = this.fpsText;
-                c.rtPlayControl.delayText = this.delayText;
+                realtekController.rtPlayControl = rtViewObj.GetComponent<RealtekRTPlayControl>();
+                realtekController.rtPlayControl.fpsText = this.fpsText;
+                realtekController.rtPlayControl.delayText = this.delayText;
             }
         }
 
@@ -635,8 +635,8 @@ public class UFOControlController : MonoBehaviour
             showHideButton.GetComponentInChildren<Text>().text = "On";
             if (protocolController is UFO_SYSAREN_Controller)
             {
-                var c = (UFO_SYSAREN_Controller)protocolController;
-                c.pause = false;
+                var jlController = (UFO_SYSAREN_Controller)protocolController;
+                jlController.pause = false;
             }
         }
         else
@@ -649,22 +649,19 @@ public class UFOControlController : MonoBehaviour
             showHideButton.GetComponentInChildren<Text>().text = "Off";
             if (protocolController is UFO_SYSAREN_Controller)
             {
-                var c = (UFO_SYSAREN_Controller)protocolController;
-                c.pause = true;
+                var jlController = (UFO_SYSAREN_Controller)protocolController;
+                jlController.pause = true;
             }
         }
 
         if (protocolController != null)
         {
-            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1 ? true : false);
+            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1);
         }
     }
 
     public void HideViews()
     {
-
-        int hide = PlayerPrefs.GetInt("hide_control");
-
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 0;
@@ -680,8 +677,6 @@ public class UFOControlController : MonoBehaviour
 
     public void ShowViews()
     {
-        int hide = PlayerPrefs.GetInt("hide_control");
-
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 1;

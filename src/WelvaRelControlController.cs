@@ -188,7 +188,7 @@ public class WelvaRelControlController : MonoBehaviour
     {
         // The notification data is cast to string, so a non-string payload throws here; OnDisable
         // removes this observer by its event name.
-        NotificationCenter.Instance.AddObserver("Message", ((evetName, data) =>
+        NotificationCenter.Instance.AddObserver("Message", ((eventName, data) =>
         {
             consoleText.text = consoleText.text + (string)data + '\n';
         }));
@@ -476,7 +476,7 @@ public class WelvaRelControlController : MonoBehaviour
             }
             if (JLRemoteDevice.GetInstance() == null)
             {
-                GameObject device = Instantiate(jieLiDeviceObj);
+                Instantiate(jieLiDeviceObj);
             }
             if (!(protocolController is WelvaRel_SYSAREN_Controller))
             {
@@ -499,10 +499,10 @@ public class WelvaRelControlController : MonoBehaviour
                 // After reparenting, zero offsets put the view's edges on its anchors, and the
                 // scale is reset to 1.
                 rtView.transform.SetParent(background);
-                RectTransform parseRect = rtView.GetComponent<RectTransform>();
-                parseRect.offsetMin = new Vector2(0, 0);
-                parseRect.offsetMax = new Vector2(0, 0);
-                parseRect.localScale = new Vector3(1, 1, 1);
+                RectTransform rect = rtView.GetComponent<RectTransform>();
+                rect.offsetMin = new Vector2(0, 0);
+                rect.offsetMax = new Vector2(0, 0);
+                rect.localScale = new Vector3(1, 1, 1);
                 jlcontroller.rtPlayControl = rtView.GetComponent<JLRTPlayControl>();
                 jlcontroller.rtPlayControl.fpsText = fpsText;
                 // The JieLi layout shows neither recording time nor delay, so both labels are
@@ -531,7 +531,7 @@ public class WelvaRelControlController : MonoBehaviour
             }
             if (RealtekRemoteDevice.GetInstance() == null)
             {
-                GameObject device = Instantiate(realtekDeviceObj);
+                Instantiate(realtekDeviceObj);
             }
             if (!(protocolController is Realtek_SYSAREN_Controller))
             {
@@ -557,10 +557,10 @@ public class WelvaRelControlController : MonoBehaviour
 
                 GameObject rtView = Instantiate(realtekRTViewObj);
                 rtView.transform.SetParent(background);
-                RectTransform parseRect = rtView.GetComponent<RectTransform>();
-                parseRect.offsetMin = new Vector2(0, 0);
-                parseRect.offsetMax = new Vector2(0, 0);
-                parseRect.localScale = new Vector3(1, 1, 1);
+                RectTransform rect = rtView.GetComponent<RectTransform>();
+                rect.offsetMin = new Vector2(0, 0);
+                rect.offsetMax = new Vector2(0, 0);
+                rect.localScale = new Vector3(1, 1, 1);
                 rtlcontroller.rtPlayControl = rtView.GetComponent<RealtekRTPlayControl>();
                 rtlcontroller.rtPlayControl.fpsText = fpsText;
                 rtlcontroller.rtPlayControl.delayText = delayText;
@@ -742,7 +742,7 @@ public class WelvaRelControlController : MonoBehaviour
 
         if (protocolController != null)
         {
-            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1 ? true : false);
+            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1);
         }
     }
 
@@ -752,13 +752,12 @@ public class WelvaRelControlController : MonoBehaviour
     /// </summary>
     public void HideViews()
     {
-        int hide = PlayerPrefs.GetInt("hide_control");
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 0;
             borderGroup.alpha = 0;
-            Button[] btnArry = topBarGroup.GetComponentsInChildren<Button>();
-            foreach (Button btn in btnArry)
+            Button[] buttons = topBarGroup.GetComponentsInChildren<Button>();
+            foreach (Button btn in buttons)
             {
                 btn.interactable = false;
             }
@@ -771,13 +770,12 @@ public class WelvaRelControlController : MonoBehaviour
     /// </summary>
     public void ShowViews()
     {
-        int hide = PlayerPrefs.GetInt("hide_control");
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 1;
             borderGroup.alpha = 1;
-            Button[] btnArry = topBarGroup.GetComponentsInChildren<Button>();
-            foreach (Button btn in btnArry)
+            Button[] buttons = topBarGroup.GetComponentsInChildren<Button>();
+            foreach (Button btn in buttons)
             {
                 if (btn == showHideButton && protocolController != null && protocolController.vrMode)
                 {

@@ -155,7 +155,7 @@ public class WoolControlController : MonoBehaviour
 
     void OnEnable()
     {
-        NotificationCenter.Instance.AddObserver("Message", delegate (string evetName, object data)
+        NotificationCenter.Instance.AddObserver("Message", delegate (string eventName, object data)
         {
             consoleText.text = consoleText.text + (String)data + "\n";
 
@@ -182,8 +182,8 @@ public class WoolControlController : MonoBehaviour
 
             if (protocolController is ZendetecJL_SYSAREN_Controller)
             {
-                ZendetecJL_SYSAREN_Controller _pc = protocolController as ZendetecJL_SYSAREN_Controller;
-                _pc.isUIOn = false;
+                ZendetecJL_SYSAREN_Controller jlController = protocolController as ZendetecJL_SYSAREN_Controller;
+                jlController.isUIOn = false;
 
             }
         }
@@ -194,8 +194,8 @@ public class WoolControlController : MonoBehaviour
             showHideButton.GetComponent<Image>().sprite = OnSprite;
             if (protocolController is ZendetecJL_SYSAREN_Controller)
             {
-                ZendetecJL_SYSAREN_Controller _pc = protocolController as ZendetecJL_SYSAREN_Controller;
-                _pc.isUIOn = true;
+                ZendetecJL_SYSAREN_Controller jlController = protocolController as ZendetecJL_SYSAREN_Controller;
+                jlController.isUIOn = true;
 
             }
         }
@@ -414,7 +414,7 @@ public class WoolControlController : MonoBehaviour
             }
             if (JLRemoteDevice.GetInstance() == null)
             {
-                GameObject deviceObj = Instantiate(jieLiDeviceObj);
+                Instantiate(jieLiDeviceObj);
             }
             if (!(protocolController is ZendetecJL_SYSAREN_Controller))
             {
@@ -426,12 +426,12 @@ public class WoolControlController : MonoBehaviour
                     dataClient.pause = false;
                 }
                 GameObject protocolObj = Instantiate(jieLiProtocolObj);
-                ZendetecJL_SYSAREN_Controller wxc = protocolObj.GetComponent<ZendetecJL_SYSAREN_Controller>();
+                ZendetecJL_SYSAREN_Controller jlController = protocolObj.GetComponent<ZendetecJL_SYSAREN_Controller>();
 
-                wxc.leftJoystick = leftJoystick;
-                wxc.rightJoystick = rightJoystick;
-                wxc.recodingGroup = recodingGroup;
-                protocolController = wxc;
+                jlController.leftJoystick = leftJoystick;
+                jlController.rightJoystick = rightJoystick;
+                jlController.recodingGroup = recodingGroup;
+                protocolController = jlController;
 
                 GameObject rtViewObj = Instantiate(jieLiRTViewObj);
                 rtViewObj.transform.SetParent(background);
@@ -440,19 +440,19 @@ public class WoolControlController : MonoBehaviour
                 rt.offsetMax = new Vector2(0, 0);
                 rt.localScale = new Vector3(1, 1, 1);
 
-                wxc.rtPlayControl = rtViewObj.GetComponent<JLRTPlayControl>();
-                wxc.rtPlayControl.fpsText = fpsText;
+                jlController.rtPlayControl = rtViewObj.GetComponent<JLRTPlayControl>();
+                jlController.rtPlayControl.fpsText = fpsText;
 				
                 usedTimeText.gameObject.SetActive(false);
                 delayText.gameObject.SetActive(false);
                 int hide = PlayerPrefs.GetInt("hide_control");
                 if(hide == 1)
                 {
-                    wxc.pause = true;
+                    jlController.pause = true;
                 }
                 else
                 {
-                    wxc.pause = false;
+                    jlController.pause = false;
                 }
                 
             }
@@ -465,7 +465,7 @@ public class WoolControlController : MonoBehaviour
             }
             if (RealtekRemoteDevice.GetInstance() == null)
             {
-                GameObject deviceObj = Instantiate(realtekDeviceObj);
+                Instantiate(realtekDeviceObj);
             }
 
             if (!(protocolController is Realtek_SYSAREN_Controller))
@@ -479,14 +479,14 @@ public class WoolControlController : MonoBehaviour
                     dataClient.pause = true;
                 }
                 GameObject protocolObj = Instantiate(realtekprotocolObj);
-                Realtek_SYSAREN_Controller rxc = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
+                Realtek_SYSAREN_Controller realtekController = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
 
-                rxc.leftJoystick = leftJoystick;
-                rxc.rightJoystick = rightJoystick;
-                rxc.recodingGroup = recodingGroup;
-                rxc.usedTimeText = usedTimeText;
-                rxc.realtekWifiName = realtekWifiName;
-                protocolController = rxc;
+                realtekController.leftJoystick = leftJoystick;
+                realtekController.rightJoystick = rightJoystick;
+                realtekController.recodingGroup = recodingGroup;
+                realtekController.usedTimeText = usedTimeText;
+                realtekController.realtekWifiName = realtekWifiName;
+                protocolController = realtekController;
 
                 GameObject rtViewObj = Instantiate(realtekRTViewObj);
                 rtViewObj.transform.SetParent(background);
@@ -495,9 +495,9 @@ public class WoolControlController : MonoBehaviour
                 rt.offsetMax = new Vector2(0, 0);
                 rt.localScale = new Vector3(1, 1, 1);
 
-                rxc.rtPlayControl = rtViewObj.GetComponent<RealtekRTPlayControl>();
-                rxc.rtPlayControl.fpsText = fpsText;
-                rxc.rtPlayControl.delayText = delayText;
+                realtekController.rtPlayControl = rtViewObj.GetComponent<RealtekRTPlayControl>();
+                realtekController.rtPlayControl.fpsText = fpsText;
+                realtekController.rtPlayControl.delayText = delayText;
             }
         }
 
@@ -638,9 +638,9 @@ public class WoolControlController : MonoBehaviour
             showHideButton.GetComponent<Image>().sprite = OnSprite;
             if (protocolController is ZendetecJL_SYSAREN_Controller)
             {
-                ZendetecJL_SYSAREN_Controller _pc = protocolController as ZendetecJL_SYSAREN_Controller;
-                _pc.pause = false;
-                _pc.isUIOn = true;
+                ZendetecJL_SYSAREN_Controller jlController = protocolController as ZendetecJL_SYSAREN_Controller;
+                jlController.pause = false;
+                jlController.isUIOn = true;
 
             }
         }
@@ -654,16 +654,15 @@ public class WoolControlController : MonoBehaviour
 
             if (protocolController is ZendetecJL_SYSAREN_Controller)
             {
-                ZendetecJL_SYSAREN_Controller _pc = protocolController as ZendetecJL_SYSAREN_Controller;
-                _pc.pause = true;
-                _pc.isUIOn = false;
+                ZendetecJL_SYSAREN_Controller jlController = protocolController as ZendetecJL_SYSAREN_Controller;
+                jlController.pause = true;
+                jlController.isUIOn = false;
             }
         }
     }
 
     public void HideViews()
     {
-        int hide = PlayerPrefs.GetInt("hide_control");
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 0;
@@ -679,7 +678,6 @@ public class WoolControlController : MonoBehaviour
 
     public void ShowViews()
     {
-        int hide = PlayerPrefs.GetInt("hide_control");
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 1;

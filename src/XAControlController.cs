@@ -155,7 +155,7 @@ public class XAControlController : MonoBehaviour
 	{
 		// Appends each "Message" payload as a new console line. The payload is cast to string, so
 		// any other payload type throws InvalidCastException.
-		NotificationCenter.Instance.AddObserver("Message", (evetName, data) =>{
+		NotificationCenter.Instance.AddObserver("Message", (eventName, data) =>{
 			consoleText.text = consoleText.text + (string)data +"\n";
 		});
 
@@ -396,7 +396,7 @@ public class XAControlController : MonoBehaviour
 
 			if(JLRemoteDevice.GetInstance() == null){
 				//create device sdk
-				GameObject model = GameObject.Instantiate(jieLiDeviceObj) as GameObject;
+				GameObject.Instantiate(jieLiDeviceObj);
 			}
 
 			// A controller and live view are built only when none of this type exists yet; the
@@ -409,7 +409,7 @@ public class XAControlController : MonoBehaviour
 					dataClient.pause = false;
 				}
 
-				GameObject protocolObj = GameObject.Instantiate(jieLiProtocolObj) as GameObject;
+				GameObject protocolObj = GameObject.Instantiate(jieLiProtocolObj);
 				MELVATIA_SYSAREN_Controller melvaTiaController = protocolObj.GetComponent<MELVATIA_SYSAREN_Controller>();
 
 				melvaTiaController.leftJoystick = leftJoystick;
@@ -418,15 +418,15 @@ public class XAControlController : MonoBehaviour
 
 				this.protocolController = melvaTiaController;
 
-				GameObject JLRTObj = GameObject.Instantiate(jieLiRTViewObj) as GameObject;
+				GameObject rtViewObj = GameObject.Instantiate(jieLiRTViewObj);
 				// The live view goes under background. Zero offsets make it fill its anchors, and
 				// the scale is reset because SetParent keeps world scale by default.
-				JLRTObj.transform.SetParent(background);
-				RectTransform rect = JLRTObj.GetComponent<RectTransform>();
+				rtViewObj.transform.SetParent(background);
+				RectTransform rect = rtViewObj.GetComponent<RectTransform>();
 				rect.offsetMin = new Vector2(0,0);
 				rect.offsetMax = new Vector2(0,0);
 				rect.localScale = new Vector3(1,1,1);
-				melvaTiaController.rtPlayControl = JLRTObj.GetComponent<JLRTPlayControl>() ;
+				melvaTiaController.rtPlayControl = rtViewObj.GetComponent<JLRTPlayControl>() ;
 				melvaTiaController.rtPlayControl.fpsText = fpsText;
 
 				// The JieLi path hides the recording-time and delay labels, while the Realtek path
@@ -450,7 +450,7 @@ public class XAControlController : MonoBehaviour
 				JLRemoteDevice.GetInstance().Destroy();
 			}
 			if(RealtekRemoteDevice.GetInstance() == null){
-				GameObject model = GameObject.Instantiate(realtekDeviceObj) as GameObject;
+				GameObject.Instantiate(realtekDeviceObj);
 			}
 			if(!(protocolController is Realtek_SYSAREN_Controller)){
 				MELVATIA_SYSAREN_Controller jieLiController = protocolController as MELVATIA_SYSAREN_Controller;
@@ -461,26 +461,26 @@ public class XAControlController : MonoBehaviour
 					dataClient.pause = true;
 				}
 
-				GameObject protocolObj = GameObject.Instantiate(realtekprotocolObj) as GameObject;
-				Realtek_SYSAREN_Controller jlController = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
+				GameObject protocolObj = GameObject.Instantiate(realtekprotocolObj);
+				Realtek_SYSAREN_Controller realtekController = protocolObj.GetComponent<Realtek_SYSAREN_Controller>();
 
-				jlController.leftJoystick = leftJoystick;
-				jlController.rightJoystick = rightJoystick;
-				jlController.recodingGroup = recodingGroup;
-				jlController.usedTimeText = this.usedTimeText;
-				jlController.realtekWifiName = this.realtekWifiName;
+				realtekController.leftJoystick = leftJoystick;
+				realtekController.rightJoystick = rightJoystick;
+				realtekController.recodingGroup = recodingGroup;
+				realtekController.usedTimeText = this.usedTimeText;
+				realtekController.realtekWifiName = this.realtekWifiName;
 
-				this.protocolController = jlController;
+				this.protocolController = realtekController;
 
-				GameObject JLRTObj = GameObject.Instantiate(realtekRTViewObj) as GameObject;
-				JLRTObj.transform.SetParent(background);
-				RectTransform rect = JLRTObj.GetComponent<RectTransform>();
+				GameObject rtViewObj = GameObject.Instantiate(realtekRTViewObj);
+				rtViewObj.transform.SetParent(background);
+				RectTransform rect = rtViewObj.GetComponent<RectTransform>();
 				rect.offsetMin = new Vector2(0,0);
 				rect.offsetMax = new Vector2(0,0);
 				rect.localScale = new Vector3(1,1,1);
-				jlController.rtPlayControl = JLRTObj.GetComponent<RealtekRTPlayControl>() ;
-				jlController.rtPlayControl.fpsText = fpsText;
-				jlController.rtPlayControl.delayText = delayText;
+				realtekController.rtPlayControl = rtViewObj.GetComponent<RealtekRTPlayControl>() ;
+				realtekController.rtPlayControl.fpsText = fpsText;
+				realtekController.rtPlayControl.delayText = delayText;
 			}
 		}
 
@@ -632,13 +632,12 @@ public class XAControlController : MonoBehaviour
 		}
 			
 		if (protocolController != null) {
-			protocolController.OnControlWrapperHide (PlayerPrefs.GetInt ("hide_control") == 1 ? true : false);
+			protocolController.OnControlWrapperHide (PlayerPrefs.GetInt ("hide_control") == 1);
 		}
 
 	}
 
 	public void HideViews(){
-		int hide = PlayerPrefs.GetInt("hide_control");
 		// Acts only while the control wrapper is hidden, so a timer that fires after the controls
 		// are shown again changes nothing.
 		if(!controlWrapper.gameObject.activeSelf){
@@ -654,7 +653,6 @@ public class XAControlController : MonoBehaviour
 	}
 
 	public void ShowViews(){
-		int hide = PlayerPrefs.GetInt("hide_control");
 		if(!controlWrapper.gameObject.activeSelf){
 			topBarGroup.alpha = 1;
 			borderGroup.alpha = 1;
