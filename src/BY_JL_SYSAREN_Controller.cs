@@ -329,15 +329,15 @@ public class BY_JL_SYSAREN_Controller : ProtocolController
         {
             this.gasJoystickGroup.GetComponent<RectTransform>().anchoredPosition = this.rightJoystickPostion;
             this.dirJoystickGroup.GetComponent<RectTransform>().anchoredPosition = this.leftJoystickPostion;
-            Vector2 _ELESeekbar = ELESeekbar.GetComponent<RectTransform>().anchoredPosition;
-            this.ELESeekbar.GetComponent<RectTransform>().anchoredPosition = new Vector2(-_ELESeekbar.x, _ELESeekbar.y);
+            Vector2 eleOldPosition = ELESeekbar.GetComponent<RectTransform>().anchoredPosition;
+            this.ELESeekbar.GetComponent<RectTransform>().anchoredPosition = new Vector2(-eleOldPosition.x, eleOldPosition.y);
         }
         else
         {
             this.gasJoystickGroup.GetComponent<RectTransform>().anchoredPosition = this.leftJoystickPostion;
             this.dirJoystickGroup.GetComponent<RectTransform>().anchoredPosition = this.rightJoystickPostion;
-            Vector2 _ELESeekbar = ELESeekbar.GetComponent<RectTransform>().anchoredPosition;
-            this.ELESeekbar.GetComponent<RectTransform>().anchoredPosition = new Vector2(_ELESeekbar.x, _ELESeekbar.y);
+            Vector2 eleOldPosition = ELESeekbar.GetComponent<RectTransform>().anchoredPosition;
+            this.ELESeekbar.GetComponent<RectTransform>().anchoredPosition = new Vector2(eleOldPosition.x, eleOldPosition.y);
         }
 
         if (this.uiState.autoSaveParamters)

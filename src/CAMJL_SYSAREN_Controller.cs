@@ -292,8 +292,8 @@ public class CAMJL_SYSAREN_Controller : ProtocolController
 
 		remoteDevice.onError.AddListener (reconnectListener = delegate(string msg) {
 			ShowToast ("请靠近飞行器 " + msg);
-			NativeHelper h = GetComponent<NativeHelper> ();
-			string ssid = h.GetWifiSSID ();
+			NativeHelper helper = GetComponent<NativeHelper> ();
+			string ssid = helper.GetWifiSSID ();
 			if (App.isJLWifi (ssid)) {
 				Debug.Log ("Error 重新连接");
 				remoteDevice.CreateClient ();
@@ -326,8 +326,8 @@ public class CAMJL_SYSAREN_Controller : ProtocolController
 		if (uiState.rightHandMode) {
 			gasJoystickGroup.GetComponent<RectTransform> ().anchoredPosition = rightJoystickPostion;
 			dirJoystickGroup.GetComponent<RectTransform> ().anchoredPosition = leftJoystickPostion;
-			Vector2 erlaVector = ELESeekbar.GetComponent<RectTransform> ().anchoredPosition;
-			ELESeekbar.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (-erlaVector.x, erlaVector.y);
+			Vector2 eleOldPosition = ELESeekbar.GetComponent<RectTransform> ().anchoredPosition;
+			ELESeekbar.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (-eleOldPosition.x, eleOldPosition.y);
 		} else {
 			gasJoystickGroup.GetComponent<RectTransform> ().anchoredPosition = leftJoystickPostion;
 			dirJoystickGroup.GetComponent<RectTransform> ().anchoredPosition = rightJoystickPostion;
@@ -907,10 +907,10 @@ public class CAMJL_SYSAREN_Controller : ProtocolController
 
 	public T GetComponentInChild<T> (Component com) where T : Component
 	{
-		T[] components1 = com.GetComponentsInChildren<T> ();
-		foreach (Component component in components1) { 
+		T[] components = com.GetComponentsInChildren<T> ();
+		foreach (T component in components) { 
 			if (component.gameObject != com.gameObject) {
-				return (T)component;
+				return component;
 			}
 		}
 		return null;

@@ -218,7 +218,7 @@ public class F360JL_SYSAREN_Controller : ProtocolController
 		Debug.Log (DateTime.Now.ToString ("yyyy-MM-dd hh:mm:ss"));
 
 		remoteDevice.onTakePhoto.AddListener (takePhotoListener = delegate {
-			GameObject toastObject = Instantiate(toastPrefab) as GameObject;
+			GameObject toastObject = Instantiate(toastPrefab);
 			Toast t = toastObject.GetComponent<Toast>();
 			toastObject.GetComponentInChildren<Text>().text = I18n.Instance.s("takephotoSuccess");
 			t.Show(1f);
@@ -271,7 +271,7 @@ public class F360JL_SYSAREN_Controller : ProtocolController
 
 		remoteDevice.onVerifyDevcie.AddListener(verifyListener = delegate (bool isVerified) {
 			Debug.Log("验证回调");
-			if(isVerified == false) 
+			if (!isVerified) 
 			{
 				NotificationCenter.Instance.Post("RtMessage", "验证失败");
 
@@ -309,8 +309,8 @@ public class F360JL_SYSAREN_Controller : ProtocolController
 
 			ShowToast("请靠近飞行器 "+msg);
 
-			NativeHelper n = GetComponent<NativeHelper> ();
-			string wifiSSID = n.GetWifiSSID();
+			NativeHelper helper = GetComponent<NativeHelper> ();
+			string wifiSSID = helper.GetWifiSSID();
 			if (App.isJLWifi(wifiSSID)) 
 			{
 				Debug.Log("Error 重新连接");
@@ -850,7 +850,7 @@ public class F360JL_SYSAREN_Controller : ProtocolController
 				if(msg.args[0].Equals(JLCommon.ARGS_TAKE_PHOTO_SUCCESS)) {
 					ShowToast(I18n.Instance.s("SDCSuc"));
 
-					GameObject toastObject = Instantiate(toastPrefab) as GameObject;
+					GameObject toastObject = Instantiate(toastPrefab);
 					Toast t = toastObject.GetComponent<Toast>();
 					toastObject.GetComponentInChildren<Text>().text = I18n.Instance.s("SDCSuc");
 					t.Show(1f);
@@ -859,7 +859,7 @@ public class F360JL_SYSAREN_Controller : ProtocolController
 				{
 					ShowToast("错误：" + msg.args[1]);
 
-					GameObject toastObject = Instantiate(toastPrefab) as GameObject;
+					GameObject toastObject = Instantiate(toastPrefab);
 					Toast t = toastObject.GetComponent<Toast>();
 					toastObject.GetComponentInChildren<Text>().text = "错误：" + msg.args[1];
 					t.Show(1f);

@@ -827,9 +827,9 @@ public class JL_SYSAREN_Controller : ProtocolController
 	public T GetComponentInChild<T> (Component com) where T : Component
 	{
 		T[] childs = com.GetComponentsInChildren<T> ();
-		foreach (Component child in childs) {
+		foreach (T child in childs) {
 			if (child.gameObject != com.gameObject) {
-				return (T)child;
+				return child;
 			}
 		}
 		return null;

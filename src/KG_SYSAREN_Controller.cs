@@ -777,10 +777,10 @@ public class KG_SYSAREN_Controller : ProtocolController {
 	}
 
 	public T GetComponentInChild<T>(Component com) where T : Component {
-		Component[] components = com.GetComponentsInChildren<T>();
-		foreach (Component component in components) {
+		T[] components = com.GetComponentsInChildren<T>();
+		foreach (T component in components) {
 			if (component.gameObject != com.gameObject) {
-				return (T)component;
+				return component;
 			}
 		}
 		return null;

@@ -5,19 +5,19 @@ public class SYSAREN_Protocol : MonoBehaviour
 
     private SYSAREN_Protocol() { }
 
-    private static SYSAREN_Protocol instatnce = null;
+    private static SYSAREN_Protocol instance = null;
 
     public static SYSAREN_Protocol Instance
     {
         get
         {
-            if (instatnce == null)
+            if (instance == null)
             {
                 GameObject gObj = new GameObject("SYSAREN_Protocol");
-                instatnce = gObj.AddComponent<SYSAREN_Protocol>();
+                instance = gObj.AddComponent<SYSAREN_Protocol>();
                 DontDestroyOnLoad(gObj);
             }
-            return instatnce;
+            return instance;
         }
     }
 

@@ -155,7 +155,7 @@ public class UFO2017_JL_SYSAREN_Controller : ProtocolController
         set
         {
             uiState.gravityMode = value;
-            if (GravityMode == true)
+            if (GravityMode)
             {
                 GetComponentInChild<Image>(gravityButton).sprite = openGravitySprite;
                 if (!isControlHide)
@@ -242,7 +242,7 @@ public class UFO2017_JL_SYSAREN_Controller : ProtocolController
         remoteDevice.onVerifyDevcie.AddListener(verifyListener = (isVerified) =>
         {
             Debug.Log("验证回调");
-            if (isVerified == false)
+            if (!isVerified)
             {
                 NotificationCenter.Instance.Post("RtMessage", "验证失败");
                 GetComponent<NativeHelper>().onClickIndex.AddListener((index) =>
@@ -512,7 +512,7 @@ public class UFO2017_JL_SYSAREN_Controller : ProtocolController
 
     void Update()
     {
-        if (GravityMode == true)
+        if (GravityMode)
         {
             float x = Input.acceleration.x;
             float y = Input.acceleration.y;
@@ -893,13 +893,11 @@ public class UFO2017_JL_SYSAREN_Controller : ProtocolController
     public T GetComponentInChild<T>(Component com) where T : Component
     {
         var components = com.GetComponentsInChildren<T>();
-        Component childCom;
         foreach (var component in components)
         {
-            childCom = component;
-            if (childCom.gameObject != com.gameObject)
+            if (component.gameObject != com.gameObject)
             {
-                return (T) childCom;
+                return component;
             }
         }
 

@@ -3,7 +3,7 @@ using UnityEngine;
 public class UFO2017_SYSAREN_Protocol : MonoBehaviour
 {
 
-	private static UFO2017_SYSAREN_Protocol instatnce;
+	private static UFO2017_SYSAREN_Protocol instance;
 
 	private bool started;
 
@@ -31,13 +31,13 @@ public class UFO2017_SYSAREN_Protocol : MonoBehaviour
 	{
 		get
 		{
-			if (instatnce == null)
+			if (instance == null)
 			{
-				GameObject gameObject = new GameObject("UFO2017_SYSAREN_Protocol");
-				instatnce = gameObject.AddComponent<UFO2017_SYSAREN_Protocol>();
-				UnityEngine.Object.DontDestroyOnLoad(gameObject);
+				GameObject gObj = new GameObject("UFO2017_SYSAREN_Protocol");
+				instance = gObj.AddComponent<UFO2017_SYSAREN_Protocol>();
+				UnityEngine.Object.DontDestroyOnLoad(gObj);
 			}
-			return instatnce;
+			return instance;
 		}
 	}
 
