@@ -568,20 +568,20 @@ public class FENLARO_SYSAREN_Controller : ProtocolController
 
         if (!beingTurnOut)
         {
-            int floor = 128 - (int)(128 * speedValues[speedIndex]);
-            int cell = 128 + (int)(128 * speedValues[speedIndex]);
+            int minValue = 128 - (int)(128 * speedValues[speedIndex]);
+            int maxValue = 128 + (int)(128 * speedValues[speedIndex]);
             if (pocketSphinx != null && pocketSphinx.isRecognizing)
             {
-                floor = 77;
-                cell = 179;
+                minValue = 77;
+                maxValue = 179;
             }
             if (drawingMode)
             {
-                floor = 96;
-                cell = 160;
+                minValue = 96;
+                maxValue = 160;
             }
-            int AIL = (int)((rightJoystick.Horizontal() + 1f) / 2f * (cell - floor) + floor);
-            int ELE = (int)((rightJoystick.Vertical() + 1f) / 2f * (cell - floor) + floor);
+            int AIL = (int)((rightJoystick.Horizontal() + 1f) / 2f * (maxValue - minValue) + minValue);
+            int ELE = (int)((rightJoystick.Vertical() + 1f) / 2f * (maxValue - minValue) + minValue);
             AIL = AIL + uiState.AILSeekbarValue * (perParameters);
             if (AIL < 128) {
                 AIL = AIL - 1;
@@ -775,7 +775,7 @@ public class FENLARO_SYSAREN_Controller : ProtocolController
     IEnumerator TurnOutReset()
     {
         yield return new WaitForSeconds(4f);
-        if (beingTurnOut == false)
+        if (!beingTurnOut)
         {
             protocol.FLAG &= (byte)~TURN_OUT;
             protocol.FLAG &= (byte)~TURN_OUT2;
@@ -980,12 +980,12 @@ public class FENLARO_SYSAREN_Controller : ProtocolController
 
     public T GetComponentInChild<T>(Component com) where T : Component
     {
-        T[] coms = com.GetComponentsInChildren<T>();
-        foreach (Component c in coms)
+        T[] components = com.GetComponentsInChildren<T>();
+        foreach (T component in components)
         {
-            if (c.gameObject != com.gameObject)
+            if (component.gameObject != com.gameObject)
             {
-                return (T)c;
+                return component;
             }
         }
         return null;

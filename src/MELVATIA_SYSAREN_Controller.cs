@@ -309,9 +309,9 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
         Debug.Log(System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
         remoteDevice.onTakePhoto.AddListener(takePhotoListener = () =>
         {
-            GameObject p = Instantiate(toastPrefab);
-            Toast toast = p.GetComponent<Toast>();
-            p.GetComponentInChildren<Text>().text = I18n.Instance.s("takephotoSuccess");
+            GameObject toastObject = Instantiate(toastPrefab);
+            Toast toast = toastObject.GetComponent<Toast>();
+            toastObject.GetComponentInChildren<Text>().text = I18n.Instance.s("takephotoSuccess");
             toast.Show(1f);
             Toast.ShowToast(I18n.Instance.s("takephotoSuccess"), 1f);
         });
@@ -466,16 +466,16 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
             gasJoystickGroup.GetComponent<RectTransform>().anchoredPosition = rightJoystickPostion;
             dirJoystickGroup.GetComponent<RectTransform>().anchoredPosition = leftJoystickPostion;
 
-            Vector2 p = ELESeekbar.GetComponent<RectTransform>().anchoredPosition;
-            ELESeekbar.GetComponent<RectTransform>().anchoredPosition = new Vector2(-p.x, p.y);
+            Vector2 eleOldPosition = ELESeekbar.GetComponent<RectTransform>().anchoredPosition;
+            ELESeekbar.GetComponent<RectTransform>().anchoredPosition = new Vector2(-eleOldPosition.x, eleOldPosition.y);
         }
         else
         {
             gasJoystickGroup.GetComponent<RectTransform>().anchoredPosition = leftJoystickPostion;
             dirJoystickGroup.GetComponent<RectTransform>().anchoredPosition = rightJoystickPostion;
 
-            Vector2 p = ELESeekbar.GetComponent<RectTransform>().anchoredPosition;
-            ELESeekbar.GetComponent<RectTransform>().anchoredPosition = new Vector2(p.x, p.y);
+            Vector2 eleOldPosition = ELESeekbar.GetComponent<RectTransform>().anchoredPosition;
+            ELESeekbar.GetComponent<RectTransform>().anchoredPosition = new Vector2(eleOldPosition.x, eleOldPosition.y);
         }
 
         // Trims are restored only when auto-save is on; otherwise the seekbars keep their
@@ -783,42 +783,42 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
 
             // Maps the stick's -1..1 to min..max: at speed 0 (26..230), a centered stick gives
             // 0.5*204+26 = 128, and full right gives 230.
-            int addieblon = (int)(((rightJoystick.Horizontal() + 1) / 2) * (max - min) + min);
-            int eleplazi = (int)(((rightJoystick.Vertical() + 1) / 2) * (max - min) + min);
+            int aileron = (int)(((rightJoystick.Horizontal() + 1) / 2) * (max - min) + min);
+            int elevator = (int)(((rightJoystick.Vertical() + 1) / 2) * (max - min) + min);
 
             // Adds the trim, then offsets the result: AILSeekbarValue 2 adds 8, giving 136, and
             // any value off center is pushed one further out, to 137. The result is clamped to
             // 0..255 before the byte cast.
-            addieblon += uiState.AILSeekbarValue * perParameters;
-            if (addieblon < 128)
+            aileron += uiState.AILSeekbarValue * perParameters;
+            if (aileron < 128)
             {
-                addieblon--;
+                aileron--;
             }
-            if (addieblon > 128)
+            if (aileron > 128)
             {
-                addieblon++;
+                aileron++;
             }
-            if (addieblon > 255)
-                addieblon = 255;
-            else if (addieblon < 0)
-                addieblon = 0;
+            if (aileron > 255)
+                aileron = 255;
+            else if (aileron < 0)
+                aileron = 0;
 
-            eleplazi += uiState.ELESeekbarValue * perParameters;
-            if (eleplazi < 128)
+            elevator += uiState.ELESeekbarValue * perParameters;
+            if (elevator < 128)
             {
-                eleplazi--;
+                elevator--;
             }
-            if (eleplazi > 128)
+            if (elevator > 128)
             {
-                eleplazi++;
+                elevator++;
             }
-            if (eleplazi > 255)
-                eleplazi = 255;
-            else if (eleplazi < 0)
-                eleplazi = 0;
+            if (elevator > 255)
+                elevator = 255;
+            else if (elevator < 0)
+                elevator = 0;
 
-            protocol.AIL = (byte)addieblon;
-            protocol.ELE = (byte)eleplazi;
+            protocol.AIL = (byte)aileron;
+            protocol.ELE = (byte)elevator;
         }
 
         // Yaw range per speed level: rotateValues[0] = 0.2 gives 103..153.
@@ -834,20 +834,20 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
 
         // For example, at speed 0 a left-stick x of 0.3 gives 0.65*50+103 = 135, which counts as
         // clockwise.
-        int modulion = (int)(((leftJoystick.Horizontal() + 1) / 2) * (maxRotate - minRotate) + minRotate);
+        int rudder = (int)(((leftJoystick.Horizontal() + 1) / 2) * (maxRotate - minRotate) + minRotate);
 
-        Debug.Log("RUDDsss = " + modulion);
+        Debug.Log("RUDDsss = " + rudder);
 
         bool isCW = false;
 
-        if ( modulion > 128)
+        if ( rudder > 128)
         {
             isCW = true;
         }
 
         // Within 123..131 the yaw counts as centered and both burst flags are reset, which re-arms
         // the burst.
-        if ( modulion >= 123 && modulion <= 131)
+        if ( rudder >= 123 && rudder <= 131)
         {
             readyRotate = false;
             beginRotate = false;
@@ -855,7 +855,7 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
 
         // When armed, any yaw value other than exactly 128 starts a 0.4 s burst at full yaw;
         // readyRotate then blocks another burst until the flags are reset.
-        if (!beginRotate && modulion != 128 && !readyRotate)
+        if (!beginRotate && rudder != 128 && !readyRotate)
         {
             readyRotate = true;
             StartCoroutine(StartRotate());
@@ -863,39 +863,39 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
 
         // Small clockwise deflections are raised by 12 and capped at 150, and small anticlockwise
         // ones are lowered by 12 with a floor of 104; for example, 135 becomes 147.
-        if (modulion <= 150 && modulion > 128)
+        if (rudder <= 150 && rudder > 128)
         {
-            modulion = modulion + 12;
-            if (modulion >= 150)
+            rudder = rudder + 12;
+            if (rudder >= 150)
             {
-                modulion = 150;
+                rudder = 150;
             }
         }
 
-        if (modulion < 128 && modulion >= 104)
+        if (rudder < 128 && rudder >= 104)
         {
-            modulion = modulion - 12;
-            if (modulion <= 104)
+            rudder = rudder - 12;
+            if (rudder <= 104)
             {
-                modulion = 104;
+                rudder = 104;
             }
         }
 
         // RUDD trim adds 2 per step, followed by the same one-step push away from 128 and the same
         // 0..255 clamp as AIL; 147 with no trim becomes 148.
-        modulion += uiState.RUDDSeekbarValue * 2;
-        if (modulion < 128)
+        rudder += uiState.RUDDSeekbarValue * 2;
+        if (rudder < 128)
         {
-            modulion --;
+            rudder --;
         }
-        if (modulion > 128)
+        if (rudder > 128)
         {
-            modulion ++;
+            rudder ++;
         }
-        if (modulion > 255)
-            modulion = 255;
-        else if (modulion < 0)
-            modulion = 0;
+        if (rudder > 255)
+            rudder = 255;
+        else if (rudder < 0)
+            rudder = 0;
 
         // During a burst, the full-scale value for the stick's direction replaces the computed
         // one.
@@ -912,7 +912,7 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
         }
         else
         {
-            protocol.RUDD = (byte)modulion;
+            protocol.RUDD = (byte)rudder;
         }
 
         Debug.Log("RUDD = " + protocol.RUDD);
@@ -1164,18 +1164,18 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
                 if (msg.args[0].Equals(JLCommon.ARGS_TAKE_PHOTO_SUCCESS))
                 {
                     ShowToast(I18n.Instance.s("SDCSuc"));
-                    GameObject p = Instantiate(toastPrefab);
-                    Toast toast = p.GetComponent<Toast>();
-                    p.GetComponentInChildren<Text>().text = I18n.Instance.s("SDCSuc");
+                    GameObject toastObject = Instantiate(toastPrefab);
+                    Toast toast = toastObject.GetComponent<Toast>();
+                    toastObject.GetComponentInChildren<Text>().text = I18n.Instance.s("SDCSuc");
                     toast.Show(1f);
                     Toast.ShowToast(I18n.Instance.s("SDCSuc"), 1f);
                 }
                 else
                 {
                     ShowToast("错误：" + msg.args[1]);
-                    GameObject p = Instantiate(toastPrefab);
-                    Toast toast = p.GetComponent<Toast>();
-                    p.GetComponentInChildren<Text>().text = "错误：" + msg.args[1];
+                    GameObject toastObject = Instantiate(toastPrefab);
+                    Toast toast = toastObject.GetComponent<Toast>();
+                    toastObject.GetComponentInChildren<Text>().text = "错误：" + msg.args[1];
                     toast.Show(1f);
                 }
             });
@@ -1330,7 +1330,7 @@ public class MELVATIA_SYSAREN_Controller : ProtocolController
         {
             if (c.gameObject != com.gameObject)
             {
-                return (T)c;
+                return c;
             }
         }
 

@@ -1,19 +1,19 @@
 using UnityEngine;
 
 public class Real_Protocol:MonoBehaviour{
-    private static Real_Protocol instatnce;
+    private static Real_Protocol instance;
     private Real_Protocol() { }
     public static Real_Protocol Instance
     {
         get
         {
-            if (instatnce == null)
+            if (instance == null)
             {
                 GameObject go = new GameObject("Real_Protocol");
-                instatnce = go.AddComponent<Real_Protocol>();
+                instance = go.AddComponent<Real_Protocol>();
                 DontDestroyOnLoad(go);
             }
-            return instatnce;
+            return instance;
         }
     }
 

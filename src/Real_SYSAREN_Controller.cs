@@ -76,7 +76,7 @@ public class Real_SYSAREN_Controller : global::ProtocolController
         set
         {
             uiState.noHeadMode = value;
-            if (noHeadMode == true)
+            if (noHeadMode)
             {
                 GetComponentInChild<Image>(noHeadButton).sprite = openNoHeadSprite;
             }
@@ -96,7 +96,7 @@ public class Real_SYSAREN_Controller : global::ProtocolController
         set
         {
             uiState.enableGyroscope = value;
-            if (uiState.enableGyroscope == true)
+            if (uiState.enableGyroscope)
             {
                 GetComponentInChild<Image>(gyroscopeButton).sprite = openGyroscopeSprite;
             }
@@ -122,7 +122,7 @@ public class Real_SYSAREN_Controller : global::ProtocolController
                 return;
             }
 
-            if (uiState.oneKeyReturn == true)
+            if (uiState.oneKeyReturn)
             {
                 returnButton.GetComponent<Image>().sprite = openOneKeyReturnSprite;
             }
@@ -145,7 +145,7 @@ public class Real_SYSAREN_Controller : global::ProtocolController
             landButton.gameObject.SetActive(uiState.staticHeightMode);
             takeOffButton.gameObject.SetActive(uiState.staticHeightMode);
             stopButton.gameObject.SetActive(uiState.staticHeightMode);
-            if (uiState.staticHeightMode == true)
+            if (uiState.staticHeightMode)
             {
                 GetComponentInChild<Image>(staticHeightButton).sprite = openStaticHeightSprite;
                 if (!isControlHide)
@@ -259,7 +259,7 @@ public class Real_SYSAREN_Controller : global::ProtocolController
             }
             else if (msg.name.Equals(JLCommon.CMD_APP_REQUEST_CONNECTION) && msg.args[0].Equals(JLCommon.ARGS_DEVICE_HAS_TAKEN))
             {
-                if (dialogShown == false)
+                if (!dialogShown)
                 {
                     dialogShown = true;
                     GetComponent<NativeHelper>().onClickIndex.AddListener(delegate (int index)
@@ -274,7 +274,7 @@ public class Real_SYSAREN_Controller : global::ProtocolController
         remoteDevice.onVerifyDevcie.AddListener(verifyListener = (isVerified) =>
         {
             Debug.Log("验证回调");
-            if (isVerified == false)
+            if (!isVerified)
             {
                 NotificationCenter.Instance.Post("RtMessage", "验证失败");
                 GetComponent<NativeHelper>().onClickIndex.AddListener(delegate (int index)
@@ -312,8 +312,8 @@ public class Real_SYSAREN_Controller : global::ProtocolController
         remoteDevice.onError.AddListener(reconnectListener = (msg) =>
         {
             ShowToast("请靠近飞行器 " + msg);
-            var nav = GetComponent<NativeHelper>();
-            string ssid = nav.GetWifiSSID();
+            var helper = GetComponent<NativeHelper>();
+            string ssid = helper.GetWifiSSID();
             if (App.isJLWifi(ssid))
             {
                 Debug.Log("Error 重新连接");
@@ -825,7 +825,7 @@ public class Real_SYSAREN_Controller : global::ProtocolController
         }
 
         readyToTurnOut = !readyToTurnOut;
-        if (readyToTurnOut == true)
+        if (readyToTurnOut)
         {
             turnOutButton.GetComponent<Image>().sprite = openTurnOut;
             StartCoroutine(TurnOutReset());
@@ -1051,7 +1051,7 @@ public class Real_SYSAREN_Controller : global::ProtocolController
         {
             if (component.gameObject != com.gameObject)
             {
-                return (T)component;
+                return component;
             }
         }
 

@@ -169,7 +169,7 @@ public class UFO_SYSAREN_Controller : ProtocolController
         set
         {
             uiState.enableGyroscope = value;
-            if (uiState.enableGyroscope == true)
+            if (uiState.enableGyroscope)
             {
                 GetComponentInChild<Image>(gyroscopeButton).sprite = openGyroscopeSprite;
             }
@@ -190,7 +190,7 @@ public class UFO_SYSAREN_Controller : ProtocolController
             {
                 return;
             }
-            if (uiState.oneKeyReturn == true)
+            if (uiState.oneKeyReturn)
             {
                 returnButton.GetComponent<Image>().sprite = openOneKeyReturnSprite;
             }
@@ -212,7 +212,7 @@ public class UFO_SYSAREN_Controller : ProtocolController
             {
                 return;
             }
-            if (isoneKeyLock == true)
+            if (isoneKeyLock)
             {
                 lockButton.GetComponent<Image>().sprite = lockRed;
             }
@@ -297,7 +297,7 @@ public class UFO_SYSAREN_Controller : ProtocolController
             {
                 if (msg.args[0].Equals(JLCommon.ARGS_DEVICE_HAS_TAKEN))
                 {
-                    if (dialogShown == false)
+                    if (!dialogShown)
                     {
                         dialogShown = true;
                         this.GetComponent<NativeHelper>().onClickIndex.AddListener((int index) =>

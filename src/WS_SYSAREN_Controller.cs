@@ -966,11 +966,11 @@ public class WS_SYSAREN_Controller : ProtocolController
     public T GetComponentInChild<T>(Component com) where T : Component
     {
         var children = com.GetComponentsInChildren<T>();
-        foreach (Component o in children)
+        foreach (T child in children)
         {
-            if (o.gameObject != com.gameObject)
+            if (child.gameObject != com.gameObject)
             {
-                return (T)o;
+                return child;
             }
         }
         return null;

@@ -318,15 +318,15 @@ public class WelvaRel_SYSAREN_Controller : ProtocolController
             gasJoystickGroup.GetComponent<RectTransform>().anchoredPosition = rightJoystickPostion;
             dirJoystickGroup.GetComponent<RectTransform>().anchoredPosition = leftJoystickPostion;
 
-            Vector2 seek = ELESeekbar.GetComponent<RectTransform>().anchoredPosition;
-            ELESeekbar.GetComponent<RectTransform>().anchoredPosition = new Vector2(-seek.x, seek.y);
+            Vector2 eleOldPosition = ELESeekbar.GetComponent<RectTransform>().anchoredPosition;
+            ELESeekbar.GetComponent<RectTransform>().anchoredPosition = new Vector2(-eleOldPosition.x, eleOldPosition.y);
         }
         else
         {
             gasJoystickGroup.GetComponent<RectTransform>().anchoredPosition = leftJoystickPostion;
             dirJoystickGroup.GetComponent<RectTransform>().anchoredPosition = rightJoystickPostion;
-            Vector2 seek = ELESeekbar.GetComponent<RectTransform>().anchoredPosition;
-            ELESeekbar.GetComponent<RectTransform>().anchoredPosition = new Vector2(seek.x, seek.y);
+            Vector2 eleOldPosition = ELESeekbar.GetComponent<RectTransform>().anchoredPosition;
+            ELESeekbar.GetComponent<RectTransform>().anchoredPosition = new Vector2(eleOldPosition.x, eleOldPosition.y);
         }
 
         if (uiState.autoSaveParamters)
@@ -1002,11 +1002,11 @@ public class WelvaRel_SYSAREN_Controller : ProtocolController
     public T GetComponentInChild<T>(Component com) where T : Component
     {
         T[] childs = com.GetComponentsInChildren<T>();
-        foreach (Component child in childs)
+        foreach (T child in childs)
         {
             if (child.gameObject != com.gameObject)
             {
-                return (T)child;
+                return child;
             }
         }
         return null;

@@ -6,19 +6,19 @@
 using UnityEngine;
 public class WelvaRel_SYSAREN_Protocol : MonoBehaviour
 {
-    private static WelvaRel_SYSAREN_Protocol instatnce;
+    private static WelvaRel_SYSAREN_Protocol instance;
     private WelvaRel_SYSAREN_Protocol() { }
     public static WelvaRel_SYSAREN_Protocol Instance
     {
         get
         {
-            if (instatnce == null)
+            if (instance == null)
             {
-                GameObject gameObject = new GameObject("WelvaRel_SYSAREN_Protocol");
-                instatnce = gameObject.AddComponent<WelvaRel_SYSAREN_Protocol>();
-                DontDestroyOnLoad(gameObject);
+                GameObject gObj = new GameObject("WelvaRel_SYSAREN_Protocol");
+                instance = gObj.AddComponent<WelvaRel_SYSAREN_Protocol>();
+                DontDestroyOnLoad(gObj);
             }
-            return instatnce;
+            return instance;
         }
     }
     private bool started = false;
@@ -54,11 +54,11 @@ public class WelvaRel_SYSAREN_Protocol : MonoBehaviour
     }
     public override string ToString()
     {
-        string l = string.Empty;
+        string str = string.Empty;
         foreach (byte b in data)
         {
-            l += " " + b;
+            str += " " + b;
         }
-        return l;
+        return str;
     }
 }

@@ -1161,12 +1161,12 @@ public class ZendetecJL_SYSAREN_Controller : ProtocolController
     /// </summary>
     public T GetComponentInChild<T>(Component com) where T : Component
     {
-        var componentInChildren = com.GetComponentsInChildren<T>();
-        foreach (Component c in componentInChildren)
+        var components = com.GetComponentsInChildren<T>();
+        foreach (T c in components)
         {
             if (c.gameObject != com.gameObject)
             {
-                return (T)c;
+                return c;
             }
         }
         return null;
