@@ -35,7 +35,7 @@ public class CustomDataClient : MonoBehaviour
 
     void Start()
     {
-        androidThread = new Thread(newThread);
+        androidThread = new Thread(SendLoop);
         isStared = true;
         androidThread.Start();
     }
@@ -45,7 +45,7 @@ public class CustomDataClient : MonoBehaviour
         isStared = false;
         Debug.Log("多线程停止退出");
     }
-    private void newThread()
+    private void SendLoop()
     {
 
         while (isStared)
@@ -54,11 +54,11 @@ public class CustomDataClient : MonoBehaviour
             Thread.Sleep((int)(duration * 1000));
 
             //android连接成功并且处在发送数据的启动状态
-            if (isInited == true && pause == false)
+            if (isInited && !pause)
             {
                 Debug.Log("Send: " + data);
-                byte[] executordata = System.Text.Encoding.Default.GetBytes(data);
-                socket.SendTo(executordata, executordata.Length, SocketFlags.None, endPoint);
+                byte[] bytes = System.Text.Encoding.Default.GetBytes(data);
+                socket.SendTo(bytes, bytes.Length, SocketFlags.None, endPoint);
             }
         }
 
@@ -88,7 +88,7 @@ public class CustomDataClient : MonoBehaviour
         {
             androidThread.Join();
         }
-        androidThread = new Thread(newThread);
+        androidThread = new Thread(SendLoop);
         isStared = true;
         androidThread.Start();
     }

@@ -135,21 +135,20 @@ public class CustomFtp
             byte[] byteBuffer = new byte[1024];
 			byte[] allBuffer = new byte[1024 * 300];
 
-            int bytesRead = 0;
             long current = 0;
-            int readed = 0;
+            int bytesRead = 0;
 
 			byte[] lenBytes = new byte[4];
 			long length=0;
 
             try
             {
-				while ((readed = this.ftpStream.Read(byteBuffer, 0, byteBuffer.Length)) > 0)
+				while ((bytesRead = this.ftpStream.Read(byteBuffer, 0, byteBuffer.Length)) > 0)
 				{
 					if (file.name.EndsWith ("AVI") || file.name.EndsWith ("avi")) {
 						if (current < allBuffer.Length - 1024) {
-							if (current + readed <= allBuffer.Length)
-								Buffer.BlockCopy (byteBuffer, 0, allBuffer, (int)current, readed);
+							if (current + bytesRead <= allBuffer.Length)
+								Buffer.BlockCopy (byteBuffer, 0, allBuffer, (int)current, bytesRead);
 
 							if (current >= 1024) {
 								int foundIndex = -1;
@@ -185,7 +184,7 @@ public class CustomFtp
 						break;
 					}
 
-					current += readed;
+					current += bytesRead;
                 }
             }
             catch (System.Exception e)

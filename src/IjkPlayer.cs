@@ -25,7 +25,7 @@ public class IjkPlayer : MonoBehaviour
     public static int STATE_NOT_READY;
     public static int STATE_READY = 1;
     public static int STATE_PLAYING = 2;
-    public static int STATE_PAUSEED = 3;
+    public static int STATE_PAUSED = 3;
     public static int STATE_STOPPED = 4;
     public static int STATE_END = 5;
     public static int STATE_ERROR = -1;
@@ -57,7 +57,7 @@ public class IjkPlayer : MonoBehaviour
 
     private void Native_Start()
     {
-        if (state == STATE_READY || state == STATE_PAUSEED || state == STATE_STOPPED)
+        if (state == STATE_READY || state == STATE_PAUSED || state == STATE_STOPPED)
         {
             nativeObject.Call("start");
         }

@@ -4,7 +4,7 @@ using UnityEngine;
 public class JLMessageReceiver : MonoBehaviour
 {
 
-   private JLRemoteDevice d{
+   private JLRemoteDevice device{
       get 
       {
           return JLRemoteDevice.GetInstance ();
@@ -18,22 +18,22 @@ public class JLMessageReceiver : MonoBehaviour
 	
    public void OnConnected ()
    {
-      d.isConnected = true;
-      d.onConnect.Invoke ();
+      device.isConnected = true;
+      device.onConnect.Invoke ();
    }
 	
    public void OnError (string error)
    {
-      d.onError.Invoke (error);
+      device.onError.Invoke (error);
    }
 
    public void OnReceive (string str)
    {
       JLMessage msg = JsonUtility.FromJson<JLMessage> (str);
-      d.onReceive.Invoke (msg);
+      device.onReceive.Invoke (msg);
      
-      if (d.callbacks.ContainsKey (msg.name) && d.callbacks [msg.name] != null) {
-         d.callbacks [msg.name].Invoke (msg);
+      if (device.callbacks.ContainsKey (msg.name) && device.callbacks [msg.name] != null) {
+         device.callbacks [msg.name].Invoke (msg);
       }
 	
    }
@@ -41,7 +41,7 @@ public class JLMessageReceiver : MonoBehaviour
    /// 拍照成功回调
    public void OnTakePhotoSuccess ()
    {
-      d.onTakePhoto.Invoke ();
+      device.onTakePhoto.Invoke ();
    }
 
    /// 拍照失败回调
@@ -55,7 +55,7 @@ public class JLMessageReceiver : MonoBehaviour
    {
       JLMessage msg = JsonUtility.FromJson<JLMessage> (str);
       string savePath = msg.args [0];
-      d.onRecordStart.Invoke (savePath);
+      device.onRecordStart.Invoke (savePath);
    }
 	
    /// 录像完成回调 OnVideoDone:filePath:isError:isStop
@@ -65,7 +65,7 @@ public class JLMessageReceiver : MonoBehaviour
       string savePath = msg.args [0];
       bool isError = Boolean.Parse (msg.args [1]);
       bool isStop = Boolean.Parse (msg.args [2]);
-      d.onRecordCompletion.Invoke (savePath, isError, isStop);
+      device.onRecordCompletion.Invoke (savePath, isError, isStop);
    }
 	
    /// 录像失败 OnVideoFail:errorCode:savePath
@@ -74,14 +74,14 @@ public class JLMessageReceiver : MonoBehaviour
       JLMessage msg = JsonUtility.FromJson<JLMessage> (str);
       int errorCode = int.Parse (msg.args [0]);
       string savePath = msg.args [1];
-      d.onRecordError.Invoke (errorCode, savePath);
+      device.onRecordError.Invoke (errorCode, savePath);
    }
 
    /// 连接中断回调
    public void OnConnectionBroken (string str)
    {
       Debug.Log ("OnConnectionBroken");
-      d.onConnectionBroken.Invoke ();
+      device.onConnectionBroken.Invoke ();
    }
 
 

@@ -193,7 +193,7 @@ public class JLRTPlayControl : MonoBehaviour {
 		if (string.IsNullOrEmpty (PlayerPrefs.GetString ("JL_VideoQuality"))) {
 			PlayerPrefs.SetString ("JL_VideoQuality", JLCommon.ARGS_RT_STREAM_OPEN_FLUENCY);
 		}
-		isVoiceOpened = PlayerPrefs.GetInt ("JL_RTSVoiceOpened", 0) == 1 ? true : false;
+		isVoiceOpened = PlayerPrefs.GetInt ("JL_RTSVoiceOpened", 0) == 1;
 		sizeMode = PlayerPrefs.GetString ("JL_SizeMode");
 		videoQuality = PlayerPrefs.GetString ("JL_VideoQuality");
 		Debug.Log ("videoQuality=" + videoQuality);

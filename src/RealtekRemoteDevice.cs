@@ -83,16 +83,16 @@ public class RealtekRemoteDevice : MonoBehaviour
 			return null;
 		}
 
-		Dictionary<string, string> fileds = SplitAuthFileds(auth.Substring(7));
-		foreach (string k  in fileds.Keys)
+		Dictionary<string, string> fields = SplitAuthFields(auth.Substring(7));
+		foreach (string k  in fields.Keys)
 		{
-			Debug.Log (k + ":" + fileds [k]);
+			Debug.Log (k + ":" + fields [k]);
 		}
 
 		MD5 md5 = new MD5CryptoServiceProvider ();
 
 		string a1 = null;
-		string s = username + ":" + fileds ["realm"] +":" + password;
+		string s = username + ":" + fields ["realm"] +":" + password;
 		byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(s));
 		a1 = BitConverter.ToString(hash).Replace ("-", String.Empty).ToLower ();
 
@@ -102,15 +102,15 @@ public class RealtekRemoteDevice : MonoBehaviour
 		a2 = BitConverter.ToString(hash).Replace ("-", String.Empty).ToLower ();
 
 		string response = null;
-		s = a1 + ":" + fileds ["nonce"] + ":" + a2;
+		s = a1 + ":" + fields ["nonce"] + ":" + a2;
 		hash = md5.ComputeHash(Encoding.UTF8.GetBytes(s));
 		response = BitConverter.ToString(hash).Replace ("-", String.Empty).ToLower ();
 
 		string ret = string.Empty;
 		ret += "Digest ";
 		ret += "username=\"" + username + "\",";
-		ret += "realm=\"" + fileds ["realm"] + "\"," ;
-		ret += "nonce=\"" + fileds ["nonce"] + "\","; 
+		ret += "realm=\"" + fields ["realm"] + "\"," ;
+		ret += "nonce=\"" + fields ["nonce"] + "\","; 
 		ret += "uri=\"" + path + "\",";
 		ret += "response=\"" + response + "\"";
 
@@ -119,15 +119,15 @@ public class RealtekRemoteDevice : MonoBehaviour
 		return ret;
 	}
 
-	private Dictionary<string, string> SplitAuthFileds(string auth) {
-		Dictionary<string, string> fileds = new Dictionary<string, string> ();
+	private Dictionary<string, string> SplitAuthFields(string auth) {
+		Dictionary<string, string> fields = new Dictionary<string, string> ();
 		string[] kvs = auth.Split (',');
 		foreach (string kv in kvs) {
-			string[] arry = kv.Trim().Split ('=');
-			fileds.Add (arry [0], arry [1].Replace("\"", string.Empty));
+			string[] pair = kv.Trim().Split ('=');
+			fields.Add (pair [0], pair [1].Replace("\"", string.Empty));
 		}
 
-		return fileds;
+		return fields;
 	}
 
 	private IEnumerator _post(string path, byte[] data, Finished finished)
