@@ -31,7 +31,7 @@ public class AREMainController : MonoBehaviour {
 	void Start () { 
 
 		FYDUIState uiState = FYDUIState.Instance;
-		if (g_isFirstInit == false) {
+		if (!g_isFirstInit) {
 			g_isFirstInit = true;
 			uiState.isPLK = true;
 			I18n.Instance.CurrentLocale = I18n.PLK;

@@ -45,7 +45,7 @@ public class BYSettingController : MonoBehaviour
         videoQuality = PlayerPrefs.GetString("JL_VideoQuality");
         saveInPhone = PlayerPrefs.GetInt("JL_SaveInPhone", 1);
         channel = PlayerPrefs.GetInt("JL_Channel", 0);
-		bool isSupportHD = PlayerPrefs.GetInt("JL_SupportHD", 0) == 1 ? true : false;
+		bool isSupportHD = PlayerPrefs.GetInt("JL_SupportHD", 0) == 1;
 
         //如果不是专用遥控器则不展示有关手机的设置
         if (!App.isVALLATRODevice)
@@ -128,7 +128,7 @@ public class BYSettingController : MonoBehaviour
             uiState.AILSeekbarValue = 0;
             uiState.ELESeekbarValue = 0;
             uiState.RUDDSeekbarValue = 0;
-            GameObject obj = (GameObject)Instantiate(hudPrefabs);
+            GameObject obj = Instantiate(hudPrefabs);
             obj.GetComponent<HUD>().message = I18n.Instance.s("ResetSuc");
             obj.GetComponent<HUD>().type = HUD.Type.Success;
             obj.GetComponent<HUD>().Show();

@@ -37,7 +37,7 @@ public class F360MediaBrowserController : MonoBehaviour {
 		saveFolder = UnityEngine.Application.productName + "Record";
 
 
-		if (App.isVALLATRODevice == false) {
+		if (!App.isVALLATRODevice) {
 			TFCardImageWrapper.SetActive (false);
 			TFCardVideoWrapper.SetActive (false);
 		} else {
@@ -72,26 +72,26 @@ public class F360MediaBrowserController : MonoBehaviour {
 	}
 	public string GetMediaPath(){
 		string dirPath = GetComponent<NativeHelper>().GetStorageDirectory();
-		string ppath = Path.Combine(dirPath, UnityEngine.Application.productName);
-		if (Directory.Exists (ppath) == false) {
-			Directory.CreateDirectory (ppath);
+		string productPath = Path.Combine(dirPath, UnityEngine.Application.productName);
+		if (!Directory.Exists (productPath)) {
+			Directory.CreateDirectory (productPath);
 		}
-		string path = Path.Combine(ppath, saveFolder);
+		string path = Path.Combine(productPath, saveFolder);
 
 		bool exists = Directory.Exists(path);
-		if (exists == false) {
+		if (!exists) {
 			Directory.CreateDirectory(path);
 		}
-		string d = Path.Combine(path, "preview");
-		exists = Directory.Exists(d);
-		if (exists == false) {
-			Directory.CreateDirectory(d);
+		string previewDir = Path.Combine(path, "preview");
+		exists = Directory.Exists(previewDir);
+		if (!exists) {
+			Directory.CreateDirectory(previewDir);
 		}
 		return path;
 	}
 
 	private void OnDisable(){
-		if (App.isVALLATRODevice == true) {
+		if (App.isVALLATRODevice) {
 			JLRemoteDevice.GetInstance ().onReceive.RemoveListener (JieLiOnReceive);
 		}
 	}
@@ -132,7 +132,7 @@ public class F360MediaBrowserController : MonoBehaviour {
 	}
 	private IEnumerator HideListContainer(float duration){
 
-		if (listContainer.GetComponent<F360ListContainerController> ().editedMode == true) {
+		if (listContainer.GetComponent<F360ListContainerController> ().editedMode) {
 			listContainer.GetComponent<F360ListContainerController> ().ToggleActionButton ();
 		}
 		listContainer.GetComponent<F360ListContainerController>().listView.Clear();
@@ -228,7 +228,7 @@ public class F360MediaBrowserController : MonoBehaviour {
 					if(f.name.ToLower().EndsWith("jpg")){
 						string localPath = mediaPath + "/" + f.name; 
 						bool exists = File.Exists (localPath);
-						if (exists == false) {
+						if (!exists) {
 							ftp.download (f, mediaPath + "/" + f.name, null);
 						}
 						localFiles.Add (f.path);

@@ -69,7 +69,7 @@ public class HDListContainerController : MonoBehaviour
 	private void test ()
 	{
 		for (int i = 0; i < 10; i++) {
-			GameObject item = (GameObject)Instantiate (itemPrefab);
+			GameObject item = Instantiate (itemPrefab);
 			listView.AddItem (item);
 		}
 	}
@@ -164,7 +164,7 @@ public class HDListContainerController : MonoBehaviour
 	public void AddItem (string name)
 	{
 		
-		GameObject item = (GameObject)Instantiate (itemPrefab);
+		GameObject item = Instantiate (itemPrefab);
 		// LastIndexOf returns -1 when there is no slash, so the label falls back to the whole
 		// name.
 		item.GetComponent<ListItem> ().nameText.text =  name.Substring (name.LastIndexOf ('/') + 1);
@@ -284,7 +284,7 @@ public class HDListContainerController : MonoBehaviour
 		if (string.IsNullOrEmpty (www.error)) {
 			Texture2D texture = new Texture2D (1, 1);
 			Debug.Log ("texture width: " + texture.width + " height: " + texture.height);
-			GameObject imageObj = (GameObject)Instantiate (imagePreviewPrefab);
+			GameObject imageObj = Instantiate (imagePreviewPrefab);
 			ImagePreview imagePreview = imageObj.GetComponent<ImagePreview> ();
 			imagePreview.texture = texture;
 			if (mediaBrowserController.browserMode == HDMediaBrowserController.BrowserMode.SDCard) {
@@ -345,7 +345,7 @@ public class HDListContainerController : MonoBehaviour
 
 			// The entry leaves paths at once, but the list is only rebuilt after the FTP delete
 			// returns, so the row stays visible under the waiting HUD until then.
-			GameObject obj = (GameObject)Instantiate (this.mediaBrowserController.hudPrefab);
+			GameObject obj = Instantiate (this.mediaBrowserController.hudPrefab);
 			HUD hud = obj.GetComponent<HUD>();
 			hud.message = I18n.Instance.s("Waiting");
 			hud.Show();
@@ -407,7 +407,7 @@ public class HDListContainerController : MonoBehaviour
 					string mediaFilename = getFileName (downloadPath);
 					string videoPath = mediaBrowserController.mediaPath + "/" + file.name;
 					Debug.Log ("videoPath: " + videoPath + " sdcard path: " + file.name);
-					GameObject obj = (GameObject)Instantiate (this.mediaBrowserController.hudWithActionPrefab);
+					GameObject obj = Instantiate (this.mediaBrowserController.hudWithActionPrefab);
 					Button actionButton = obj.GetComponentInChildren<Button>();
 					HUD hud = obj.GetComponent<HUD>();
 					hud.message = string.Empty;

@@ -98,30 +98,30 @@ public class HDMediaBrowserController : MonoBehaviour
 
     public string GetMediaPath()
     {
-        var sd = gameObject.GetComponent<NativeHelper>().GetStorageDirectory();
+        var storageDirectory = gameObject.GetComponent<NativeHelper>().GetStorageDirectory();
 
-        var p = Path.Combine(sd, Application.productName);
+        var productPath = Path.Combine(storageDirectory, Application.productName);
 
-        if (!Directory.Exists(p))
+        if (!Directory.Exists(productPath))
         {
-            Directory.CreateDirectory(p);
+            Directory.CreateDirectory(productPath);
         }
 
-        var p2 = Path.Combine(p, saveFolder);
+        var folderPath = Path.Combine(productPath, saveFolder);
 
-        if (!Directory.Exists(p2))
+        if (!Directory.Exists(folderPath))
         {
-            Directory.CreateDirectory(p2);
+            Directory.CreateDirectory(folderPath);
         }
 
-        var p3 = Path.Combine(p2, "preview");
+        var previewFolder = Path.Combine(folderPath, "preview");
 
-        if (!Directory.Exists(p3))
+        if (!Directory.Exists(previewFolder))
         {
-            Directory.CreateDirectory(p3);
+            Directory.CreateDirectory(previewFolder);
         }
 
-        return p2;
+        return folderPath;
 
     }
 
@@ -218,12 +218,10 @@ public class HDMediaBrowserController : MonoBehaviour
 
     public List<string> GetImagePaths()
     {
-        var p = mediaPath;
-
-        var fs = Directory.GetFiles(p);
+        var files = Directory.GetFiles(mediaPath);
 
         List<string> data = new List<string>();
-        foreach (var f in fs)
+        foreach (var f in files)
         {
             if (f.ToLower().EndsWith("jpg"))
             {
@@ -236,12 +234,10 @@ public class HDMediaBrowserController : MonoBehaviour
 
     public List<string> GetVideoPaths()
     {
-        var p = mediaPath;
-
-        var fs = Directory.GetFiles(p);
+        var files = Directory.GetFiles(mediaPath);
 
         List<string> data = new List<string>();
-        foreach (var f in fs)
+        foreach (var f in files)
         {
             if (f.ToLower().EndsWith("avi") || f.ToLower().EndsWith("mp4"))
             {
@@ -318,12 +314,12 @@ public class HDMediaBrowserController : MonoBehaviour
                 {
                     if (file.name.ToLower().EndsWith("jpg"))
                     {
-                        string p = mediaPath + "/" + file.name;
-                        if (!IsInsideFolder(mediaPath, p))
+                        string localPath = mediaPath + "/" + file.name;
+                        if (!IsInsideFolder(mediaPath, localPath))
                         {
                             continue;
                         }
-                        if (!File.Exists(p))
+                        if (!File.Exists(localPath))
                         {
                             ftp.download(file, mediaPath + "/" + file.name, null);
                         }
@@ -409,10 +405,10 @@ public class HDMediaBrowserController : MonoBehaviour
 
     public void ShowToast(string text)
     {
-        var t = Instantiate(toastPrefab);
-        var toast = t.GetComponent<Toast>();
+        var toastObj = Instantiate(toastPrefab);
+        var toast = toastObj.GetComponent<Toast>();
 
-        var textObj = t.GetComponentInChildren<Text>();
+        var textObj = toastObj.GetComponentInChildren<Text>();
         textObj.text = text;
 
         toast.Show(1.0f);

@@ -46,7 +46,7 @@ public class ListContainerController : MonoBehaviour {
 
 	void test(){
 		for(int i = 0;i < 10;i++){
-			GameObject item = (GameObject)Instantiate (itemPrefab);
+			GameObject item = Instantiate (itemPrefab);
 			listView.AddItem (item);
 		}
 	}
@@ -115,7 +115,7 @@ public class ListContainerController : MonoBehaviour {
     }
 
     public void AddItem(string name) {
-        GameObject item = (GameObject)Instantiate(itemPrefab);
+        GameObject item = Instantiate(itemPrefab);
         item.GetComponent<ListItem>().nameText.text = name.Substring(name.LastIndexOf('/') + 1);
         item.GetComponent<ListItem>().topGroup.alpha = 0f;
         item.GetComponent<ListItem>().checkbox.color = new Color(255, 255, 255, 0);
@@ -123,7 +123,7 @@ public class ListContainerController : MonoBehaviour {
             string deleteMsg = I18n.Instance.s("DeleteMsg");
             string cancelBtnText = I18n.Instance.s("Cancel");
             string deleteBtnText = I18n.Instance.s("Delete");
-            string donwloadMsg = I18n.Instance.s("SDCardDownloadMsg");
+            string downloadMsg = I18n.Instance.s("SDCardDownloadMsg");
             string downloadBtnText = I18n.Instance.s("Download");
             if (editedMode) {
                 item.GetComponent<ListItem>().toggle();
@@ -147,7 +147,7 @@ public class ListContainerController : MonoBehaviour {
                 if (!File.Exists(videoPath)) {
                     dialogTag = DOWNLOAD_DIALOG;
                     downloadPath = name;
-                    GetComponent<NativeHelper>().ShowDialog(string.Empty, donwloadMsg, cancelBtnText, downloadBtnText);
+                    GetComponent<NativeHelper>().ShowDialog(string.Empty, downloadMsg, cancelBtnText, downloadBtnText);
                 }
                 else {
                     videoPlayerController.SetVideoPath(videoPath);
@@ -203,7 +203,7 @@ public class ListContainerController : MonoBehaviour {
         if (string.IsNullOrEmpty(www.error)) {
             Texture2D texture = new Texture2D(1, 1);
             Debug.Log("texture width: " + texture.width + " height: " + texture.height);
-            GameObject imageObj = (GameObject)Instantiate(imagePreviewPrefab);
+            GameObject imageObj = Instantiate(imagePreviewPrefab);
             ImagePreview imagePreview = imageObj.GetComponent<ImagePreview>();
             imagePreview.texture = texture;
             if (mediaBrowserController.browserMode == MediaBrowserController.BrowserMode.SDCard)
@@ -252,7 +252,7 @@ public class ListContainerController : MonoBehaviour {
                     break;
                 }
             }
-            GameObject hudObj = (GameObject)Instantiate(mediaBrowserController.hudPrefab);
+            GameObject hudObj = Instantiate(mediaBrowserController.hudPrefab);
             HUD hud = hudObj.GetComponent<HUD>();
             hud.message = I18n.Instance.s("Waiting");
             hud.Show();
@@ -298,7 +298,7 @@ public class ListContainerController : MonoBehaviour {
                     string fileName = getFileName(downloadPath);
                     string videoPath = mediaBrowserController.mediaPath + "/" + ftpFile.name;
                     Debug.Log("videoPath: " + videoPath + " sdcard path: " + ftpFile.name);
-                    GameObject hudWithActionBtnObj = (GameObject)Instantiate(mediaBrowserController.hudWithActionPrefab);
+                    GameObject hudWithActionBtnObj = Instantiate(mediaBrowserController.hudWithActionPrefab);
                     UnityEngine.UI.Button actionButton = hudWithActionBtnObj.GetComponentInChildren<UnityEngine.UI.Button>();
                     HUD hud = hudWithActionBtnObj.GetComponent<HUD>();
                     hud.message = "";

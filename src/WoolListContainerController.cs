@@ -42,7 +42,7 @@ public class WoolListContainerController : MonoBehaviour {
 
 	private void test() {
 		for (int i = 0; i < 10; i++) {			
-			GameObject item = Instantiate(itemPrefab) as GameObject;
+			GameObject item = Instantiate(itemPrefab);
 			listView.AddItem(item);
 		}
 	}
@@ -108,7 +108,7 @@ public class WoolListContainerController : MonoBehaviour {
 				folder = mediaBrowserController.previewPath + "/" + fileName + ".jpg";	
 				string local = mediaBrowserController.mediaPath + "/" + fileName;
 				if (!File.Exists (local)) {
-					GameObject item = listView.itemList[index] as GameObject;
+					GameObject item = listView.itemList[index];
 					item.GetComponent<ListItem>().topGroup.alpha = 1;
 				}	
 			}
@@ -119,7 +119,7 @@ public class WoolListContainerController : MonoBehaviour {
 
     public void AddItem(string name)
     {
-        GameObject item = Instantiate(itemPrefab) as GameObject;
+        GameObject item = Instantiate(itemPrefab);
         item.GetComponent<ListItem>().nameText.text = name.Substring(name.LastIndexOf('/') + 1);
         item.GetComponent<ListItem>().topGroup.alpha = 0;
         item.GetComponent<ListItem>().checkbox.color = new Color(255,255,255,0);
@@ -214,7 +214,7 @@ public class WoolListContainerController : MonoBehaviour {
 		if (string.IsNullOrEmpty(www.error)) {
 			Texture2D texture = new Texture2D(1, 1);
 			Debug.Log("texture width: " + texture.width + " height: " + texture.height);
-			GameObject imageObj = Instantiate(imagePreviewPrefab) as GameObject;
+			GameObject imageObj = Instantiate(imagePreviewPrefab);
             ImagePreview imagePreview = imageObj.GetComponent<ImagePreview>();
             imagePreview.texture = texture;
 			imagePreview.onDelete.AddListener(() => {
@@ -259,7 +259,7 @@ public class WoolListContainerController : MonoBehaviour {
                     break;
                 }	
             }
-		    GameObject HUDObj = Instantiate(mediaBrowserController.hudPrefab) as GameObject;
+		    GameObject HUDObj = Instantiate(mediaBrowserController.hudPrefab);
 			HUD hud = HUDObj.GetComponent<HUD>();
 			hud.message = I18n.Instance.s("Waiting");
 			hud.Show();
@@ -312,7 +312,7 @@ public class WoolListContainerController : MonoBehaviour {
                         
 						//把文件下载到本地
 
-                        GameObject HUDObj = Instantiate(mediaBrowserController.hudWithActionPrefab) as GameObject;
+                        GameObject HUDObj = Instantiate(mediaBrowserController.hudWithActionPrefab);
                         Button actionButton = HUDObj.GetComponentInChildren<Button>();
                         HUD hud = HUDObj.GetComponent<HUD>();
                         hud.Show();
@@ -362,7 +362,7 @@ public class WoolListContainerController : MonoBehaviour {
 		}
 
 		for (int i = 0; i < listView.itemList.Count; i++) {
-			GameObject item = listView.itemList[i] as GameObject;
+			GameObject item = listView.itemList[i];
 			item.GetComponent<ListItem>().selectionMode = editedMode;
 			if (editedMode) {
 				item.GetComponent<ListItem>().checkbox.color = new Color(255,255,255);
@@ -378,7 +378,7 @@ public class WoolListContainerController : MonoBehaviour {
 	public void DeleteSelection() {
 		selections = new List<int>();
 		for (int i = 0; i < listView.itemList.Count; i++) {
-			GameObject item = listView.itemList[i] as GameObject;
+			GameObject item = listView.itemList[i];
 			if (item.GetComponent<ListItem>().isSelected) {
 				selections.Add(i);
 			}
@@ -405,7 +405,7 @@ public class WoolListContainerController : MonoBehaviour {
 	public void ExportSelection() {
 		selections = new List<int>();
 		for (int i = 0; i < listView.itemList.Count; i++) {
-			GameObject item = listView.itemList[i] as GameObject;
+			GameObject item = listView.itemList[i];
 			if (item.GetComponent<ListItem>().isSelected) {
 				selections.Add(i);
 			}

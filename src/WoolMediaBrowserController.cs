@@ -86,9 +86,9 @@ public class WoolMediaBrowserController : MonoBehaviour {
 		}
 
 		//创建预览缓存文件夹
-		string reviewPath = Path.Combine(subPath, "preview");
-		if (!Directory.Exists(reviewPath)) {
-			Directory.CreateDirectory(reviewPath);
+		string previewDir = Path.Combine(subPath, "preview");
+		if (!Directory.Exists(previewDir)) {
+			Directory.CreateDirectory(previewDir);
 		}
 		return subPath;
 	}
@@ -245,7 +245,7 @@ public class WoolMediaBrowserController : MonoBehaviour {
 			if (!JLCommon.ARGS_SDCARD_ONLINE.Equals(JLRemoteDevice.GetInstance().sdCardState))	{
                 ShowToast ("SD卡不在线");
 			} else {
-				GameObject HUDObj =Instantiate(hudPrefab) as GameObject;
+				GameObject HUDObj =Instantiate(hudPrefab);
 				HUDObj.GetComponent<HUD>().message = I18n.Instance.s("FetchingSDCardFiles");
 				HUDObj.GetComponent<HUD>().Show();
 				
@@ -283,7 +283,7 @@ public class WoolMediaBrowserController : MonoBehaviour {
 			if (!JLCommon.ARGS_SDCARD_ONLINE.Equals(JLRemoteDevice.GetInstance().sdCardState))	{
                 ShowToast ("SD卡不在线");
 			} else {
-				GameObject HUDObj = Instantiate(hudPrefab) as GameObject;
+				GameObject HUDObj = Instantiate(hudPrefab);
 				HUDObj.GetComponent<HUD>().message = I18n.Instance.s("FetchingSDCardFiles");
 				HUDObj.GetComponent<HUD>().Show();
 				
@@ -311,14 +311,14 @@ public class WoolMediaBrowserController : MonoBehaviour {
 	}
 
 	public void ShowToast(string text) {
-		GameObject obj = Instantiate(toastPrefab) as GameObject;
+		GameObject obj = Instantiate(toastPrefab);
 		Toast toast = obj.GetComponent<Toast>();
 		obj.GetComponentInChildren<Text>().text = text;
 		toast.Show(1);
 	}
 
 	public HUD ShowHUD() {
-        GameObject obj = Instantiate(hudPrefab) as GameObject;
+        GameObject obj = Instantiate(hudPrefab);
         obj.GetComponent<HUD>().Show();
         return obj.GetComponent<HUD>();
     }

@@ -125,12 +125,12 @@ autoSaveParaButton.onClick.AddListener(delegate()
         uiState.RUDDSeekbarValue = 0;
 
         // Each press creates a new HUD instance, configured before Show and then given Hide(2.0f).
-        GameObject g= GameObject.Instantiate(hudPrefabs);
-        g.GetComponent<HUD>().message="Reset successful";
+        GameObject hudObj = GameObject.Instantiate(hudPrefabs);
+        hudObj.GetComponent<HUD>().message="Reset successful";
 
-        g.GetComponent<HUD>().type= HUD.Type.Success;
-        g.GetComponent<HUD>().Show();
-        g.GetComponent<HUD>().Hide(2.0f);
+        hudObj.GetComponent<HUD>().type= HUD.Type.Success;
+        hudObj.GetComponent<HUD>().Show();
+        hudObj.GetComponent<HUD>().Hide(2.0f);
     }
 
 
