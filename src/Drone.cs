@@ -26,7 +26,7 @@ public class Drone : MonoBehaviour {
 
 	Rigidbody rigidBody;
 
-	float blanceF;
+	float balanceForce;
 
 	public AudioSource audioLoopSource;
 	public AudioSource audioHitGrassSource;
@@ -37,7 +37,7 @@ public class Drone : MonoBehaviour {
 
 		Debug.Log ("Gravity "+Physics.gravity.y);
 
-		blanceF = rigidBody.mass * -Physics.gravity.y;
+		balanceForce = rigidBody.mass * -Physics.gravity.y;
 
 		audioLoopSource = this.GetComponent<AudioSource> ();
 	}
@@ -59,7 +59,7 @@ public class Drone : MonoBehaviour {
 
 	public void SendSignal(SYSAREN_Protocol protocol){
 
-		float forceScale = blanceF*2f;
+		float forceScale = balanceForce*2f;
 
 		float throttleF = 1.0f * protocol.THR / 255;
 		float force  = throttleF * forceScale;
@@ -106,10 +106,10 @@ public class Drone : MonoBehaviour {
 				forceX = 0;
 			}
 			
-			float forceBanlance = blanceF * 0.5f;
+			float forceBalance = balanceForce * 0.5f;
 
-			Vector3 forceV3 = new Vector3 (forceX * forceBanlance, 0, 0);
-			Vector3 forceZV3 = new Vector3 (0, 0, forceZ * forceBanlance);
+			Vector3 forceV3 = new Vector3 (forceX * forceBalance, 0, 0);
+			Vector3 forceZV3 = new Vector3 (0, 0, forceZ * forceBalance);
 
 			forceV3 = Quaternion.AngleAxis (yaw, Vector3.up) * forceV3;
 			forceZV3 = Quaternion.AngleAxis (yaw, Vector3.up) * forceZV3;
@@ -120,9 +120,9 @@ public class Drone : MonoBehaviour {
 			rigidBody.AddForce (forceZV3);
 
 			if (yaw <= 90 || yaw > 270) {
-				rigidBody.MoveRotation (Quaternion.Euler (forceZV3.z / forceBanlance * 20, yaw, -forceV3.x / forceBanlance * 20));
+				rigidBody.MoveRotation (Quaternion.Euler (forceZV3.z / forceBalance * 20, yaw, -forceV3.x / forceBalance * 20));
 			} else {
-				rigidBody.MoveRotation (Quaternion.Euler (-forceZV3.z / forceBanlance * 20, yaw, forceV3.x / forceBanlance * 20));
+				rigidBody.MoveRotation (Quaternion.Euler (-forceZV3.z / forceBalance * 20, yaw, forceV3.x / forceBalance * 20));
 
   
 			}

@@ -24,7 +24,7 @@ public class FYDUIState
     {
         get
         {
-            return PlayerPrefs.GetInt(PREF_STATIC_HEIGHT_MODE, 0) == 1 ? true : false;
+            return PlayerPrefs.GetInt(PREF_STATIC_HEIGHT_MODE, 0) == 1;
         }
         set
         {
@@ -51,7 +51,7 @@ public class FYDUIState
     {
         get
         {
-            return PlayerPrefs.GetInt(PREF_RIGHT_HAND_MODE, 0) == 1 ? true : false;
+            return PlayerPrefs.GetInt(PREF_RIGHT_HAND_MODE, 0) == 1;
         }
         set
         {
@@ -71,7 +71,7 @@ public class FYDUIState
     {
         get
         {
-            return PlayerPrefs.GetInt(PREF_LANGUAGE_IS_CN, 1) == 1 ? true : false; ;
+            return PlayerPrefs.GetInt(PREF_LANGUAGE_IS_CN, 1) == 1;
         }
         set
         {
@@ -82,7 +82,7 @@ public class FYDUIState
     {
         get
         {
-            return PlayerPrefs.GetInt(PREF_LANGUAGE_IS_PLK, 1) == 1 ? true : false; ;
+            return PlayerPrefs.GetInt(PREF_LANGUAGE_IS_PLK, 1) == 1;
         }
         set
         {
@@ -103,7 +103,7 @@ public class FYDUIState
     {
         get
         {
-            return PlayerPrefs.GetInt(PREF_AUTO_SAVE_PARAMETERS, 1) == 1 ? true : false;
+            return PlayerPrefs.GetInt(PREF_AUTO_SAVE_PARAMETERS, 1) == 1;
         }
         set
         {

@@ -76,7 +76,7 @@ public class Joystick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
 
     public virtual void OnPointerDown(PointerEventData eventData)
     {
-        if (touchable == true)
+        if (touchable)
         {
             touchDown = true;
             OnDrag(eventData);
@@ -85,14 +85,14 @@ public class Joystick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
 
     public virtual void OnPointerUp(PointerEventData eventData)
     {
-        if (touchable == true)
+        if (touchable)
         {
             Vector3 temp = new Vector3(inputVector.x, inputVector.y, 0);
-            if (bounceHorizontal == true)
+            if (bounceHorizontal)
             {
                 temp.x = 0;
             }
-            if (bounceVertical == true)
+            if (bounceVertical)
             {
                 temp.y = 0;
             }
@@ -104,7 +104,7 @@ public class Joystick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
 
     public virtual void OnDrag(PointerEventData eventData)
     {
-        if (touchable == true)
+        if (touchable)
         {
             Vector2 pos;
             if (RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, eventData.position, eventData.pressEventCamera, out pos))

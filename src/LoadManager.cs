@@ -11,9 +11,9 @@ public class LoadManager : MonoBehaviour
         {
             if (instance == null)
             {
-                GameObject gameObject = new GameObject("LoadManager");
-                instance = gameObject.AddComponent<LoadManager>();
-                DontDestroyOnLoad(gameObject);
+                GameObject gObj = new GameObject("LoadManager");
+                instance = gObj.AddComponent<LoadManager>();
+                DontDestroyOnLoad(gObj);
             }
             return instance;
         }
@@ -35,7 +35,7 @@ public class LoadManager : MonoBehaviour
             return;
         }
         Transform parent = GameObject.Find ("Canvas").GetComponent<Transform> ();
-        GameObject go = Instantiate (loadingPrefab) as GameObject;
+        GameObject go = Instantiate (loadingPrefab);
         go.transform.SetParent (parent);
         go.GetComponent<RectTransform> ().localScale = new Vector3 (1f, 1f, 1f);
         go.GetComponent<RectTransform> ().offsetMin = new Vector2 (0f, 0f);
@@ -56,7 +56,7 @@ public class LoadManager : MonoBehaviour
             if (showLoading && loadingPrefab != null)
             {
                 Transform parent = GameObject.Find ("Canvas").GetComponent<Transform> ();
-                GameObject go = Instantiate (loadingPrefab) as GameObject;
+                GameObject go = Instantiate (loadingPrefab);
                 go.transform.SetParent (parent);
                 go.GetComponent<RectTransform> ().localScale = new Vector3 (1f, 1f, 1f);
                 go.GetComponent<RectTransform> ().offsetMin = new Vector2 (0f, 0f);
